@@ -1,0 +1,38 @@
+#region Usings
+
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using brameRen.Common.Contracts;
+
+#endregion
+
+namespace brameRen.Camera.ViewModels
+{
+	/// <summary>
+	/// Turns a distance unit into its label. Inches get an empty label.
+	/// </summary>
+	public sealed class DistanceUnitToStringConverter : IValueConverter
+	{
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			switch ((DistanceUnits)(value))
+			{
+				case DistanceUnits.Inches:
+					return string.Empty;
+				case DistanceUnits.Meters:
+					return "m";
+				case DistanceUnits.Feet:
+					return "M";
+			}
+
+			// Reached for any DistanceUnits value not listed above.
+			throw new ArgumentOutOfRangeException();
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			throw new NotImplementedException();
+		}
+	}
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using GARTARO.C1.Framework;
+
+namespace brameRen.Common.Utils
+{
+    public partial class SystemSettingsContainer
+    {
+        /// <summary>
+        /// Registers this instance on a static property, in the same way as the other settings
+        /// containers.
+        /// </summary>
+        public SystemSettingsContainer(Type containerType = null, string containerProperty = null)
+        {
+            if (containerType != null)
+            {
+                if (containerProperty != null)
+                    containerType.GetProperty(containerProperty)?.SetValue(this, this);
+                else
+                    containerType.GetProperties().FirstOrDefault(_ => _.GetValue(null) is SystemSettingsContainer)?.SetValue(this, this);
+            }
+        }
+        
+        public string this[string sVar, string key]
+        {
+            get
+            {
+                // A missing or empty entry gives null.
+                if (!PreferncesContainer.ContainsKey(key) || string.IsNullOrEmpty(PreferncesContainer[key]))
+                    return null;
+                try
+                {
+                    XElement root = XElement.Parse(PreferncesContainer[key]);
+                    return root.Descendants("var")
+                        .Where(e => e.Attributes().Any(a => a.Name == "name"))
+                        .Where(e => e.Attribute("name").Value == sVar)
+                        .Select(e => e.Element("value").Value).FirstOrDefault();
+                }
+                catch (Exception e)
+                {
+                    Log.LogException(Log.TraceLevel.Error, Log.TraceTag.Undefined, e, "Incorrect container preference format");
+                }
+                return null;
+            }
+            set
+            {
+                XDocument root;
+                try
+                {
+                    // Unparsable text is replaced by an empty document.
+                    root = XDocument.Parse(PreferncesContainer[key]);
+                }
+                catch (Exception e)
+                {
+                    Log.LogException(Log.TraceLevel.Error, Log.TraceTag.Undefined, e, "Incorrect container preference format");
+                    root = new XDocument();
+                }
+                // The setter ignores the variable name and updates the first var that has a name
+                // attribute.
+                var variable = root.Descendants("var").FirstOrDefault(e => e.Attributes().Any(a => a.Name == "name"));
+                if (variable == null)
+                {
+                    root.Add(new XElement("var",
+                        new XElement("value", value)));
+                }
+                else
+                {
+                    variable.Element("value").SetValue(value);
+                }
+
+                PreferncesContainer[key] = root.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ModelCoreWrapper
+{
+    /// <summary>
+    /// Empty base with no members of its own.
+    /// </summary>
+    public abstract class PlaceholderPropertyBaseD : McSmartLayerProperty
+    {
+        public PlaceholderPropertyBaseD()
+        {
+        }
+    }
+}

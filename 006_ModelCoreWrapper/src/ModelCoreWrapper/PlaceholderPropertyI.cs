@@ -1,0 +1,12 @@
+namespace ModelCoreWrapper
+{
+    /// <summary>
+    /// Empty concrete property with no members of its own.
+    /// </summary>
+    public class PlaceholderPropertyI : ModelCoreWrapper.PlaceholderPropertyBaseI
+    {
+        public PlaceholderPropertyI()
+        {
+        }
+    }
+}
