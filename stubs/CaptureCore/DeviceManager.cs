@@ -3,10 +3,11 @@
 // environment variable P1_CAPTURECORE_CAMERAS holds either the path of a settings file or the
 // settings text itself. One camera a line (in the variable, lines may be separated by '|'), fields
 // "key=value" separated by ';', '#' starts a comment:
-//   name=Left;serial=SN100L;model=0x110;system=SYS100;unit=L;count=120;gps=47.5,8.25,450
+//   name=Left;serial=SN100L;model=0x110;system=SYS100;unit=L;count=120;gps=47.5,8.25,450;imu=0.5,-1.2,90
 // serial is required; model is the model id number (decimal or 0x hex); system and unit (L or R)
 // make the camera one head of a multi-head unit; count is the number of captures already taken;
-// gps (latitude, longitude in degrees, altitude in metres) goes into the XMP of each capture.
+// gps (latitude, longitude in degrees, altitude in metres) and imu (pitch, roll, yaw in degrees) go
+// into the XMP of each capture.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -21,7 +22,7 @@ namespace P1.CaptureCore
         public string Name, Serial, SystemSerial;
         public uint Model, Count;
         public int Unit;
-        public double[] Gps;
+        public double[] Gps, Imu;
 
         /// <summary>Null for a line without a serial or with a malformed field.</summary>
         public static CameraDefinition Parse(string line)
@@ -42,7 +43,8 @@ namespace P1.CaptureCore
                         case "system": d.SystemSerial = v; break;
                         case "unit": d.Unit = v.StartsWith("R", StringComparison.OrdinalIgnoreCase) || v == "2" ? 2 : 1; break;
                         case "count": d.Count = uint.Parse(v, CultureInfo.InvariantCulture); break;
-                        case "gps": d.Gps = v.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray(); break;
+                        case "gps": d.Gps = Numbers(v); break;
+                        case "imu": d.Imu = Numbers(v); break;
                     }
                 }
             }
@@ -51,13 +53,14 @@ namespace P1.CaptureCore
                 Trace.TraceWarning($"Camera setting '{line}' skipped: {e.Message}");
                 return null;
             }
-            if (d.Gps != null && d.Gps.Length != 3)
-                d.Gps = null;
+            (d.Gps, d.Imu) = (d.Gps?.Length == 3 ? d.Gps : null, d.Imu?.Length == 3 ? d.Imu : null);
             if (d.SystemSerial != null && d.Unit == 0)
                 d.Unit = 1;
             d.Name = d.Name ?? d.Serial;
             return string.IsNullOrEmpty(d.Serial) ? null : d;
         }
+
+        static double[] Numbers(string v) => v.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
     }
 
     /// <summary>

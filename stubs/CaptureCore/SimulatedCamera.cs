@@ -479,6 +479,13 @@ namespace P1.CaptureCore
                 A("exif:GPSTimeStamp", utc.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture));
                 A("cam:GpsTimescale", "UTC");
             }
+            if (_def.Imu != null)
+            {
+                A("cam:ImuPitch", _def.Imu[0]);
+                A("cam:ImuRoll", _def.Imu[1]);
+                A("cam:ImuYaw", _def.Imu[2]);
+                A("cam:ImuYawRef", "True");
+            }
             if (flight != null)
             {
                 A("cam:GpsEventId", flight.Value.id);
