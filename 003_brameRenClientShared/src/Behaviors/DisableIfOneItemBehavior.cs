@@ -46,7 +46,11 @@ namespace brameRen.Client.Shared.Behaviors
         private void UpdateEnability(int count)
         {
             // With zero or one item the control stays disabled whatever IsEnabledValue says; only
-            // above one item does IsEnabledValue decide.
+            // above one item does IsEnabledValue decide. Before attaching there is nothing to set.
+            if (AssociatedObject == null)
+            {
+                return;
+            }
             if (count > 1)
             {
                 AssociatedObject.IsEnabled = IsEnabledValue;
@@ -78,12 +82,12 @@ namespace brameRen.Client.Shared.Behaviors
         }
 
         /// <summary>
-        /// On a collection change this receives only the changed items, so the count comes from the
-        /// added items, not the whole collection.
+        /// On a collection change this receives only the changed items, so the count is taken from
+        /// the control's whole item list.
         /// </summary>
         protected override void OnItemsChanged(IEnumerable oldItems, IEnumerable newItems)
         {
-            UpdateEnability(newItems);
+            UpdateEnability(AssociatedObject?.Items);
         }
     }
 }

@@ -89,7 +89,15 @@ namespace brameRen.Client.Shared.Controls.OverlayCombo
             base.OnApplyTemplate();
             _minButton = (ButtonBase)GetTemplateChild("PART_minusBtn");
             _plsBut = (ButtonBase)GetTemplateChild("PART_plusBtn");
+            if (_scrollViewer != null)
+            {
+                _scrollViewer.PreviewMouseWheel -= _mouseWheelEventHandler;
+            }
             _scrollViewer = (ScrollViewer)GetTemplateChild("DropDownScrollViewer");
+            if (_scrollViewer != null)
+            {
+                _scrollViewer.PreviewMouseWheel += _mouseWheelEventHandler;
+            }
             SetCommands(this, IsReversedItems);
         }
 
