@@ -26,6 +26,11 @@ namespace System.Windows.Interactivity
 
         private static void OnBehaviorsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            // A change inside the collection (a behavior's property) reports the same collection.
+            if (ReferenceEquals(e.OldValue, e.NewValue))
+            {
+                return;
+            }
             (e.OldValue as BehaviorCollection)?.Detach();
             (e.NewValue as BehaviorCollection)?.Attach(d);
         }
