@@ -1,14 +1,14 @@
 // Stand-in for LogoFX.Client.Mvvm.ViewModel's WrappingCollection: wraps the items of source collections
-// through FactoryMethod and follows the sources' changes. Changes are applied on the synchronization
-// context the collection was made on (posted, so a handler attached right after AddSource still sees
-// the first items arrive); without one they apply at once.
+// through FactoryMethod and follows the sources' changes. Changes are posted to the UI thread through
+// Caliburn's platform provider (so a handler attached right after AddSource still sees the first items
+// arrive); with the default provider (no UI) they apply at once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Threading;
+using Caliburn.Micro;
 
 namespace LogoFX.Client.Mvvm.ViewModel
 {
@@ -21,7 +21,6 @@ namespace LogoFX.Client.Mvvm.ViewModel
             public readonly List<object> Models = new List<object>();
         }
 
-        private readonly SynchronizationContext _context = SynchronizationContext.Current;
         private readonly List<Source> _sources = new List<Source>();
         private int _version;
 
@@ -80,11 +79,7 @@ namespace LogoFX.Client.Mvvm.ViewModel
             }
         }
 
-        private void Post(Action action)
-        {
-            if (_context == null) action();
-            else _context.Post(_ => action(), null);
-        }
+        private static void Post(Action action) => PlatformProvider.Current.BeginOnUIThread(action);
 
         // A wrapping collection that also keeps a selection.
         public class WithSelection : WrappingCollection
