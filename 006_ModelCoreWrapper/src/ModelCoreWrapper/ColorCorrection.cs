@@ -4,7 +4,7 @@ using NativeCore = GARTARO.ModelCore;
 
 namespace ModelCoreWrapper
 {
-    public class ColorCorrection : IDisposable
+    public partial class ColorCorrection : IDisposable
     {
         /// <summary>
         /// Serves as the minimum distance from centre for both saturation and hue. It is mutable

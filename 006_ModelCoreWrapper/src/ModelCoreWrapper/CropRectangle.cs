@@ -8,7 +8,7 @@ namespace ModelCoreWrapper
 	/// derived from half the width and height.
 	/// </summary>
 	[Serializable]
-	public struct CropRectangle
+	public partial struct CropRectangle
 	{
 		public readonly float CenterX;
 		public readonly float CenterY;

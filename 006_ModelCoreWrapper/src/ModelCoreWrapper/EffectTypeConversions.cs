@@ -1,5 +1,4 @@
 using GARTARO.C1.Common;
-using GARTARO.Utilities;
 
 namespace ModelCoreWrapper
 {

@@ -11,7 +11,7 @@ using GARTARO.C1.Common;
 
 namespace ModelCoreWrapper
 {
-    internal class MarshallingHelper
+    internal partial class MarshallingHelper
     {
         #region Private Variables
 

@@ -7,7 +7,7 @@ namespace ModelCoreWrapper
 	/// Single amount plus its unit; fixed at construction.
 	/// </summary>
 	[Serializable]
-	public struct ScalingParameter1
+	public partial struct ScalingParameter1
 	{
 		private readonly float m_amount; 
 

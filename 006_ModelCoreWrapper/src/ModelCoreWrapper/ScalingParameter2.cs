@@ -8,7 +8,7 @@ namespace ModelCoreWrapper
 	/// size.
 	/// </summary>
 	[Serializable]
-	public struct ScalingParameter2
+	public partial struct ScalingParameter2
 	{
 		private readonly float m_height;
 

@@ -1,9 +1,9 @@
 namespace ModelCoreWrapper
 {
     /// <summary>
-    /// Has no members, so nothing here takes part in string interop.
+    /// Reads native strings into managed ones; the members are in StringInteropHelper.2.cs.
     /// </summary>
-    internal class StringInteropHelper
+    internal partial class StringInteropHelper
     {
     }
 }

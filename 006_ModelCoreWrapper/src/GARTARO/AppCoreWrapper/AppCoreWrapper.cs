@@ -1,11 +1,8 @@
 using System.Security.Cryptography;
 
 using P1.ModelCore;
-using com.velrirex.zipwrapper;
 using ModelCoreWrapper;
-using ApplicationMessages;
 
-using CharterModule;
 
 namespace GARTARO.AppCoreWrapper
 {

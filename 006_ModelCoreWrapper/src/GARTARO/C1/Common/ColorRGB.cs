@@ -8,7 +8,7 @@ namespace GARTARO.C1.Common
 	/// them.
 	/// </summary>
 	[Serializable]
-	public struct ColorRGB : IFormattable
+	public partial struct ColorRGB : IFormattable
 	{
 		private readonly float r;
 		private readonly float g;

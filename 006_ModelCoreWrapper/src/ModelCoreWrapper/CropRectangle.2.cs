@@ -1,0 +1,10 @@
+namespace ModelCoreWrapper
+{
+	public partial struct CropRectangle
+	{
+		internal CropRectangle(GARTARO.ModelCore.Crop argCrop)
+			: this(argCrop.CenterX, argCrop.CenterY, argCrop.Width, argCrop.Height)
+		{
+		}
+	}
+}

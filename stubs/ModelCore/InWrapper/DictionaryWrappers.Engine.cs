@@ -1,0 +1,134 @@
+// Engine stand-in, compiled into 006: the native halves of the settings-store wrappers. No constructor in 006
+// creates the native store, so each call reports that the stand-in has none.
+using System;
+
+namespace ModelCoreWrapper
+{
+    public unsafe partial class DictionaryWrapper
+    {
+        static NotSupportedException NoStore() => new NotSupportedException("The engine stand-in has no settings store.");
+        void ExecuteStage01() => throw NoStore(); void ExecuteStage02() => throw NoStore();
+        void ExecuteStage03() => throw NoStore(); void ExecuteStage04() => throw NoStore();
+        void ExecuteStage05() => throw NoStore(); void ExecuteStage06() => throw NoStore();
+        void ExecuteStage07() => throw NoStore(); void ExecuteStage08() => throw NoStore();
+        void ExecuteStage09() => throw NoStore(); void ExecuteStage10() => throw NoStore();
+        void ExecuteStage11() => throw NoStore(); void ExecuteStage12() => throw NoStore();
+        void ExecuteStage13() => throw NoStore(); void ExecuteStage14() => throw NoStore();
+        void ExecuteStage15() => throw NoStore(); void ExecuteStage16() => throw NoStore();
+        void ExecuteStage17() => throw NoStore(); void ExecuteStage18() => throw NoStore();
+        void ExecuteStage19() => throw NoStore(); void ExecuteStage20() => throw NoStore();
+        void ExecuteStage21() => throw NoStore(); void ExecuteStage22() => throw NoStore();
+        void ExecuteStage23() => throw NoStore(); void ExecuteStage24() => throw NoStore();
+        void ExecuteStage25() => throw NoStore(); void ExecuteStage26() => throw NoStore();
+        void ExecuteStage27() => throw NoStore(); void ExecuteStage28() => throw NoStore();
+        void ExecuteStage29() => throw NoStore(); void ExecuteStage30() => throw NoStore();
+        void ExecuteStage31() => throw NoStore(); void ExecuteStage32() => throw NoStore();
+        void ExecuteStage33() => throw NoStore(); void ExecuteStage34() => throw NoStore();
+        void ExecuteStage35() => throw NoStore(); void ExecuteStage36() => throw NoStore();
+        void ExecuteStage37() => throw NoStore(); void ExecuteStage38() => throw NoStore();
+        void ExecuteStage39() => throw NoStore(); void ExecuteStage40() => throw NoStore();
+        void ExecuteStage41() => throw NoStore(); void ExecuteStage42() => throw NoStore();
+        void ExecuteStage43() => throw NoStore(); void ExecuteStage44() => throw NoStore();
+        void ExecuteStage45() => throw NoStore(); void ExecuteStage46() => throw NoStore();
+        void ExecuteStage47() => throw NoStore(); void ExecuteStage48() => throw NoStore();
+        void ExecuteStage49() => throw NoStore(); void ExecuteStage50() => throw NoStore();
+        void ExecuteStage51() => throw NoStore(); void ExecuteStage52() => throw NoStore();
+        void ExecuteStage53() => throw NoStore(); void ExecuteStage54() => throw NoStore();
+        void ExecuteStage55() => throw NoStore(); void ExecuteStage56() => throw NoStore();
+        void ExecuteStage57() => throw NoStore(); void ExecuteStage58() => throw NoStore();
+        void ExecuteStage59() => throw NoStore(); void ApplyOptionFlag01(bool a0) => throw NoStore();
+        void ApplyOptionFlag02(bool a0) => throw NoStore(); void ApplyOptionFlag03(bool a0) => throw NoStore();
+        void ApplyOptionFlag04(bool a0) => throw NoStore(); void ApplyOptionFlag05(bool a0) => throw NoStore();
+        void ApplyOptionFlag06(bool a0) => throw NoStore(); void ApplyOptionFlag07(bool a0) => throw NoStore();
+        void ApplyOptionFlag08(bool a0) => throw NoStore(); void ApplyOptionFlag09(bool a0) => throw NoStore();
+        void ApplyOptionFlag10(bool a0) => throw NoStore(); void ApplyOptionFlag11(bool a0) => throw NoStore();
+        void ApplyOptionInt01(int a0) => throw NoStore(); void ApplyOptionInt02(int a0) => throw NoStore();
+        void ApplyOptionInt03(int a0) => throw NoStore(); void ApplyOptionInt04(int a0) => throw NoStore();
+        void ApplyOptionInt05(int a0) => throw NoStore(); void ApplyOptionValue01(float a0) => throw NoStore();
+        void ApplyOptionValue02(float a0) => throw NoStore(); void ApplyOptionValue03(float a0) => throw NoStore();
+        void ApplyOptionValue04(float a0) => throw NoStore(); void ApplyOptionValue05(float a0) => throw NoStore();
+        void ApplyOptionValue06(float a0) => throw NoStore(); void ApplyOptionValue07(float a0) => throw NoStore();
+        void ApplyOptionValue08(float a0) => throw NoStore(); void ApplyOptionValue09(float a0) => throw NoStore();
+        void ApplyOptionValue10(float a0) => throw NoStore(); void ApplyOptionValue11(float a0) => throw NoStore();
+        void ApplyOptionValue12(float a0) => throw NoStore(); void ApplyOptionValue13(float a0) => throw NoStore();
+        void ApplyOptionValue14(float a0) => throw NoStore();
+        void ApplyDestinationRootFolder(GARTARO.ModelCore.DestinationRootFolder a0) => throw NoStore();
+        void ApplyFileFormat(GARTARO.ModelCore.FileFormat a0) => throw NoStore();
+        void ApplyMetadataIncludeKeywordsMode(GARTARO.ModelCore.MetadataIncludeKeywordsMode a0) => throw NoStore();
+        void ApplyProcessQuality(GARTARO.ModelCore.ProcessQuality a0) => throw NoStore();
+        void ApplyResolutionUnit(GARTARO.ModelCore.ResolutionUnit a0) => throw NoStore();
+        void ApplyScalingMethod(GARTARO.ModelCore.ScalingMethod a0) => throw NoStore();
+        void ApplySharpeningOutputControl(GARTARO.ModelCore.SharpeningOutputControl a0) => throw NoStore();
+        void ApplySharpeningOutputMethod(GARTARO.ModelCore.SharpeningOutputMethod a0) => throw NoStore();
+        void ApplyTiffCompressionMethod(GARTARO.ModelCore.TiffCompressionMethod a0) => throw NoStore();
+        void ApplyWatermarkType(GARTARO.ModelCore.WatermarkType a0) => throw NoStore();
+        void ApplySharpeningViewingDistanceUnit(GARTARO.ModelCore.SharpeningOutputViewingDistanceUnit a0) => throw NoStore();
+        void ApplyCropExportMethod(GARTARO.ModelCore.CropExportMethod a0) => throw NoStore();
+    }
+    public unsafe partial class NativeDictionaryWrapper
+    {
+        static NotSupportedException NoStore() => new NotSupportedException("The engine stand-in has no settings store.");
+        void NativeAction01() => throw NoStore(); void NativeAction02() => throw NoStore();
+        void NativeAction03() => throw NoStore(); void NativeAction04() => throw NoStore();
+        void NativeAction05() => throw NoStore(); void NativeAction06() => throw NoStore();
+        void NativeAction07() => throw NoStore(); void NativeAction08() => throw NoStore();
+        void NativeAction09() => throw NoStore(); void NativeAction10() => throw NoStore();
+        void NativeAction11() => throw NoStore(); void NativeAction12() => throw NoStore();
+        void NativeAction13() => throw NoStore(); void NativeAction14() => throw NoStore();
+        void NativeAction15() => throw NoStore(); void NativeAction16() => throw NoStore();
+        void NativeAction17() => throw NoStore(); void NativeAction18() => throw NoStore();
+        void NativeAction19() => throw NoStore(); void NativeAction20() => throw NoStore();
+        void NativeAction21() => throw NoStore(); void NativeAction22() => throw NoStore();
+        void NativeAction23() => throw NoStore(); void NativeAction24() => throw NoStore();
+        void NativeAction25() => throw NoStore(); void NativeAction26() => throw NoStore();
+        void NativeAction27() => throw NoStore(); void NativeAction28() => throw NoStore();
+        void NativeAction29() => throw NoStore(); void NativeAction30() => throw NoStore();
+        void NativeAction31() => throw NoStore(); void NativeAction32() => throw NoStore();
+        void NativeAction33() => throw NoStore(); void NativeAction34() => throw NoStore();
+        void NativeAction35() => throw NoStore(); void NativeAction36() => throw NoStore();
+        void NativeAction37() => throw NoStore(); void NativeAction38() => throw NoStore();
+        void NativeAction39() => throw NoStore(); void NativeAction40() => throw NoStore();
+        bool NativeQuery01() => throw NoStore(); bool NativeQuery02() => throw NoStore();
+        bool NativeQuery03() => throw NoStore(); bool NativeQuery04() => throw NoStore();
+        bool NativeQuery05() => throw NoStore(); bool NativeQuery06() => throw NoStore();
+        bool NativeQuery07() => throw NoStore(); bool NativeQuery08() => throw NoStore();
+        bool NativeQuery09() => throw NoStore(); bool NativeQuery10() => throw NoStore();
+        bool NativeQuery11() => throw NoStore(); bool NativeQuery12() => throw NoStore();
+        bool NativeQuery13() => throw NoStore(); bool NativeQuery14() => throw NoStore();
+        bool NativeQuery15() => throw NoStore(); bool NativeQuery16() => throw NoStore();
+        bool NativeQuery17() => throw NoStore(); bool NativeQuery18() => throw NoStore();
+        bool NativeQuery19() => throw NoStore(); bool NativeQuery20() => throw NoStore();
+        bool NativeQuery21() => throw NoStore(); bool NativeQuery22() => throw NoStore();
+        bool NativeQuery23() => throw NoStore(); bool NativeQuery24() => throw NoStore();
+        bool NativeQuery25() => throw NoStore(); bool NativeQuery26() => throw NoStore();
+        bool NativeQuery27() => throw NoStore(); bool NativeQuery28() => throw NoStore();
+        bool NativeQuery29() => throw NoStore(); bool NativeQuery30() => throw NoStore();
+        bool NativeQuery31() => throw NoStore(); bool NativeQuery32() => throw NoStore();
+        bool NativeQuery33() => throw NoStore(); bool NativeQuery34() => throw NoStore();
+        bool NativeQuery35() => throw NoStore(); bool NativeQuery36() => throw NoStore();
+        bool NativeQuery37() => throw NoStore(); bool NativeQuery38() => throw NoStore();
+        bool NativeQuery39() => throw NoStore(); bool NativeQuery40() => throw NoStore();
+        int GetNativeInt01() => throw NoStore(); int GetNativeInt02() => throw NoStore();
+        int GetNativeInt03() => throw NoStore(); int GetNativeInt04() => throw NoStore();
+        int GetNativeInt05() => throw NoStore(); int GetNativeInt06() => throw NoStore();
+        int GetNativeInt07() => throw NoStore(); int GetNativeInt08() => throw NoStore();
+        int GetNativeInt09() => throw NoStore(); int GetNativeInt10() => throw NoStore();
+        int GetNativeInt11() => throw NoStore(); int GetNativeInt12() => throw NoStore();
+        int GetNativeInt13() => throw NoStore(); void SetNativeInt01(int a0) => throw NoStore();
+        void SetNativeInt02(int a0) => throw NoStore(); void SetNativeInt03(int a0) => throw NoStore();
+        void SetNativeInt04(int a0) => throw NoStore(); void SetNativeInt05(int a0) => throw NoStore();
+        void SetNativeInt06(int a0) => throw NoStore(); void SetNativeInt07(int a0) => throw NoStore();
+        void SetNativeInt08(int a0) => throw NoStore(); void SetNativeInt09(int a0) => throw NoStore();
+        void SetNativeInt10(int a0) => throw NoStore(); void SetNativeInt11(int a0) => throw NoStore();
+        void SetNativeInt12(int a0) => throw NoStore(); void SetNativeInt13(int a0) => throw NoStore();
+        long GetNativeLong() => throw NoStore(); void SetNativeLong(long a0) => throw NoStore();
+        double GetNativeDouble() => throw NoStore(); void SetNativeDouble(double a0) => throw NoStore();
+        float GetNativeFloat01() => throw NoStore(); float GetNativeFloat02() => throw NoStore();
+        float GetNativeFloat03() => throw NoStore(); float GetNativeFloat04() => throw NoStore();
+        float GetNativeFloat05() => throw NoStore(); void SetNativeFloat01(float a0) => throw NoStore();
+        void SetNativeFloat02(float a0) => throw NoStore(); void SetNativeFloat03(float a0) => throw NoStore();
+        void SetNativeFloat04(float a0) => throw NoStore(); void SetNativeFloat05(float a0) => throw NoStore();
+        GARTARO.ModelCore.MultiShotType GetNativeMultiShotType() => throw NoStore();
+        void SetNativeMultiShotType(GARTARO.ModelCore.MultiShotType a0) => throw NoStore();
+    }
+}

@@ -1,0 +1,31 @@
+// Engine stand-in, compiled into 006: the engine's names that 006 uses without a using line, bound to the
+// stand-in's types (the wrapper's C++ source saw them through its headers).
+global using NativeColorList = GARTARO.ModelCore.ColorCorrectionList;
+global using NativeRecord39 = std.NativeRecord39;
+global using NativeDictionary = GARTARO.ModelCore.NativeDictionary;
+global using NativeDictionary2 = GARTARO.ModelCore.NativeDictionary2;
+global using NativeObject = std.NativeObject;
+global using NativeElementSet = GARTARO.ModelCore.NativeElementSet;
+global using CoreEk = GARTARO.ModelCore.CoreEk;
+global using CoreEl = GARTARO.ModelCore.CoreEl;
+global using AllocatorA = std.AllocatorA;
+global using AllocatorC = std.AllocatorC;
+global using ConfigPointer = std.ConfigPointer;
+global using FiMap = std.FiMap;
+global using FjIterator = std.FjIterator;
+global using NativeFk = std.NativeFk;
+global using NativeGl = std.NativeGl;
+global using NativeGx = std.NativeGx;
+global using NativeJw = std.NativeJw;
+global using NativeJx = std.NativeJx;
+global using NativeJz = std.NativeJz;
+global using NbHandle = std.NbHandle;
+global using NeHead = std.NeHead;
+global using NlIterator = std.NlIterator;
+global using NodeAllocator = std.NodeAllocator;
+global using NodeNi = std.NodeNi;
+global using NodeNm = std.NodeNm;
+global using NodeValueRef = std.NodeValueRef;
+global using ObjectTag = std.ObjectTag;
+global using PiIterator = std.PiIterator;
+global using VariantSideCarMap = GARTARO.ModelCore.VariantSideCarMap;
