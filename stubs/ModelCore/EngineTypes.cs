@@ -1,5 +1,6 @@
-// Stand-in for the native engine's types (GARTARO.ModelCore, GARTARO.Universal, P1.ModelCore) named by the
-// engine wrapper (006): opaque structs reached through pointers and raw offsets, and the engine's enums.
+// Stand-in for the native engine's types named by the engine wrapper (006): GARTARO.ModelCore, GARTARO.Universal,
+// P1.ModelCore and those Module1 names with no namespace. Opaque structs reached through pointers and raw offsets,
+// the engine's enums, and the few value structs the wrapper copies by value (scaling, point, crop, RGB, id).
 namespace GARTARO.ModelCore
 {
     public struct Buffer { } public struct ColorCorrection { } public struct ColorCorrectionList { }
@@ -14,7 +15,22 @@ namespace GARTARO.ModelCore
     public struct Vignetting { } public struct ape { } public struct co { } public struct cq { }
     public struct cr { } public struct cs { } public struct ek { }
     public struct Annotations { public struct Line { } public struct Note { } }
-    public struct Object { public struct CorrectionObject { } public struct ObjectBase { } public struct ObjectKindDj { } public struct ObjectKindDk { } public struct ObjectKindDn { } public struct ReleasableObjectAry { } public struct ReleasableObjectArz { } public struct ReleasableObjectAsa { } public struct ReleasableObjectAsb { } public struct ReleasableObjectAsc { } public struct ReleasableObjectAsd { } public struct ReleasableObjectAse { } public struct ReleasableObjectAsf { } public struct ReleasableObjectAsg { } public struct ReleasableObjectAsh { } public struct ReleasableObjectAsi { } public struct ReleasableObjectAsj { } public struct ScalingTarget1Object { } public struct ScalingTarget2Object { } public struct bjg { } public struct bjh { } public struct da { } public struct db { } public struct dc { } public struct dd { } public struct de { } public struct df { } public struct dl { } public struct dm { } public struct ds { } public struct dt { } public struct du { } public struct dv { } public struct dw { } public struct dx { } public struct dy { } public struct dz { } public struct ea { } public struct ef { } }
+    public struct Object
+    {
+        public struct CorrectionObject { } public struct ObjectBase { } public struct ObjectKindDj { }
+        public struct ObjectKindDk { } public struct ObjectKindDn { } public struct ReleasableObjectAry { }
+        public struct ReleasableObjectArz { } public struct ReleasableObjectAsa { }
+        public struct ReleasableObjectAsb { } public struct ReleasableObjectAsc { }
+        public struct ReleasableObjectAsd { } public struct ReleasableObjectAse { }
+        public struct ReleasableObjectAsf { } public struct ReleasableObjectAsg { }
+        public struct ReleasableObjectAsh { } public struct ReleasableObjectAsi { }
+        public struct ReleasableObjectAsj { } public struct ScalingTarget1Object { }
+        public struct ScalingTarget2Object { } public struct bjg { } public struct bjh { } public struct da { }
+        public struct db { } public struct dc { } public struct dd { } public struct de { } public struct df { }
+        public struct dl { } public struct dm { } public struct ds { } public struct dt { } public struct du { }
+        public struct dv { } public struct dw { } public struct dx { } public struct dy { } public struct dz { }
+        public struct ea { } public struct ef { }
+    }
     public enum AdjLayerKey { LayerOpacity, LayerMask, LayerEnabled, LayerName, LayerType, AdjLayerKey, AdjExpLayerKey }
     public enum CanvasClip { CanvasClipNone, CanvasClipWarpLoose, CanvasClipWarpTight }
     public enum CanvasFlip { None, Horizontal, Vertical }
@@ -22,16 +38,16 @@ namespace GARTARO.ModelCore
     public enum ClarityMethod { ClarityNeutral, ClarityPunch, ClarityClassic, ClarityNatural }
     public enum ColorCorrectionPieType { Basic, Advanced, SkinTone, Adv = Advanced, Skin = SkinTone }
     public enum CropExportMethod { Ignore, Crop, Embed }
-    public enum CropType {  }
+    public enum CropType { }
     public enum DestinationRootFolder { Capture, Output, Source, Custom }
     public enum FileFormat { Jpeg, Tiff, Png, Psd, Dng, Jpeg2000, JpegXR, Heif, WebP }
     public enum FilmGrainType { GrainFineGrain, GrainSilverRich, GrainSoft, GrainCubicGrain, GrainTabularGrain, GrainHarsh }
     public enum LayerSideCarType { Adjustment }
-    public enum LocalAdjLayerKey {  }
+    public enum LocalAdjLayerKey { }
     public enum MetadataIncludeKeywordsMode { None, Flat, Hierarchical }
-    public enum MultiShotType {  }
+    public enum MultiShotType { }
     public enum ProcessQuality { Standard, High }
-    public enum ProcessingEngine {  }
+    public enum ProcessingEngine { }
     public enum ResolutionUnit { None, Inch, Centimeter }
     public enum ScalingMethod { Fixed, Percentage, Width, Height, Dimensions, LongEdge, ShortEdge }
     public enum ScalingUnit { Pixel, Inch, Millimeter, Centimeter, suPixel = Pixel, suInch = Inch, suMillimeter = Millimeter, suCentimeter = Centimeter }
