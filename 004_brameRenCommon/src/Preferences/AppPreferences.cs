@@ -11,7 +11,6 @@ using brameRen.Common.Processing;
 using brameRen.Common.Utils;
 using brameRen.Utils;
 using GARTARO.C1.Framework;
-using LogoFX;
 using LogoFX.Core;
 
 namespace brameRen.Common.Preferences

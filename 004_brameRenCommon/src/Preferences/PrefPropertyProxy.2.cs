@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using brameRen.Common.Core;
 using brameRen.Common.Utils;
 using GARTARO.C1.Framework;
-using GARTARO.COPE.Core;
 
 namespace brameRen.Common.Preferences
 {

@@ -8,6 +8,9 @@ namespace brameRen.Common.Utils
 {
     public partial class CameraSettingsContainer
     {
+        // XmlSerializer (the settings loader) needs a parameterless constructor.
+        public CameraSettingsContainer() : this(null, null) { }
+
         /// <summary>
         /// Registers this instance on a static property, in the same way as the recipe container.
         /// </summary>

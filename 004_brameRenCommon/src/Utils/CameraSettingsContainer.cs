@@ -8,7 +8,7 @@ namespace brameRen.Common.Utils
     /// It is a dictionary of dictionaries, with the Key the setting name (e.g. exposures), and the PreferenceDictionary a source name to value.
     /// </summary>
     [SettingsSerializeAs(SettingsSerializeAs.Xml)]
-    public class CameraSettingsContainer : SerializableDictionary<string, PreferncesDictionary<string, string>>
+    public partial class CameraSettingsContainer : SerializableDictionary<string, PreferncesDictionary<string, string>>
     {
         /// <summary>
         /// Reading a missing setting name adds an empty inner dictionary, so the result is never

@@ -8,6 +8,9 @@ namespace brameRen.Common.Utils
 {
     public partial class RecipeSettingsContainer
     {
+        // XmlSerializer (the settings loader) needs a parameterless constructor.
+        public RecipeSettingsContainer() : this(null, null) { }
+
         /// <summary>
         /// Registers this instance on the named static property, or on the first static property
         /// that already holds a container of this type.

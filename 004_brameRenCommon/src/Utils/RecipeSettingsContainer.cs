@@ -8,7 +8,7 @@ namespace brameRen.Common.Utils
     /// CameraSettingsContainer, under its own type.
     /// </summary>
     [SettingsSerializeAs(SettingsSerializeAs.Xml)]
-    public class RecipeSettingsContainer : CameraSettingsContainer
+    public partial class RecipeSettingsContainer : CameraSettingsContainer
     {
     }
 }

@@ -7,6 +7,9 @@ namespace brameRen.Common.Utils
 {
     public partial class SystemSettingsContainer
     {
+        // XmlSerializer (the settings loader) needs a parameterless constructor.
+        public SystemSettingsContainer() : this(null, null) { }
+
         /// <summary>
         /// Registers this instance on a static property, in the same way as the other settings
         /// containers.

@@ -8,7 +8,7 @@ namespace brameRen.Common.Utils
     /// default.
     /// </summary>
     [SettingsSerializeAs(SettingsSerializeAs.Xml)]
-    public class SystemSettingsContainer : PreferncesDictionary<string, string>
+    public partial class SystemSettingsContainer : PreferncesDictionary<string, string>
     {
     }
 }

@@ -1,0 +1,74 @@
+// Stand-in for the engine framework's logging (GARTARO.C1.Framework.Log; the engine framework is not served).
+using System;
+using System.Diagnostics;
+
+namespace GARTARO.C1.Framework
+{
+    public static class Log
+    {
+        public enum TraceLevel { ERROR, Error, Exception, Warning, Notice, EMPH, INFO, Info, Default, Debug, DebugMoreInfo, Verbose }
+
+        public enum TraceTag
+        {
+            None, Undefined, Default, General, GENERAL, Debug, Application, APPLICATION_CORE, BG, Capture, ImageCore,
+            XMLReading, ICCCoupler, Loading, ECI, LensDB, PC_Live, Performance, ProcessPipeline, Processing, System,
+            Viewer, View, WARRIOR, AsyncExport, Run
+        }
+
+        // The second naming the code uses: Log.Levels.Error, Log.Tags.View.
+        public static class Levels { public const TraceLevel Error = TraceLevel.Error; }
+        public static class Tags { public const TraceTag View = TraceTag.View; }
+
+        // Lines above this level are dropped (Default and more verbose are kept only when raised).
+        public static TraceLevel MaxLevel { get; set; } = TraceLevel.Default;
+
+        public static event Action<string> LineWritten;
+
+        public static void LogLine(TraceLevel level, TraceTag tag, string message)
+        {
+            if (level > MaxLevel) return;
+            Write($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{level}] [{tag}] {message}");
+        }
+
+        public static void LogException(TraceLevel level, TraceTag tag, Exception exception, string message)
+        {
+            LogLine(level, tag, message + " " + exception);
+        }
+
+        public static void LogLineApplication(string message)
+        {
+            Write($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [Application] {message}");
+        }
+
+        private static void Write(string line)
+        {
+            Trace.WriteLine(line);
+            LineWritten?.Invoke(line);
+        }
+    }
+
+    // Logs the elapsed time of a block on Dispose.
+    public class StopwatchTimer : IDisposable
+    {
+        private readonly string _name;
+        private readonly Log.TraceTag _tag;
+        private readonly Stopwatch _watch = Stopwatch.StartNew();
+
+        public StopwatchTimer(string name) : this(name, Log.TraceTag.Performance) { }
+
+        protected StopwatchTimer(string name, Log.TraceTag tag) { _name = name; _tag = tag; }
+
+        public TimeSpan Elapsed => _watch.Elapsed;
+
+        public void Dispose()
+        {
+            _watch.Stop();
+            Log.LogLine(Log.TraceLevel.Info, _tag, $"{_name} {_watch.ElapsedMilliseconds} ms");
+        }
+    }
+
+    public class StopwatchTimerWithLog : StopwatchTimer
+    {
+        public StopwatchTimerWithLog(string name, Log.TraceTag tag = Log.TraceTag.Performance) : base(name, tag) { }
+    }
+}
