@@ -112,12 +112,12 @@ namespace brameRen.Common.DataLogging
 
         private void OnPathChanged()
         {
-            // The old engine is disposed only after the new one exists, so its queued lines are
-            // written first.
+            // The old engine is disposed (its queued lines written) before the new one opens, as
+            // both may hold the same file.
             var forSwap = CurrentEngine;
+            forSwap?.Dispose();
             CurrentEngine = Path != null ? new LogEngine(Path) : null;
             OnHeaderChanged();
-            forSwap?.Dispose();
         }
 
         public void AddLine(IList<string> data)

@@ -6,7 +6,7 @@ using GARTARO.C1.Framework;
 
 namespace brameRen.Common.Helpers
 {
-    public class Directory
+    public class SharedDirectory
     {
         /// <summary>
         /// Returns false only if the folder cannot be created; a failure to set permissions still

@@ -120,7 +120,7 @@ namespace brameRen.Common.ImageCore
 
                     if (!Directory.Exists(imageCoreCacheFolder))
                     {
-                        Helpers.Directory.CreateSharedDirectory(imageCoreCacheFolder);
+                        Helpers.SharedDirectory.CreateSharedDirectory(imageCoreCacheFolder);
                     }
 
                     // The kernel cache file lives in the shared program-data folder; the entry

@@ -6,7 +6,7 @@ namespace brameRen.Common.Utils
     /// <summary>
     /// GPS and Unix time helpers. GPS time runs ahead of UTC by the leap seconds.
     /// </summary>
-    public static class DateTimeExtensions
+    public static partial class DateTimeExtensions
     {
         public enum GpsTimeFormat
         {

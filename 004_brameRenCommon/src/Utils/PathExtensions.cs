@@ -36,7 +36,7 @@ namespace brameRen.Common.Utils
         /// <summary>
         /// Null or empty input is returned unchanged. Only files are checked, not folders.
         /// </summary>
-        public static string MakeUniqPath(string path)
+        public static string MakeUniqPath(this string path)
         {
             if (string.IsNullOrEmpty(path)) return path;
 

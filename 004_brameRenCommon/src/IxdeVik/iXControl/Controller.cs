@@ -110,8 +110,13 @@ namespace IxdeVik.iXControl
                 // caller still waits for the full probe.
                 var s = new Thread(() =>
                 {
-                    hardwareState = iXControl_CheckAvailable();
-                    powerControlState = iXControl_CheckPowerControlAvailable();
+                    // A missing native DLL (or a failing probe) leaves both states at Error.
+                    try
+                    {
+                        hardwareState = iXControl_CheckAvailable();
+                        powerControlState = iXControl_CheckPowerControlAvailable();
+                    }
+                    catch (Exception) { }
                 });
 
                 s.Start();
