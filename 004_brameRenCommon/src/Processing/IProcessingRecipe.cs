@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using GARTARO.C1.Core;
 using GARTARO.C1.Framework;
 using brameRen.Common.Contracts;
-using brameRen.Common.Unsafe;
 using brameRen.Common.Utils;
 using LogoFX.Client.Mvvm.Model.Contracts;
 
