@@ -8,9 +8,9 @@ namespace brameRen.Common.Utils
     /// <summary>
     /// Reads capture fields from an XMP packet. A field is found by its local name, as an attribute
     /// or as an element, in any namespace. Getters throw when the field is missing or malformed.
-    /// Fields: GPSTimeStamp ("HH:mm:ss[.fff]" or ISO date-time), GPSTimeScale, GPSDateStamp
-    /// ("yyyy:MM:dd" or "yyyy-MM-dd"), ImuPitch, ImuRoll, ImuYaw, ImuYawRef, GpsEventId,
-    /// SystemSerialNumber, MetricCalibration.
+    /// Fields: GPSTimeStamp ("HH:mm:ss[.fff]" or ISO date-time), GpsTimescale, GPSDateStamp
+    /// ("yyyy:MM:dd"; else the date of an ISO GPSTimeStamp), ImuPitch, ImuRoll, ImuYaw, ImuYawRef,
+    /// GpsEventId, SystemSerialNumber, UnitNumber, HasMetricCalibrations.
     /// </summary>
     public class XmpHelper
     {
@@ -37,14 +37,14 @@ namespace brameRen.Common.Utils
         public DateTime GpsTime(out string timescale)
         {
             var text = Required("GPSTimeStamp");
-            timescale = Field("GPSTimeScale") ?? "UTC";
+            timescale = Field("GpsTimescale") ?? "UTC";
             var formats = new[] { "HH:mm:ss", "HH:mm:ss.FFFFFFF", "yyyy-MM-ddTHH:mm:ss.FFFFFFFK", "yyyy-MM-ddTHH:mm:ssK" };
             return DateTime.ParseExact(text, formats, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
         }
 
         public DateTime GpsDate()
         {
-            var text = Required("GPSDateStamp");
+            var text = Field("GPSDateStamp") ?? Required("GPSTimeStamp");
             return DateTime.ParseExact(text.Length > 10 ? text.Substring(0, 10) : text, new[] { "yyyy:MM:dd", "yyyy-MM-dd" },
                 CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
         }
@@ -64,7 +64,7 @@ namespace brameRen.Common.Utils
         /// <summary>
         /// The file carries the metric calibration of a multi-head system.
         /// </summary>
-        public bool HasMetricCalibrations => !string.IsNullOrEmpty(Field("MetricCalibration"));
+        public bool HasMetricCalibrations => bool.TryParse(Field("HasMetricCalibrations"), out var has) && has;
 
         /// <summary>
         /// Head number of a multi-head capture (1 or 2); 0 when absent.
