@@ -16,6 +16,7 @@ using GARTARO.C1.Common;
 using GARTARO.C1.Common.ImageCore;
 using P1.CaptureCore;
 using brameRen.Common.Utils;
+using ColorRGB = GARTARO.C1.Common.ColorRGB;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
 
