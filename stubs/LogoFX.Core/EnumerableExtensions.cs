@@ -11,5 +11,13 @@ namespace LogoFX.Core
             if (items == null) return;
             foreach (var item in items) action(item);
         }
+
+        // Passes each item with its position.
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T, int> action)
+        {
+            if (items == null) return;
+            var index = 0;
+            foreach (var item in items) action(item, index++);
+        }
     }
 }
