@@ -1,8 +1,7 @@
 using GARTARO.C1.Core;
-using GARTARO.C1.Core.ColorImage;
 using GARTARO.C1.Core.ICPEngineWrappers;
 using GARTARO.C1.Framework;
-using P1.ModelCoreWrapper;
+using ModelCoreWrapper;
 using P1.ResharperAnnotations;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,6 @@ using System.Reflection;
 using System.Threading;
 using GARTARO.C1.Common.ImageCore;
 using GARTARO.C1.Core.Adjustments;
-using IAppVariantFactory = GARTARO.C1.Core.IAppVariantFactory;
 
 namespace brameRen.Common.P1.C1.Components
 {
