@@ -47,6 +47,12 @@ namespace GARTARO.C1.Framework
         }
     }
 
+    // Tags of the engine's processing run.
+    public static class c1TraceTags
+    {
+        public const Log.TraceTag Run = Log.TraceTag.Run;
+    }
+
     // Logs the elapsed time of a block on Dispose.
     public class StopwatchTimer : IDisposable
     {
