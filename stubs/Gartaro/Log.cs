@@ -1,6 +1,8 @@
 // Stand-in for the engine framework's logging (GARTARO.C1.Framework.Log; the engine framework is not served).
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 
 namespace GARTARO.C1.Framework
 {
@@ -19,14 +21,43 @@ namespace GARTARO.C1.Framework
         public static class Levels { public const TraceLevel Error = TraceLevel.Error; }
         public static class Tags { public const TraceTag View = TraceTag.View; }
 
-        // Lines above this level are dropped (Default and more verbose are kept only when raised).
-        public static TraceLevel MaxLevel { get; set; } = TraceLevel.Default;
+        private static readonly object FileLock = new object();
+        private static string _logFile;
+        private static TraceLevel _maxLevel = TraceLevel.Default;
 
-        public static event Action<string> LineWritten;
+        // Lines more verbose than the level are dropped.
+        public static void SetTraceLevel(TraceLevel level) => _maxLevel = level;
+
+        // From now on lines also go to logFilePath, after a header naming the application.
+        public static void InitializeLogging(string logFilePath, string appName, string versionText, string appDirectory,
+            TraceLevel level, bool appendLog = true, bool isDebug = false)
+        {
+            lock (FileLock)
+            {
+                if (!appendLog && File.Exists(logFilePath)) File.Delete(logFilePath);
+                _logFile = logFilePath;
+            }
+            SetTraceLevel(level);
+            LogLineApplication($"{appName} {versionText} started from {appDirectory}{(isDebug ? " (debug)" : "")}");
+        }
+
+        // Keeps the newest half of a log file grown past 10 MB.
+        public static void TrimLog(string logFilePath)
+        {
+            const long limit = 10L * 1024 * 1024;
+            lock (FileLock)
+            {
+                var info = new FileInfo(logFilePath);
+                if (!info.Exists || info.Length <= limit) return;
+                var bytes = File.ReadAllBytes(logFilePath);
+                var keepFrom = Array.IndexOf(bytes, (byte)'\n', bytes.Length / 2) + 1;
+                File.WriteAllBytes(logFilePath, bytes.Skip(keepFrom).ToArray());
+            }
+        }
 
         public static void LogLine(TraceLevel level, TraceTag tag, string message)
         {
-            if (level > MaxLevel) return;
+            if (level > _maxLevel) return;
             Write($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{level}] [{tag}] {message}");
         }
 
@@ -43,7 +74,12 @@ namespace GARTARO.C1.Framework
         private static void Write(string line)
         {
             Trace.WriteLine(line);
-            LineWritten?.Invoke(line);
+            lock (FileLock)
+            {
+                if (_logFile == null) return;
+                try { File.AppendAllText(_logFile, line + Environment.NewLine); }
+                catch (IOException) { }
+            }
         }
     }
 
