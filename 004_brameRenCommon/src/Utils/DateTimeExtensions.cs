@@ -17,7 +17,7 @@ namespace brameRen.Common.Utils
 
         public static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        public static readonly DateTime GpsEpoch = new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
+        private static readonly DateTime GpsEpoch = new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
 
         /// <summary>
         /// GPS minus UTC in seconds (18 since the start of 2017); settable from the preferences.

@@ -55,7 +55,7 @@ namespace brameRen.Common.Utils
         /// <summary>
         /// The first "x:xmpmeta" packet within the first 4 MB of the file, or null.
         /// </summary>
-        public static XmpHelper ReadXmp(string path)
+        private static XmpHelper ReadXmp(string path)
         {
             try
             {

@@ -6,7 +6,7 @@ namespace brameRen.Common.Utils
     /// Identifies the capture event of an image: the GPS event id and the GPS time. Two images
     /// from one event (e.g. the heads of a multi-head system) are near to each other.
     /// </summary>
-    public struct GpsImageId : IComparable<GpsImageId>, IEquatable<GpsImageId>
+    public struct GpsImageId : IComparable<GpsImageId>
     {
         /// <summary>
         /// Images whose GPS times differ by less than this belong to one event.
@@ -37,13 +37,5 @@ namespace brameRen.Common.Utils
             var byTime = GpsTime.CompareTo(other.GpsTime);
             return byTime != 0 ? byTime : EventId.CompareTo(other.EventId);
         }
-
-        public bool Equals(GpsImageId other) => EventId == other.EventId && GpsTime == other.GpsTime;
-
-        public override bool Equals(object obj) => obj is GpsImageId other && Equals(other);
-
-        public override int GetHashCode() => EventId.GetHashCode() ^ GpsTime.GetHashCode();
-
-        public override string ToString() => $"{EventId}@{GpsTime:yyyy-MM-dd HH:mm:ss.fff}";
     }
 }

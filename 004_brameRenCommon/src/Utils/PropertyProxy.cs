@@ -41,14 +41,10 @@ namespace brameRen.Common.Utils
             }
         }
 
-        public bool IsReadOnly => Setter == null;
-
         protected virtual void OnPropertyChanged(string name)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
-
-        public override string ToString() => Value?.ToString() ?? string.Empty;
     }
 
     public static class PropertyProxy

@@ -21,7 +21,7 @@ namespace brameRen.Common.Utils
             _doc = string.IsNullOrWhiteSpace(xmp) ? new XDocument() : XDocument.Parse(xmp);
         }
 
-        public string Field(string localName)
+        private string Field(string localName)
         {
             foreach (var element in _doc.Descendants())
             {

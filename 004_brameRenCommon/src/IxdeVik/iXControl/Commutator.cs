@@ -42,7 +42,7 @@ namespace brameRen.Common.iXControl
         /// <summary>
         /// Probes the hardware again and publishes a fresh controller.
         /// </summary>
-        public void Recheck()
+        private void Recheck()
         {
             Controller.Run(() => { Native.RecheckStatus(); return Result.Success; })
                 .ContinueWith(t => Controller = new AsyncController(), TaskScheduler.Default);
