@@ -100,8 +100,6 @@ namespace GARTARO.C1.Framework
 
         protected StopwatchTimer(string name, Log.TraceTag tag) { _name = name; _tag = tag; }
 
-        public TimeSpan Elapsed => _watch.Elapsed;
-
         public void Dispose()
         {
             _watch.Stop();
