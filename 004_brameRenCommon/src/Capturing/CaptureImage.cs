@@ -6,7 +6,6 @@ using System.Drawing;
 using System.IO;
 using GARTARO.C1.Common;
 using GARTARO.C1.Common.ImageCore;
-using P1.ModelCoreWrapper;
 using P1.CaptureCore;
 using P1.COPE.Core.Util;
 using GARTARO.C1.Framework;
@@ -16,11 +15,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using brameRen.Common.Processing;
 using brameRen.Common.Utils;
-using GARTARO.C1.Common.Processing;
 using P1.COPE.Core;
 using brameRen.Common.ImageCore;
-using P1.ImageCore;
 using SafeHandle = System.Runtime.InteropServices.SafeHandle;
+using ColorRGB = GARTARO.C1.Common.ColorRGB;
 
 namespace brameRen.Common.Capturing
 {
@@ -109,7 +107,7 @@ namespace brameRen.Common.Capturing
             var newImage = CreateDraftFromFile(imageFilePath, null);
             return newImage != null
                 ? newImage.CompleteDraftImageAsync()
-                : Task.Factory.FromResult((ICaptureImage)null);
+                : Task.FromResult((ICaptureImage)null);
 
         }
 
@@ -289,7 +287,7 @@ namespace brameRen.Common.Capturing
                         // back to default settings, which are then also cached, so it is not
                         // retried.
                         var temp = CopeImage.GetBitmapICProcessSettings(0);
-                        CropCanvasConstrained = CopeImage.GetGeometryTransformer(0).CropCanvasConstrained;
+                        CropCanvasConstrained = CropRectangle.FromRectangle(CopeImage.GetGeometryTransformer(0).CropCanvasConstrained);
 
                         var xmpHelper = new XmpHelper(ImageInfo.XmpMetadata);
                         // Metric calibrations in the XMP metadata mark a dual-head capture, which
@@ -546,7 +544,7 @@ namespace brameRen.Common.Capturing
 
                     using (new StopwatchTimerWithLog("DRAFT histogram:", Log.TraceTag.Viewer))
                     {
-                        var values = Processing.Histogram.BuildFromPixels(data, System.Windows.Media.PixelFormats.Rgb24);
+                        var values = Processing.Histogram.BuildFromPixels(data, System.Windows.Media.PixelFormats.Bgr24);
 
                         if (values != null)
                         {
@@ -612,7 +610,7 @@ namespace brameRen.Common.Capturing
                         // proxy that is newer than the source also counts as IC_OK.
                         return ImageCoreProcessor.Factory.DispatchSync(ImageCoreProcessor.Factory.ProcessorType.Proxy, proxyProcessor =>
                         {
-                            IC_Result result = proxyProcessor.ProxyReady(ProxyPath);
+                            IC_Result result = proxyProcessor.ProxyReady(ProxyPath, false);
                             // An existing proxy is reused. ImageInfo is filled at most once here,
                             // because later steps such as CompleteDraftImageAsync,
                             // ProcessingSettings and CheckForXmpData read it.
@@ -651,9 +649,9 @@ namespace brameRen.Common.Capturing
                                     proxyProcessor.CreateFileProxy(
                                         ProxyPath,
                                         IC_CacheFlags.None,
-                                        createProxy: true,
-                                        forceOverwrite: true,
-                                        optimalProxySize: proxyWidth);
+                                        overwrite: true,
+                                        cacheRawData: true,
+                                        proxySize: proxyWidth);
 
                                 Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.ECI, $"Create proxy result:{result}");
 
@@ -681,7 +679,7 @@ namespace brameRen.Common.Capturing
         {
             if (CaptureImageProperties != null)
             {
-                return Task.Factory.FromResult((ICaptureImage)this);
+                return Task.FromResult((ICaptureImage)this);
             }
 
             // A draft only needs a small 640-wide proxy and runs on the default scheduler. It is
@@ -736,8 +734,8 @@ namespace brameRen.Common.Capturing
                                     ref settings,
                                     ImageCoreProcessor.ProcessQuality.PreviewHigh,
                                     System.Drawing.Size.Empty,
-                                    scaleAfterCrop: true,
-                                    placeInValentineBottle: false);
+                                    forceLoad: true,
+                                    argOnlyProcessOverlays: false);
 
                                 CreateThumbnail(bitmap.ToClonedBitmap());
 
@@ -828,8 +826,8 @@ namespace brameRen.Common.Capturing
                                         ref settings,
                                         ImageCoreProcessor.ProcessQuality.Best,
                                         System.Drawing.Size.Empty,
-                                        scaleAfterCrop: true,
-                                        placeInValentineBottle: false));
+                                        forceLoad: true,
+                                        argOnlyProcessOverlays: false));
 
                                     // Checks again after processing, so a result that finishes
                                     // after cancellation is dropped instead of returned.
@@ -870,6 +868,9 @@ namespace brameRen.Common.Capturing
                 return null;
             }, cancelaSource.Token, cancelaSource.Token, TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.NotOnFaulted | TaskContinuationOptions.LongRunning, TaskScheduler.Default));
         }
+
+        internal Task<System.Drawing.Bitmap> GetZoomedBitmapAsync(System.Drawing.Rectangle sourceRect, System.Drawing.Rectangle destRect, out CancellationTokenSource cancelaSource) =>
+            GetZoomedImageAsync(sourceRect, destRect, out cancelaSource);
 
         public Task UpdateExposureLevelAsync()
         {
@@ -1107,7 +1108,7 @@ namespace brameRen.Common.Capturing
                      CheckForXmpData(ref destination);
                      processor.AddFileDestination(destination);
 
-                     return processor.PreLoadForImpendingProcessing(Path, ProxyPath, ref settings);
+                     return processor.PreLoadForImpendingProcessing(Path, ProxyPath, ref settings, IC_ProcessQuality.Best);
                  });
              }, TaskContinuationOptions.LongRunning);
         }
@@ -1193,7 +1194,7 @@ namespace brameRen.Common.Capturing
                                 return pRes;
                             }
 
-                            var result = processor.ProcessToFiles(settings);
+                            var result = processor.ProcessToFiles(settings, IC_ProcessQuality.Best);
 
                             return result;
                         });

@@ -4,13 +4,14 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Threading.Tasks;
-using brameRen.Common.Immutables;
 using brameRen.Common.Processing;
 using brameRen.Common.Utils;
 using GARTARO.C1.Common;
 using GARTARO.C1.Core;
 using GARTARO.C1.Utils;
+using ImgCore;
 
 namespace brameRen.Common.Capturing
 {
@@ -233,7 +234,7 @@ namespace brameRen.Common.Capturing
 
             // A joined image with a missing head completes to null.
             if (LeftImage == null || RightImage == null)
-                return Task.Factory.FromResult<ICaptureImage>(null);
+                return Task.FromResult<ICaptureImage>(null);
 
             var left = LeftImage.CompleteDraftImageAsync();
             var right = RightImage.CompleteDraftImageAsync();
@@ -289,9 +290,64 @@ namespace brameRen.Common.Capturing
                                           });
         }
 
+        public Task<bool> CheckForProxyAsync(CancellationTokenSource cancellation, int proxyWidth)
+        {
+            if (TiffImage != null)
+                return TiffImage.CheckForProxyAsync(cancellation, proxyWidth);
+
+            return Task.WhenAll(LeftImage.CheckForProxyAsync(cancellation, proxyWidth), RightImage.CheckForProxyAsync(cancellation, proxyWidth))
+                       .ContinueWith(task => !task.IsFaulted && task.Result.All(ready => ready));
+        }
+
+        /// <summary>
+        /// A joined image's histogram and exposure come from its combined thumbnail, so both are
+        /// rebuilt from the heads' thumbnails; a TIFF computes its own.
+        /// </summary>
+        public Task UpdateHistogramAsync()
+        {
+            if (TiffImage != null)
+                return TiffImage.UpdateHistogramAsync();
+
+            _isLeftPreviewDirty = _isRightPreviewDirty = true;
+            return UpdateThumbnailAsync();
+        }
+
+        public Task UpdateExposureLevelAsync() => TiffImage?.UpdateExposureLevelAsync() ?? UpdateHistogramAsync();
+
+        /// <summary>
+        /// Only a TIFF is one file to process; the heads are joined by the batch processor.
+        /// </summary>
+        public Task<IC_Result> PreloadImage(IC_ProcessSettings settings, IC_FileDestination destination) =>
+            TiffImage?.PreloadImage(settings, destination) ?? Task.FromResult(IC_Result.IC_ERROR_IMAGE);
+
+        public Task<IC_Result> ProcessToFile(IC_ProcessSettings settings, IC_FileDestination destination, ICPStatusCallback callback = null) =>
+            TiffImage?.ProcessToFile(settings, destination, callback) ?? Task.FromResult(IC_Result.IC_ERROR_IMAGE);
+
+        /// <summary>
+        /// Zooms into the TIFF, or into the head under the centre of the crop; right-half crops
+        /// are mapped into the right head as PickWhiteBalance maps points.
+        /// </summary>
+        protected override Task<Bitmap> GetZoomedImageAsync(Rectangle sourceRect, Rectangle destRect, out CancellationTokenSource cancelaSource)
+        {
+            if (TiffImage is CaptureImage tiff)
+                return tiff.GetZoomedBitmapAsync(sourceRect, destRect, out cancelaSource);
+
+            if (sourceRect.X + sourceRect.Width / 2 > Dimensions.Width / 2)
+            {
+                sourceRect.Offset(450 - Dimensions.Width / 2, 0);
+                return RightImage.GetZoomedBitmapAsync(sourceRect, destRect, out cancelaSource);
+            }
+
+            return LeftImage.GetZoomedBitmapAsync(sourceRect, destRect, out cancelaSource);
+        }
+
+        /// <summary>
+        /// Runs on the UI thread: the head thumbnails are WriteableBitmaps, which only their own
+        /// thread may lock and read.
+        /// </summary>
         private unsafe Task UpdateThumbnailAsync()
         {
-            return Task.Factory.StartNew(() =>
+            return ForegroundActionBlock.InvokeAsync(() =>
             {
                 // The rebuild runs only once both sides have new thumbnails; the first side to
                 // change returns early.
@@ -406,7 +462,7 @@ namespace brameRen.Common.Capturing
 
                 // The thumbnail is created from the combined buffer before the buffer is freed and
                 // the head thumbnails are unlocked.
-                CreateThumbnail(combinedBuffer, combinedPixelWidth, combinedPixelHeight, bytesPerPixel, combinedRowBytes);
+                CreateThumbnail(combinedBuffer, combinedPixelWidth, combinedPixelHeight, bytesPerPixel, combinedRowBytes, 0, false);
 
                 Marshal.FreeHGlobal(combinedBuffer);
 

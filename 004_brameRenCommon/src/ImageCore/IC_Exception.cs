@@ -14,7 +14,7 @@ namespace brameRen.Common.ImageCore
         /// </summary>
         public static ImgCore.IC_Result Check(ImgCore.IC_Result res)
         {
-            if (res != ImgCore.IC_Result.IC_Result_Success)
+            if (res != ImgCore.IC_Result.IC_OK)
             {
                 throw new IC_Exception(res);
             }

@@ -2,16 +2,8 @@ using System;
 
 using ImgCore;
 
-using brameRen.Common.Capture;
 using brameRen.Common.Core;
-using brameRen.Common.ImageCore.ImageCoreBackports;
-using brameRen.Common.Project;
-using brameRen.Common.ProjectInterfaces;
-using brameRen.Common.ProjectModel;
-using brameRen.Common.Session;
-using brameRen.Common.Settings;
 using brameRen.Web;
-using P1.AppCore;
 using GARTARO.C1.Common;
 using GARTARO.C1.Common.ImageCore;
 using GARTARO.C1.Core;
@@ -127,7 +119,7 @@ namespace brameRen.Common.ImageCore
                     // assembly's folder is passed as the second path, so this throws a
                     // NullReferenceException and returns false when there is no entry assembly,
                     // such as under some hosts.
-                    resultAvailable = ImgCoreDll.IC_SetOpenCLEnable(argEnable, Path.Combine(imageCoreCacheFolder, @"ICOCL.bin"), Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)) == IC_Result.Success;
+                    resultAvailable = ImgCoreDll.IC_SetOpenCLEnable(argEnable, Path.Combine(imageCoreCacheFolder, @"ICOCL.bin"), Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)) == IC_Result.IC_OK;
                     // Both success and failure are logged at Error level so the outcome always
                     // shows in the log.
                     Log.LogLine(Log.TraceLevel.Error, Log.TraceTag.ImageCore, resultAvailable ? $"Successfully set the OpenCL setting to {argEnable}" : $"Error: Failed to set OpenCL setting to {argEnable}");
@@ -185,7 +177,7 @@ namespace brameRen.Common.ImageCore
                 GARTARO.C1.Common.ImageCore.ImageCore.LoadLensDatabase(lensDatabaseFilePath);
 
                 IC_Result result = ImgCoreDll.IC_SetCacheSizes(1, 1, 4);
-                if (result != IC_Result.Success)
+                if (result != IC_Result.IC_OK)
                     Log.LogLine(Log.TraceLevel.Error, Log.TraceTag.ImageCore, "IC_SetCacheSizes failed " + result);
 
                 ImageGenerationInfo.SetMetadataPreferences(true, true);
@@ -208,7 +200,7 @@ namespace brameRen.Common.ImageCore
 
                 // The Factory is not published after this throw, so a later call will try the
                 // whole initialization again.
-                if (result != IC_Result.Success)
+                if (result != IC_Result.IC_OK)
                     throw new Exception("Failed to initialize ImageCore");
 
                 GARTARO.C1.Common.ImageCore.ImageCore.InitializeLogging(imgCoreLogFile, true);
@@ -359,12 +351,12 @@ namespace brameRen.Common.ImageCore
         public IC_Result ProcessToBitmap(ImageCoreBitmap bitmap, ref IC_ProcessSettings processSettings, ProcessQuality quality, System.Drawing.Size proxySize, bool forceLoad, bool argOnlyProcessOverlays = false)
         {
             // argOnlyProcessOverlays is accepted but never passed to the native call.
-            return ImgCoreDll.ICP_ProcessToBitmap(_handle, ref processSettings, quality, bitmap.Handle, proxySize.Width, proxySize.Height, forceLoad);
+            return ImgCoreDll.ICP_ProcessToBitmap(_handle, ref processSettings, (IC_ProcessQuality)quality, bitmap.Handle, proxySize.Width, proxySize.Height, forceLoad);
         }
 
         public IC_Result ProcessToBitmapScaled(ImageCoreBitmap bitmap, ref IC_ProcessSettings processSettings, ProcessQuality quality, System.Drawing.Size proxySize, bool forceLoad, float upscale)
         {
-            return ImgCoreDll.ICP_ProcessToBitmapScaled(_handle, ref processSettings, quality, bitmap.Handle, proxySize.Width, proxySize.Height, forceLoad, upscale);
+            return ImgCoreDll.ICP_ProcessToBitmapScaled(_handle, ref processSettings, (IC_ProcessQuality)quality, bitmap.Handle, proxySize.Width, proxySize.Height, forceLoad, upscale);
         }
 
 
@@ -425,7 +417,7 @@ namespace brameRen.Common.ImageCore
 
             var result = ImgCoreDll.ICP_GetAutoLevels(_handle, ref processSettings, 
                                                       argLowerPct_rgb, argUpperPct_rgb, out argLowerValue, out argUpperValue);
-            return result == IC_Result.Success;
+            return result == IC_Result.IC_OK;
         }
 
 
@@ -483,7 +475,7 @@ namespace brameRen.Common.ImageCore
         public bool GetPreviewHistogram(ref IC_ProcessSettings settings, System.Drawing.Size size, out IC_HistogramInfo histogram, IC_HistogramType type)
         {
             IC_Result result = ImgCoreDll.ICP_GetPreviewHistogram(_handle, ref settings, size.Width, size.Height, out histogram, type);
-            if (result != IC_Result.Success)
+            if (result != IC_Result.IC_OK)
             {
                 Log.LogLine(Log.TraceLevel.Error, Log.TraceTag.ImageCore, "GetPreviewHistogram histogram failed: " + result);
             }
@@ -493,7 +485,7 @@ namespace brameRen.Common.ImageCore
             }
 
             // A successful native call that reports a width below 1 still counts as failure.
-            return result == IC_Result.Success && histogram.width > 0;
+            return result == IC_Result.IC_OK && histogram.width > 0;
         }
 
         public IC_Result GetHistogramExposureData(ref IC_ProcessSettings settings, out IC_HistogramExposureData histogramExposureData)
@@ -552,12 +544,12 @@ namespace brameRen.Common.ImageCore
             // return value before using it.
             autoWhiteBalance = new ColorRGB(r, g, b);
 
-            return result == IC_Result.Success;
+            return result == IC_Result.IC_OK;
         }
 
         public bool GetAutoExposure(IC_ProcessSettings processSettings, out float autoExposure)
         {
-            return ImgCoreDll.ICP_GetAutoExposure(_handle, ref processSettings, out autoExposure) == IC_Result.Success;
+            return ImgCoreDll.ICP_GetAutoExposure(_handle, ref processSettings, out autoExposure) == IC_Result.IC_OK;
         }
 
         public IC_Result GetExposureMeter(ImgCore.IC_ProcessSettings settings, out float exposure)

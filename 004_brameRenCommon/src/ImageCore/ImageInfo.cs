@@ -337,6 +337,11 @@ namespace brameRen.Common.ImageCore
                 return null;
             }
             var xmp = EnumerateMetadataInfoBlockFromXMP(xmpBlock);
+            if (xmp == null)
+            {
+                Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.XMLReading, "Failed to retrieve info block from XMP.");
+                return null;
+            }
             // The order of the concatenation matters: defaults come after metadata, so on a shared
             // name the defaults value is the one kept.
             var ii = new ImageInfo(md.Concat(dfl),xmp);

@@ -109,14 +109,21 @@ namespace brameRen.Common.Processing
 			int SrcOffsetGreen;
 			int SrcOffsetBlue;
 
-            // Only Rgb24 and Bgra32 are accepted. Bgra32 stores blue first, and its alpha byte is
-            // skipped by the stride of 4.
+            // Only Rgb24, Bgr24 and Bgra32 are accepted. Bgr24 and Bgra32 store blue first, and the
+            // alpha byte of Bgra32 is skipped by the stride of 4.
             if (PixelFormats.Rgb24.Equals(format))
 			{
 				Channels = 3;
 				SrcOffsetRed = 0;
 				SrcOffsetGreen = 1;
 				SrcOffsetBlue = 2;
+			}
+			else if (PixelFormats.Bgr24.Equals(format))
+			{
+				Channels = 3;
+				SrcOffsetRed = 2;
+				SrcOffsetGreen = 1;
+				SrcOffsetBlue = 0;
 			}
 			else if (PixelFormats.Bgra32.Equals(format))
 			{
@@ -451,7 +458,7 @@ namespace brameRen.Common.Processing
                 src[i] = Math.Max(Math.Max(prev0, curr), src[i + 1]);
 
                 prev0 = curr;
-                max0 = Math.Min(max0, src[i]);
+                max0 = Math.Max(max0, src[i]);
             }
 
             src[size - 1] = Math.Min(Math.Max(src[size - 1], end), max0);
