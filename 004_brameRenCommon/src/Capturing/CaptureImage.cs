@@ -6,6 +6,7 @@ using System.Drawing;
 using System.IO;
 using GARTARO.C1.Common;
 using GARTARO.C1.Common.ImageCore;
+using ModelCoreWrapper;
 using P1.CaptureCore;
 using P1.COPE.Core.Util;
 using GARTARO.C1.Framework;
@@ -287,7 +288,7 @@ namespace brameRen.Common.Capturing
                         // back to default settings, which are then also cached, so it is not
                         // retried.
                         var temp = CopeImage.GetBitmapICProcessSettings(0);
-                        CropCanvasConstrained = CropRectangle.FromRectangle(CopeImage.GetGeometryTransformer(0).CropCanvasConstrained);
+                        CropCanvasConstrained = CopeImage.GetGeometryTransformer(0).CropCanvasConstrained;
 
                         var xmpHelper = new XmpHelper(ImageInfo.XmpMetadata);
                         // Metric calibrations in the XMP metadata mark a dual-head capture, which

@@ -39,11 +39,11 @@ namespace P1.COPE.Core
     {
         internal GeometryTransformer(ImageCoreImage image)
         {
-            CropCanvasConstrained = new RectangleF(0, 0, image.Handle.Header.Width, image.Handle.Header.Height);
+            CropCanvasConstrained = global::ModelCoreWrapper.CropRectangle.FromRectangle(new RectangleF(0, 0, image.Handle.Header.Width, image.Handle.Header.Height));
         }
 
         /// <summary>The crop canvas in raw pixels: the whole frame, as the stand-in neither rotates nor crops by default.</summary>
-        public RectangleF CropCanvasConstrained { get; }
+        public global::ModelCoreWrapper.CropRectangle CropCanvasConstrained { get; }
     }
 
     public static class COSEnvironment
