@@ -1,16 +1,5 @@
-using ImgCore.ImgDataTypes.StandardImageTags;
-using ImgCore.ImgDataTypes.UnifiedData;
 using GARTARO.C1.Framework;
-using GARTARO.C1.Framework.CollectionExtenstion;
-using GARTARO.C1.Framework.COPE;
-using GARTARO.C1.Framework.IO;
 using P1.FourBand;
-using P1.FourBand.Addins;
-using P1.FourBand.AppCore;
-using P1.FourBand.Common;
-using P1.FourBand.IO.ProcessingRadiance;
-using P1.PO4Band.Common.ProcessingRadiance;
-using ProcessingEngine.Configurator;
 using brameRen.Common.Utils;
 using System;
 using System.Collections.Concurrent;
@@ -20,7 +9,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading.Async;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
 
@@ -30,7 +18,7 @@ namespace brameRen.Common.Processing
     {
         #region Dataflow
 
-        protected (TransformBlock<IHavePipelineType, IHavePipelineType> jobQueueManipulator,
+        private (TransformBlock<IHavePipelineType, IHavePipelineType> jobQueueManipulator,
             TransformBlock<IHavePipelineType, BatchJob<FileToProcess>> ftpCreator,
             ActionBlock<IHavePipelineType> postponedJobs) SetupDataflow()
         {
@@ -262,6 +250,17 @@ namespace brameRen.Common.Processing
                             return job;
                         });
 
+            // The graph: request -> queue manipulator -> (4-band | export preparation -> export)
+            // -> finalizer; any other job goes from the queue manipulator to the finalizer.
+            var exporter = new TransformBlock<BatchJob<FileToProcess>, IHavePipelineType>(ProcessAsync);
+            jobQueueManipulator.LinkTo(jrProcessor, job => job.PipelineType == PipelineTypes.Jr4Band);
+            jobQueueManipulator.LinkTo(ftpCreator, job => job.PipelineType == PipelineTypes.ImageCore);
+            jobQueueManipulator.LinkTo(_finalizer);
+            jrProcessor.LinkTo(_finalizer);
+            ftpCreator.LinkTo(filePreparer);
+            filePreparer.LinkTo(exporter);
+            exporter.LinkTo(_finalizer);
+
             // Completing postponedJobs also completes the finalizer, so shutdown flows through
             // this block.
             postponedJobs.Completion.ContinueWith(a =>
@@ -274,11 +273,13 @@ namespace brameRen.Common.Processing
 
         public BatchProcessor()
         {
+            _finalizer = new ActionBlock<IHavePipelineType>(FinalizeProcessingAsync);
             (TransformBlock<IHavePipelineType, IHavePipelineType> jobQueueManipulator,
             TransformBlock<IHavePipelineType, BatchJob<FileToProcess>> ftpCreator,
             ActionBlock<IHavePipelineType> postponedJobs) = SetupDataflow();
+            this.postponedJobs = postponedJobs;
 
-            _requestReceiver.LinkTo(new TransformBlock<Tuple<Func<BatchRequest>, IHavePipelineType>, IHavePipelineType>
+            var receiver = new TransformBlock<Tuple<Func<BatchRequest>, IHavePipelineType>, IHavePipelineType>
                 (tuple =>
                 {
                     try
@@ -300,7 +301,9 @@ namespace brameRen.Common.Processing
                     // A request that failed is swapped for a BadRequest job that has the same
                     // sources and owner, so it still moves downstream and can be reported.
                     return BatchJob.Create(() => new object(), BatchProcessor.PipelineTypes.BadRequest, tuple.Item2.Sources, tuple.Item2.OwnerInfo);
-                }));
+                });
+            _requestReceiver.LinkTo(receiver);
+            receiver.LinkTo(jobQueueManipulator);
         }
         #endregion Dataflow
 

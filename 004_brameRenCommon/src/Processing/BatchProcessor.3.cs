@@ -7,27 +7,16 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
-using brameRen.Common.BatchJobs;
 using brameRen.Common.Capturing;
 using brameRen.Common.ImageCore;
-using brameRen.Common.Processing.Debayer;
-using brameRen.Common.Processing.DeinterlaceMethods;
 using brameRen.Common.Utils;
-using brameRen.Web.Serialization;
 using ImgCore;
-using ModelCoreWrapped;
 using Newtonsoft.Json;
 using GARTARO.C1.Common;
 using GARTARO.C1.Core;
 using GARTARO.C1.Framework;
-using GARTARO.COPE.Core;
-using GARTARO.FourBand;
-using GARTARO.FourBand.PO4BT;
-using GARTARO.ModelCoreWrapper;
-using Sensor.CODECs;
-using Sensor.PO4Band;
-using Sensor.PO4Band.Colorfulness;
-using GeoMetaService = GARTARO.C1.Core.JigsawGeoMetaService.GeoMetaService;
+using P1.FourBand;
+using IImage = P1.FourBand.IImage;
 
 
 namespace brameRen.Common.Processing
@@ -62,7 +51,7 @@ namespace brameRen.Common.Processing
         {
             public ParamsCommon Common;
 
-            public GARTARO.ModelCoreWrapper.TiffCompressionMethod TiffCompression;
+            public ModelCoreWrapper.TiffCompressionMethod TiffCompression;
 
             public ProcessRecipe.BitsEnum Bits;
 
@@ -165,7 +154,10 @@ namespace brameRen.Common.Processing
                 {
                     await fileToProcess.PrepareImageForFileProcessing();
                 }
-                
+
+                // Only the file this export writes is removed on failure; an older export of the
+                // same name stays.
+                string writtenFile = null;
                 try
                 {
                     // Lets a stop that was requested during the pause or preparation skip the
@@ -197,6 +189,7 @@ namespace brameRen.Common.Processing
                     // only after the result has been checked, and its rotation is copied to the
                     // first source.
                     var taskCompleteDraft = fileToProcess.Image.CompleteDraftImageAsync();
+                    writtenFile = fileToProcess.FileDestination.fileName.ToString();
                     var result = await fileToProcess.Image.ProcessToFile(fileToProcess.ProcessSettings,
                                                                          fileToProcess.FileDestination,
                                                                          (messageType, value, ref callbackReturnValue, context) =>
@@ -266,7 +259,7 @@ namespace brameRen.Common.Processing
                     // one.
                     try
                     {
-                        File.Delete(fileToProcess.ProcessingParameters.DestinationFileName);
+                        if (writtenFile != null) File.Delete(writtenFile);
                     }
                     catch (Exception e)
                     {
@@ -356,9 +349,9 @@ namespace brameRen.Common.Processing
                     RequestQueueImpl.PerformAsync(
                         requests =>
                         {
-                            // Matches by Equals on the source collection and removes only the
-                            // first matching request.
-                            var request = requests.FirstOrDefault(item => item.SourceFiles.Equals(sources));
+                            // Matches the source paths in order and removes only the first
+                            // matching request.
+                            var request = requests.FirstOrDefault(item => item.SourceFiles.Select(f => f.Path).SequenceEqual(sources.Select(f => f.Path)));
                             if (request != null)
                             {
                                 RequestQueueImpl.Dequeue(request);

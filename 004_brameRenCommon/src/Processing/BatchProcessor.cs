@@ -1,4 +1,3 @@
-using P1.AppCore;
 using GARTARO.C1.Framework;
 using P1.FourBand;
 using brameRen.Common.Utils;

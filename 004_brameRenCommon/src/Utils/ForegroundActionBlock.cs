@@ -36,14 +36,22 @@ namespace brameRen.Common.Utils
         {
             var d = Dispatcher;
             if (d == null || d.CheckAccess()) action();
-            else d.Invoke(action);
+            else OnDispatcher(d, action);
         }
 
         public static T Invoke<T>(Func<T> func)
         {
             var d = Dispatcher;
-            return d == null || d.CheckAccess() ? func() : d.Invoke(func);
+            return d == null || d.CheckAccess() ? func() : OnDispatcher(d, func);
         }
+
+        // Kept apart so that a WindowsBase without these overloads (Mono) fails only when a
+        // dispatcher is really there.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void OnDispatcher(Dispatcher d, Action action) => d.Invoke(action);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static T OnDispatcher<T>(Dispatcher d, Func<T> func) => d.Invoke(func);
 
         public static Task InvokeAsync(Action action)
         {
