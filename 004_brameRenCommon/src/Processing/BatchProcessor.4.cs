@@ -28,7 +28,7 @@ namespace brameRen.Common.Processing
         private static bool DefaultJrIsBackgroundWhite => false;
         private static int DefaultJrNumberOfTiePoints => 64;
         private static int DefaultJrTieSearchWindowSize => 32;
-        // The fused frame of two heads: 53.4 mm high (portrait), twice 40 mm less the overlap wide.
+        // The fused frame of two heads in pixels: 53.4 mm high (portrait), twice 40 mm less a 5 % overlap wide.
         private static int DefaultJrFusionImageHeight(double pixelSize_um) => (int)Math.Round(53400 / pixelSize_um);
         private static int DefaultJrFusionImageWidth(double pixelSize_um) => (int)Math.Round(2 * 40000 / pixelSize_um * 0.95);
 
