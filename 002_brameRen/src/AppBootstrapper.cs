@@ -1,11 +1,10 @@
 using Caliburn.Micro;
 using LogoFX.Client.Bootstrapping;
 using LogoFX.Client.Bootstrapping.Adapters.SimpleContainer;
-using LogoFX.Client.Mvvm.Commanding;
-using LogoFX.Client.Mvvm.ViewModel.Services;
 using System;
 using System.Windows;
 using brameRen.Shell.ViewModels;
+using brameRen.Client.Common.UIServices;
 using System.Windows.Threading;
 
 namespace brameRen
@@ -34,6 +33,8 @@ namespace brameRen
 
         protected override void OnStartup(object sender, StartupEventArgs e)
         {
+            // View models look their services up here, so it is set before anything is resolved.
+            UIServicesContext.Current = IoC.Get<IUiServices>();
             _startup = IoC.Get<Startup>();
 
             // Exits before any window opens. The preferences have already been reset and need a
@@ -58,7 +59,7 @@ namespace brameRen
         {
             // Settings are saved after the base exit handling runs.
             base.OnExit(sender, e);
-            _startup.Exit();
+            _startup?.Exit();
         }
     }
 }

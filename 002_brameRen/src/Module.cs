@@ -6,7 +6,6 @@ using brameRen.Camera.ViewModels;
 using brameRen.Common;
 using brameRen.Common.Contracts;
 using brameRen.Common.Core;
-using brameRen.Client.Common.Commands;
 using brameRen.Client.Common.DataServices;
 using brameRen.Client.Common.LayoutManagers;
 using brameRen.Common.Model;

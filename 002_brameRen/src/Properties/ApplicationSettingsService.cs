@@ -52,11 +52,11 @@ namespace brameRen.Properties
 
                     result = true;
 
-                    // The watcher exists before the delete, so the Deleted event cannot be missed.
-                    // There is no timeout, so this blocks until the event arrives.
+                    // The file can go between the check and the wait, whose Deleted event is then
+                    // missed, so the wait is bounded.
                     if (File.Exists(fileInfo.FullName))
                     {
-                        watcher.WaitForChanged(WatcherChangeTypes.Deleted);
+                        watcher.WaitForChanged(WatcherChangeTypes.Deleted, 5000);
                     }
                 }
             }
