@@ -1,5 +1,7 @@
 using System;
 using brameRen.Client.Common.Converters;
+using brameRen.Client.Common.UIServices;
+using Caliburn.Micro;
 using brameRen.Client.Common.Models.SegmentedString;
 using brameRen.Common.Capturing;
 using Moq;
@@ -49,6 +51,22 @@ namespace brameRen.Tests.App
             Assert.Equal(System.IO.Path.Combine(root, "CS001"), folder);
             Assert.Equal(folder, DirectoryPerCameraConverter.Convert(folder, camera.Object));
             Assert.Equal(root, DirectoryPerCameraConverter.ConvertBack(folder, camera.Object));
+        }
+
+        [Fact]
+        public void PopupContentClosingItselfDismissesThePopup()
+        {
+            var popup = new PopupContentSwitchService();
+            var prompt = new Screen();
+            var closings = 0;
+            popup.ContentClosing += (s, e) => closings++;
+
+            popup.ShowContent(prompt);
+            Assert.True(prompt.IsActive);
+            ScreenExtensions.TryDeactivateAsync(prompt, true).Wait();
+
+            Assert.Null(popup.Content);
+            Assert.Equal(1, closings);
         }
     }
 }
