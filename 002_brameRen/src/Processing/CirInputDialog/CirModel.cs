@@ -192,7 +192,7 @@ namespace brameRen.Processing.CirInputDialog
             return ToSortedSet(paths.Select(t =>
             {
                 var (id, (p, _)) = t;
-                return new Tuple<GpsImageId, ICaptureImage>(id, CaptureImage.CreateDraftFromFile(p));
+                return new Tuple<GpsImageId, ICaptureImage>(id, CaptureImage.CreateDraftFromFile(p, null));
             }));
         }
 
