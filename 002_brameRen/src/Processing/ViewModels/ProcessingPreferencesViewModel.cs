@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Caliburn.Micro;
 using brameRen.Client.Common.Models;
@@ -97,9 +99,9 @@ namespace brameRen.Processing.ViewModels
         /// Subscriptions are made on every activation and removed in OnDeactivate, so they must
         /// stay paired by property name.
         /// </summary>
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             var batchProcessor = BatchProcessor.Instance;
             BindNotifier.NotifyOn(batchProcessor, "DoneCount", OnProgress);
             BindNotifier.NotifyOn(batchProcessor, "WarningCount", OnProgress);
@@ -112,7 +114,7 @@ namespace brameRen.Processing.ViewModels
             // the existing active item.
             if (ActiveItem == null)
             {
-                ActivateItem(_statusScreen);
+                await ActivateItemAsync(_statusScreen, cancellationToken);
             }
         }
 
@@ -130,15 +132,15 @@ namespace brameRen.Processing.ViewModels
         /// Unsubscribing before the base call keeps counter changes from touching the progress
         /// model while the screen is inactive.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             var batchProcessor = BatchProcessor.Instance;
             BindNotifier.UnNotifyOn(batchProcessor, "DoneCount");
             BindNotifier.UnNotifyOn(batchProcessor, "WarningCount");
             BindNotifier.UnNotifyOn(batchProcessor, "FailedCount");
             BindNotifier.UnNotifyOn(batchProcessor, "TotalCount");
-            BindNotifier.UnNotifyOn(_processingService, "IsCurrentlyProcessing");
-            base.OnDeactivate(close);
+            BindNotifier.UnNotifyOn(_processingService, "IsCurrentlyProcessing", OnIsCurrentlyProcessing);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         private void OnProgress(object n, object o)

@@ -5,7 +5,10 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
+using Caliburn.Micro;
 using brameRen.Client.Common;
 using brameRen.Client.Common.DataServices;
 using brameRen.Client.Common.Models;
@@ -16,7 +19,6 @@ using brameRen.Common.Processing;
 using brameRen.Common.Utils;
 using brameRen.Progress.ViewModels;
 using LogoFX.Client.Mvvm.Commanding;
-using LogoFX.Client.Mvvm.Contracts;
 using LogoFX.Client.Mvvm.Core;
 using LogoFX.Client.Mvvm.Model.Contracts;
 using LogoFX.Client.Mvvm.ViewModel;
@@ -215,7 +217,7 @@ namespace brameRen.Processing.ViewModels
 				{
 					foreach (OwnerInfoWithJobsViewModel vm in e.NewItems)
 					{
-						vm.TryActivate();
+						ScreenExtensions.TryActivateAsync(vm);
 
 						vm.Expanded += OnOwnerExpanded;
 						vm.Collapsed += OnOwnerCollapsed;
@@ -238,7 +240,7 @@ namespace brameRen.Processing.ViewModels
 						vm.Collapsed -= OnOwnerCollapsed;
 						vm.Expanded -= OnOwnerExpanded;
 
-						vm.TryDeactivate(true);
+						ScreenExtensions.TryDeactivateAsync(vm, true);
 
 						// If the removed owner is the one currently shown, the expanded state is
 						// dropped so CurrentOwner is cleared.
@@ -354,12 +356,12 @@ namespace brameRen.Processing.ViewModels
             if (ReferenceEquals(_currentOwner, value)) return;
             if (_currentOwner != null)
             {
-                _currentOwner.TryDeactivate(false);
+                ScreenExtensions.TryDeactivateAsync(_currentOwner, false);
             }
             _currentOwner = value;
             if (_currentOwner != null)
             {
-                _currentOwner.TryActivate();
+                ScreenExtensions.TryActivateAsync(_currentOwner);
 
             }
             NotifyOfPropertyChange(() => CurrentOwner);
@@ -382,9 +384,9 @@ namespace brameRen.Processing.ViewModels
         /// Handlers are attached per activation and detached in OnDeactivate so they are not added
         /// twice.
         /// </summary>
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
             foreach (var offlineProcessingModel in _dataModelsFactory.OfflineProcessingModels)
             {
@@ -392,22 +394,22 @@ namespace brameRen.Processing.ViewModels
             }
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             foreach (var offlineProcessingModel in _dataModelsFactory.OfflineProcessingModels)
             {
                 offlineProcessingModel.PropertyChanged -= OnOfflineProcessingModelOnPropertyChanged;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         /// <summary>
         /// The proxies are created in OnInitialize, so they are null until the screen is first
         /// activated.
         /// </summary>
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
             CurrentProgressPercentage = PropertyProxy.Create(BatchProcessor.Instance, inst => inst.CurrentProgressPercentage);
             CurrentPhasePercentage = PropertyProxy.Create(BatchProcessor.Instance, inst => inst.CurrentPhasePercentage);
             CurrentPhaseTitle = PropertyProxy.Create(BatchProcessor.Instance, inst => inst.CurrentPhaseTitle);

@@ -5,10 +5,12 @@ using LogoFX.Client.Mvvm.ViewModel.Extensions;
 using brameRen.Common.Core;
 using brameRen.Common.Processing;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using LogoFX.Client.Mvvm.Core;
 using brameRen.Client.Common.UIServices;
-using brameRen.Common.EF;
+using IProcessingTask = brameRen.Common.Processing.IBatchJob;
 
 namespace brameRen.Processing.ViewModels
 {
@@ -293,19 +295,19 @@ namespace brameRen.Processing.ViewModels
         /// Update runs after subscribing so that no change made between subscribing and reading is
         /// missed.
         /// </summary>
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             BindNotifier.NotifyOn(Model, "Status", OnStatusChanged);
             BindNotifier.NotifyOn(_processingService, "IsCurrentlyProcessing", OnStatusChanged);
             Update();
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            BindNotifier.UnNotifyOn(_processingService, "IsCurrentlyProcessing");
+            BindNotifier.UnNotifyOn(_processingService, "IsCurrentlyProcessing", OnStatusChanged);
             BindNotifier.UnNotifyOn(Model, "Status");
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Caliburn.Micro;
@@ -15,7 +17,7 @@ using brameRen.MessageBox;
 using brameRen.Shell.ViewModels;
 using LogoFX.Client.Mvvm.Commanding;
 using LogoFX.Client.Mvvm.ViewModel.Services;
-using LogoFX.Client.Mvvm.ViewModel.WrappingCollection;
+using static LogoFX.Client.Mvvm.ViewModel.WrappingCollection;
 using LogoFX.Core;
 using UIServices = brameRen.Client.Common.UIServices;
 
@@ -87,7 +89,7 @@ namespace brameRen.Processing.ViewModels
                                // Items[0] is the first screen the collection produced, which is
                                // the preferences screen added in CreateRecipes, so starting
                                // processing switches to it; this throws if Items is still empty.
-                               ActivateItem(Items[0]);
+                               ActivateItemAsync(Items[0]);
                            }));
             }
         }
@@ -165,10 +167,10 @@ namespace brameRen.Processing.ViewModels
                 foreach (var cameraViewModelBase in e.OldItems.OfType<Screen>())
                 {
                     // The true flag closes removed screens rather than just deactivating them.
-                    DeactivateItem(cameraViewModelBase, true);
+                    DeactivateItemAsync(cameraViewModelBase, true);
                 }
             if (e.NewItems != null)
-                ActivateItem(e.NewItems.OfType<Screen>().LastOrDefault());
+                ActivateItemAsync(e.NewItems.OfType<Screen>().LastOrDefault());
         }
 
         private void OnProcessingServicePropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -189,9 +191,9 @@ namespace brameRen.Processing.ViewModels
             }
         }
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             // Screens built before the handler is attached are replayed as a single Add, so the
             // preferences screen is activated before any recipe screens arrive.
@@ -204,7 +206,7 @@ namespace brameRen.Processing.ViewModels
             Recipes.AddSource(_dataModelsFactory.OfflineProcessingModels);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             if (close)
             {
@@ -218,7 +220,7 @@ namespace brameRen.Processing.ViewModels
                 // OnInitialize.
                 _recipes = null;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
     }
 }
