@@ -97,47 +97,61 @@ namespace brameRen.Settings.ViewModels
                     return;
                 }
 
-                var zipPath = dialog.FileName;
-                // Appends .zip when the chosen name lacks it, compared case-insensitively, so
-                // "logs" becomes "logs.zip" while "Logs.ZIP" is left alone.
-                if(".zip" != Path.GetExtension(zipPath)?.ToLower())
-                {
-                    zipPath += ".zip";
-                }
-
-                var directoryPath = Path.GetDirectoryName(_appCore.LogFilePath);
-                var tempDirectory = DirectoryExtensions.CreateTemporaryDirectory();
-                try
-                {
-                    // The zip is built from a copy of the log directory, not the live one.
-                    await DirectoryExtensions.CopyDirectoryAsync(directoryPath, tempDirectory);
-                    if (File.Exists(zipPath))
-                    {
-                        // ZipFile.CreateFromDirectory throws if the target file exists. The dialog
-                        // has already confirmed the overwrite.
-                        File.Delete(zipPath);
-                    }
-
-                    // Compression runs off the UI thread to keep the window responsive.
-                    await Task.Factory.StartNew(() =>
-                    {
-                        ZipFile.CreateFromDirectory(tempDirectory, zipPath, CompressionLevel.Optimal, false);
-                    });
-                }
-                catch (Exception e)
-                {
-                    Log.LogException(e, "Failed to compress application logs. Exception:");
-                    await UIServicesContext.Current.GetService<IbrameRenMessageBox>().ShowError("Export Log Error", $"An error occured during application logs export.{Environment.NewLine}Error message: '{e.Message}'");
-                }
-                finally
-                {
-                    // The temporary copy is removed on success and on failure alike.
-                    if (Directory.Exists(tempDirectory))
-                    {
-                        Directory.Delete(tempDirectory, true);
-                    }
-                }
+                await ExportLogsAsync(dialog.FileName);
             })); }
+        }
+
+        /// <summary>
+        /// Zips a copy of the log folder into the file (".zip" added when missing).
+        /// </summary>
+        internal async Task ExportLogsAsync(string fileName)
+        {
+            var zipPath = fileName;
+            // Appends .zip when the chosen name lacks it, compared case-insensitively, so
+            // "logs" becomes "logs.zip" while "Logs.ZIP" is left alone.
+            if(".zip" != Path.GetExtension(zipPath)?.ToLower())
+            {
+                zipPath += ".zip";
+            }
+
+            var directoryPath = Path.GetDirectoryName(_appCore.LogFilePath);
+            var tempDirectory = DirectoryExtensions.CreateTemporaryDirectory();
+            try
+            {
+                // The zip is built from a copy of the log directory, not the live one.
+                await DirectoryExtensions.CopyDirectoryAsync(directoryPath, tempDirectory);
+                if (File.Exists(zipPath))
+                {
+                    // ZipFile.CreateFromDirectory throws if the target file exists. The dialog
+                    // has already confirmed the overwrite.
+                    File.Delete(zipPath);
+                }
+
+                // Compression runs off the UI thread to keep the window responsive.
+                await Task.Factory.StartNew(() =>
+                {
+                    ZipFile.CreateFromDirectory(tempDirectory, zipPath, CompressionLevel.Optimal, false);
+                });
+            }
+            catch (Exception e)
+            {
+                Log.LogException(Log.TraceLevel.Error, Log.TraceTag.Application, e, "Failed to compress application logs. Exception:");
+                await ShowExportErrorAsync(e);
+            }
+            finally
+            {
+                // The temporary copy is removed on success and on failure alike.
+                if (Directory.Exists(tempDirectory))
+                {
+                    Directory.Delete(tempDirectory, true);
+                }
+            }
+        }
+
+        // Apart from ExportLogsAsync, so the export loads without the message box's WPF types.
+        private static async Task ShowExportErrorAsync(Exception e)
+        {
+            await UIServicesContext.Current.GetService<IbrameRenMessageBox>().ShowError("Export Log Error", $"An error occured during application logs export.{Environment.NewLine}Error message: '{e.Message}'");
         }
 
         #endregion Properties

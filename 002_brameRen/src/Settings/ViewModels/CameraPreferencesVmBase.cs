@@ -1,4 +1,6 @@
 using brameRen.Client.Shared.Validation;
+using System.Threading.Tasks;
+using System.Threading;
 using brameRen.Common.Preferences;
 using System.ComponentModel;
 using System;
@@ -65,7 +67,7 @@ namespace brameRen.Settings.ViewModels
             }
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             if (close)
             {
@@ -73,7 +75,7 @@ namespace brameRen.Settings.ViewModels
                 // OnProviderChanged.
                 PropertyProvider = null;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         private IDisposable BoundCameraPropertyDestroyer

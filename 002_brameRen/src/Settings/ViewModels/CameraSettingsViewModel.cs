@@ -1,9 +1,10 @@
 using Caliburn.Micro;
+using System.Threading.Tasks;
+using System.Threading;
 using brameRen.Client.Common.Interfaces;
 using brameRen.Client.Common.UIServices;
 using brameRen.Common.Capturing;
 using brameRen.Common.Core;
-using brameRen.Common.Logging;
 using brameRen.Common.Utils;
 using LogoFX.Client.Mvvm.Core;
 using LogoFX.Client.Mvvm.ViewModel;
@@ -148,9 +149,9 @@ namespace brameRen.Settings.ViewModels
         public PropertyProxy<int> GroupIndex { get; private set; }
 
         #region Conductor/Screen overrides/
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             // The default view of Items is shared with the view, so moving its current item
             // selects the menu page on screen.
@@ -176,13 +177,13 @@ namespace brameRen.Settings.ViewModels
         /// Saves the selected page's name before leaving, so the next camera tab that activates can
         /// reopen the same page.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             if (ActiveMenuItem != null)
             {
                 _selectionSynchService.SelectedSubTabName = ((IHaveDisplayName)ActiveMenuItem).DisplayName;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         /// <summary>
@@ -206,11 +207,11 @@ namespace brameRen.Settings.ViewModels
             }
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             // Items were added in OnInitialize, which the base activation runs first, so restoring
             // the selection works on a populated list.
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
             ActivateItem();
         }

@@ -1,15 +1,14 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Collections.Generic;
 using Caliburn.Micro;
 using brameRen.Client.Common.UIServices;
 using brameRen.Common.Core;
 using brameRen.Common.Preferences;
 using brameRen.Common.Utils;
-using brameRen.Resources;
-using brameRen.Settings.Controls;
 using brameRen.Common.Capturing;
 using System.Windows.Input;
-using LogoFX.Client.Mvvm.Commanding;
 using LogoFX.Core;
 
 namespace brameRen.Settings.ViewModels
@@ -24,14 +23,19 @@ namespace brameRen.Settings.ViewModels
 
 	    private IEnumerable<IDisposable> _boundPropertyDestroyers;
 
-        /// <summary>
-        /// Binding happens in the constructor. If it throws, the list is still assigned, possibly
-        /// empty, so the dispose on close has something to iterate.
-        /// </summary>
         public CaptureModeViewModel()
         {
             _appCore = UIServicesContext.Current.GetService<IAppCore>();
+            BindPreferences();
+        }
 
+        /// <summary>
+        /// Binding happens in the constructor, and again when a closed screen is reopened. If it
+        /// throws, the list is still assigned, possibly empty, so the dispose on close has
+        /// something to iterate.
+        /// </summary>
+        private void BindPreferences()
+        {
             var boundPropertyDestroyers = new List<IDisposable>();
 
             try
@@ -56,13 +60,21 @@ namespace brameRen.Settings.ViewModels
 
         public PropertyProxy<bool> IsCaptureModeEnabled { get; private set; }
 
-        protected override void OnInitialize()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnActivateAsync(cancellationToken);
+            if (_boundPropertyDestroyers != null) return;
+            BindPreferences();
+            Refresh();
+        }
+
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
+        {
+            await base.OnInitializeAsync(cancellationToken);
             IsCaptureModeEnabled = PropertyProxy.Create(_appCore, core => core.IsCaptureModeEnabled);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             // Bindings are released only on close. Once disposed, the field is nulled so a second
             // close does not dispose them again.
@@ -71,7 +83,7 @@ namespace brameRen.Settings.ViewModels
                 _boundPropertyDestroyers.ForEach(disposable => disposable.Dispose());
                 _boundPropertyDestroyers = null;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
     }
 }

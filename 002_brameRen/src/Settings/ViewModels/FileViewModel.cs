@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Configuration;
 using System.ComponentModel;
 using System.IO;
@@ -19,11 +21,9 @@ using brameRen.Common.Processing;
 using brameRen.Common.Utils;
 using brameRen.Settings.Common;
 using brameRen.Settings.FileNameBuilder;
-using brameRen.Settings.ViewModels.Base;
 using LogoFX.Client.Mvvm.Commanding;
 using LogoFX.Client.Mvvm.ViewModel;
 using LogoFX.Client.Mvvm.ViewModel.Contracts;
-using LogoFX.Client.Mvvm.ViewModel.Services.Wrapping;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using GARTARO.C1.Framework;
 
@@ -62,8 +62,8 @@ namespace brameRen.Settings.ViewModels
         public FileViewModel(ICameraPropertyProvider model) : base()
         {
             PropertyProvider = model;
-            // The slave folder is shown only for MasterMcm cameras.
-            IsSlavePathVisible = model.CameraType == brameRen.Common.Processing.CameraType.MasterMcm;
+            // The slave folder is shown only for multi-head cameras.
+            IsSlavePathVisible = model.CameraType == brameRen.Common.Processing.CameraType.MultiHead;
 
             // If the master folder is cleared, it takes the slave folder's value so the master
             // path is never left empty while the slave has one. Going through WeakEventHandler
@@ -246,8 +246,8 @@ namespace brameRen.Settings.ViewModels
 
         /// <summary>
         /// Turns the host and local storage modes into one list entry. Checks run in order and the
-        /// first match wins: host Auto/Both with local LocalStorage gives HOST; local Auto/Both
-        /// with host LocalStorage gives LOCAL; both Both gives BOTH. Anything else, including
+        /// first match wins: host IfPresent/Enable with local Disable gives HOST; local
+        /// IfPresent/Enable with host Disable gives LOCAL; both Enable gives BOTH. Anything else, including
         /// either side disabled or null, gives AUTO.
         /// </summary>
         private void CameraStoragePropertiesChanged()
@@ -261,14 +261,14 @@ namespace brameRen.Settings.ViewModels
                 {
                     if (hostStorage.IsEnabled)
                     {
-                        // Both/Both fails this branch and the next one because neither side is
-                        // LocalStorage. It only reaches BOTH in the third check, so that check has
+                        // Enable/Enable fails this branch and the next one because neither side is
+                        // Disable. It only reaches BOTH in the third check, so that check has
                         // to stay after these two.
-                        if (hostStorage.IsCurrentEquals(StorageMode.AutoStorage) || hostStorage.IsCurrentEquals(StorageMode.Both))
+                        if (hostStorage.IsCurrentEquals(StorageMode.IfPresent) || hostStorage.IsCurrentEquals(StorageMode.Enable))
                         {
                             if (localStorage != null && localStorage.IsEnabled)
                             {
-                                if (localStorage.IsCurrentEquals(StorageMode.LocalStorage))
+                                if (localStorage.IsCurrentEquals(StorageMode.Disable))
                                 {
                                     SelectedStorage = Host;
                                     return;
@@ -282,11 +282,11 @@ namespace brameRen.Settings.ViewModels
                 {
                     if (localStorage.IsEnabled)
                     {
-                        if (localStorage.IsCurrentEquals(StorageMode.AutoStorage) || localStorage.IsCurrentEquals(StorageMode.Both))
+                        if (localStorage.IsCurrentEquals(StorageMode.IfPresent) || localStorage.IsCurrentEquals(StorageMode.Enable))
                         {
                             if (hostStorage != null && hostStorage.IsEnabled)
                             {
-                                if (hostStorage.IsCurrentEquals(StorageMode.LocalStorage))
+                                if (hostStorage.IsCurrentEquals(StorageMode.Disable))
                                 {
                                     SelectedStorage = Local;
                                     return;
@@ -297,11 +297,11 @@ namespace brameRen.Settings.ViewModels
 
                     if (localStorage.IsEnabled)
                     {
-                        if (localStorage.IsCurrentEquals(StorageMode.Both))
+                        if (localStorage.IsCurrentEquals(StorageMode.Enable))
                         {
                             if (hostStorage != null && hostStorage.IsEnabled)
                             {
-                                if (hostStorage.IsCurrentEquals(StorageMode.Both))
+                                if (hostStorage.IsCurrentEquals(StorageMode.Enable))
                                 {
                                     SelectedStorage = Both;
                                     return;
@@ -327,7 +327,7 @@ namespace brameRen.Settings.ViewModels
 
         /// <summary>
         /// Inverse of CameraStoragePropertiesChanged. Each choice written here maps back to the
-        /// same entry, for example HOST sets host Auto and local LocalStorage, which reads back as
+        /// same entry, for example HOST sets host IfPresent and local Disable, which reads back as
         /// HOST. Nothing is written unless both storages are enabled.
         /// </summary>
         private void StorageListOnSelectionChanged()
@@ -345,47 +345,47 @@ namespace brameRen.Settings.ViewModels
             {
                 if (SelectedStorage.Equals(Host))
                 {
-                    hostStorage.MoveCurrentTo(StorageMode.AutoStorage);
-                    localStorage.MoveCurrentTo(StorageMode.LocalStorage);
+                    hostStorage.MoveCurrentTo(StorageMode.IfPresent);
+                    localStorage.MoveCurrentTo(StorageMode.Disable);
                     return;
                 }
 
                 if (SelectedStorage.Equals(Local))
                 {
-                    hostStorage.MoveCurrentTo(StorageMode.LocalStorage);
-                    localStorage.MoveCurrentTo(StorageMode.AutoStorage);
+                    hostStorage.MoveCurrentTo(StorageMode.Disable);
+                    localStorage.MoveCurrentTo(StorageMode.IfPresent);
                     return;
                 }
 
                 if (SelectedStorage.Equals(Both))
                 {
-                    hostStorage.MoveCurrentTo(StorageMode.Both);
-                    localStorage.MoveCurrentTo(StorageMode.Both);
+                    hostStorage.MoveCurrentTo(StorageMode.Enable);
+                    localStorage.MoveCurrentTo(StorageMode.Enable);
                     return;
                 }
 
                 if (SelectedStorage.Equals(Auto))
                 {
-                    hostStorage.MoveCurrentTo(StorageMode.AutoStorage);
-                    localStorage.MoveCurrentTo(StorageMode.AutoStorage);
+                    hostStorage.MoveCurrentTo(StorageMode.IfPresent);
+                    localStorage.MoveCurrentTo(StorageMode.IfPresent);
                 }
             }
         }
 
         #endregion // Storage Mode Property
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             // The child builder view model is activated after this screen and deactivated before
             // it, so it always runs inside an active parent.
-            base.OnActivate();
-            FileNameBuildingOptions.TryActivate();
+            await base.OnActivateAsync(cancellationToken);
+            await ScreenExtensions.TryActivateAsync(FileNameBuildingOptions);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            FileNameBuildingOptions.TryDeactivate(close);
-            base.OnDeactivate(close);
+            await ScreenExtensions.TryDeactivateAsync(FileNameBuildingOptions, close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         public override string DisplayName => "FILE";
@@ -491,7 +491,7 @@ namespace brameRen.Settings.ViewModels
         {
             if (_fileNameBuildingOptions != null)
             {
-                _fileNameBuildingOptions.TryDeactivate(true);
+                ScreenExtensions.TryDeactivateAsync(_fileNameBuildingOptions, true);
             }
 
             _fileNameBuildingOptions = null;
@@ -500,7 +500,7 @@ namespace brameRen.Settings.ViewModels
 
             if (_fileNameBuildingOptions != null)
             {
-                _fileNameBuildingOptions.TryActivate();
+                ScreenExtensions.TryActivateAsync(_fileNameBuildingOptions);
             }
         }
     }

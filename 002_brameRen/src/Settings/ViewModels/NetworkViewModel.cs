@@ -111,6 +111,7 @@ namespace brameRen.Settings.ViewModels
             {
                 RevertSettingsCommand = null;
                 ApplySettingsNowCommand = null;
+                ApplySettingsOnRestartCommand = null;
             }
             else
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.ComponentModel;
 using System.IO;
 using System.Security.AccessControl;
@@ -54,9 +55,9 @@ namespace brameRen.Settings.ViewModels
         /// The camera clock is read again on each activation, because the one-second ticks stop
         /// while the page is inactive.
         /// </summary>
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
             if (PropertyProvider != null)
             {
@@ -69,11 +70,11 @@ namespace brameRen.Settings.ViewModels
         /// The timer is stopped before deactivation so ticks do not keep advancing a page that is
         /// hidden.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             StopSecondsTimer();
 
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         private ICommand _formatCardCommand;

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -19,6 +21,7 @@ using brameRen.Common.Utils;
 using brameRen.ControlPanel.ViewModels;
 using brameRen.MessageBox;
 using LogoFX.Client.Mvvm.Commanding;
+using LogoFX.Client.Mvvm.ViewModel;
 using LogoFX.Client.Mvvm.ViewModel.Services;
 using brameRen.Shell.ViewModels;
 using System.Windows;
@@ -104,12 +107,12 @@ namespace brameRen.Settings.ViewModels
                             @this.ActiveCamera = viewModel;
                         }
                         // Each newly selected camera gets its own weak subscription. Subscriptions
-                        // to earlier cameras are not removed here, so a change on one of them can
-                        // still update the interval.
+                        // to earlier cameras are not removed here, so the handler only follows the
+                        // camera selected now.
                         Action<IXCamera, SettingsViewModel, PropertyChangedEventArgs> onCameraPropertyChanged =
                             (camera1, model1, args1) =>
                             {
-                                if (args1.PropertyName == nameof(camera1.CaptureInterval))
+                                if (args1.PropertyName == nameof(camera1.CaptureInterval) && model1._selectionSynchService.SelectedCamera == camera1)
                                 {
                                     model1.UpdateCaptureInterval(camera1);
                                 }
@@ -389,7 +392,7 @@ namespace brameRen.Settings.ViewModels
                     {
                         _lastRemovedCameraSerial = systemPreferencesViewModel.Camera.CameraSerial;
                     }
-                    item.TryDeactivate(true);
+                    ScreenExtensions.TryDeactivateAsync(item, true);
                 }
             }
 
@@ -449,7 +452,7 @@ namespace brameRen.Settings.ViewModels
         private void ActivateCamera(ISystemPreferencesViewModel cameraViewModel)
         {
             DebugWriteCamera(nameof(ActivateCamera), cameraViewModel);
-            Debug.WriteLine($"{nameof(ActivateCamera)} {cameraViewModel?.CameraName}");
+            Debug.WriteLine($"{nameof(ActivateCamera)} {cameraViewModel?.DisplayName}");
             ActiveCamera = cameraViewModel;
         }
 
@@ -484,11 +487,11 @@ namespace brameRen.Settings.ViewModels
 
             if (oldItem != null)
             {
-                oldItem.TryDeactivate(false);
+                ScreenExtensions.TryDeactivateAsync(oldItem, false);
             }
             if (newItem != null)
             {
-                newItem.TryActivate();
+                ScreenExtensions.TryActivateAsync(newItem);
             }
 
             var cameraSettingsViewModel = newItem as CameraSettingsViewModel;
@@ -506,9 +509,9 @@ namespace brameRen.Settings.ViewModels
 
         #region Overrides
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             // Replays the existing items as an Add so the initial active camera is chosen by the
             // same rules that apply to later additions.
@@ -523,19 +526,19 @@ namespace brameRen.Settings.ViewModels
             HasPendingImages = PropertyProxy.Create(_processingService, s => s.HasPendingImages);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
-            GPSData.TryActivate();
-            CaptureMode.TryActivate();
+            await ScreenExtensions.TryActivateAsync(GPSData);
+            await ScreenExtensions.TryActivateAsync(CaptureMode);
 
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            GPSData.TryDeactivate(close);
-            CaptureMode.TryDeactivate(close);
+            await ScreenExtensions.TryDeactivateAsync(GPSData, close);
+            await ScreenExtensions.TryDeactivateAsync(CaptureMode, close);
 
             // Closing unhooks and disposes the collection and clears the cached list, so a
             // reopened screen builds a fresh collection.
@@ -548,7 +551,7 @@ namespace brameRen.Settings.ViewModels
                 _cameras = null;
             }
 
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         #endregion

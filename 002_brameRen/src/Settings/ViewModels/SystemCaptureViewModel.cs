@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -52,10 +53,6 @@ namespace brameRen.Settings.ViewModels
             _appCore = appCore;
             _themesManager = themesManager;
 
-            // This resolves IThemesManager from the ambient UI services and is used only as a
-            // binding target below.
-            var localizationService = UIServicesContext.Current.GetService<IThemesManager>();
-
             //Font
             _fontSizeRawThemes = new CollectionPresenter<ICustomTheme>(
                 FontThemeHelper.Themes,
@@ -72,6 +69,17 @@ namespace brameRen.Settings.ViewModels
             // waiting for a selection change.
             WeakEventHandler.CurrentChanged<ICollectionView, SystemCaptureViewModel>(_fontSizeRawThemes.NativeView, this, OnFontSizeChanged);
             OnFontSizeChanged(_fontSizeRawThemes.NativeView, this, EventArgs.Empty);
+            BindPreferences();
+        }
+
+        /// <summary>
+        /// Runs in the constructor, and again when a closed screen is reopened.
+        /// </summary>
+        private void BindPreferences()
+        {
+            // This resolves IThemesManager from the ambient UI services and is used only as a
+            // binding target below.
+            var localizationService = UIServicesContext.Current.GetService<IThemesManager>();
 
             // Bindings are gathered in a local list and assigned in finally, so whatever bound
             // before an exception is still disposed when the screen closes.
@@ -84,6 +92,7 @@ namespace brameRen.Settings.ViewModels
                 // Binds the properties whose target type is this class itself (font size, GPS leap
                 // seconds, camera coupling).
                 tempList.Add(AppPreferences.BindProperties(this, this)); // binds new preferences
+                IsErrorLogEnabled = PropertyProxy.Create(this, s => s.IsErrorLogEnabledRaw);
             }
             catch (Exception)
             {
@@ -94,9 +103,9 @@ namespace brameRen.Settings.ViewModels
             }
         }
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             // IsOpenCLCalulating is created here rather than in the constructor, so it is still
             // null while the constructor binds preferences and stays null until the screen first
@@ -106,15 +115,20 @@ namespace brameRen.Settings.ViewModels
 
         #region Conductor overrides
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
+            if (_boundPropertyDestroyers == null)
+            {
+                BindPreferences();
+                Refresh();
+            }
             // Subscribes on every activation, and OnDeactivate always unsubscribes. This keeps the
             // CurrentTheme notification balanced across repeated activate and deactivate cycles.
             _themesManager.NotifyOn("CurrentTheme", CurrentThemeChanged);
 
-            CaptureMode.TryActivate();
-            CameraCouping.TryActivate();
+            await ScreenExtensions.TryActivateAsync(CaptureMode);
+            await ScreenExtensions.TryActivateAsync(CameraCouping);
         }
 
         private void CurrentThemeChanged(object arg1, object arg2)
@@ -122,7 +136,7 @@ namespace brameRen.Settings.ViewModels
             NotifyOfPropertyChange(() => CurrentTheme);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             _themesManager.UnNotifyOn("CurrentTheme");
 
@@ -138,10 +152,10 @@ namespace brameRen.Settings.ViewModels
 
             // Child screens are deactivated before base.OnDeactivate, which mirrors the activation
             // order.
-            CaptureMode.TryDeactivate(close);
-            CameraCouping.TryDeactivate(close);
+            await ScreenExtensions.TryDeactivateAsync(CaptureMode, close);
+            await ScreenExtensions.TryDeactivateAsync(CameraCouping, close);
 
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         #endregion
@@ -428,12 +442,32 @@ namespace brameRen.Settings.ViewModels
 
         #region ErrorLog Property
 
+        private const string ErrorLogKey = "brameRen.Screens.Settings.ViewModels.SetupViewModel.IsErrorLogEnabled";
+
+        /// <summary>
+        /// Each camera takes this preference as it connects (AppCore). No camera is this page's
+        /// storage, so the proxy goes through IsErrorLogEnabledRaw.
+        /// </summary>
         [PrefsProperty(
-            "brameRen.Screens.Settings.ViewModels.SetupViewModel.IsErrorLogEnabled",
+            ErrorLogKey,
             typeof (ICameraPropertyProvider),
             "IsErrorLogEnabled",
             DefaultPreferenceValue = "False")]
         public PropertyProxy<bool> IsErrorLogEnabled { get; private set; }
+
+        /// <summary>
+        /// Writes the preference and the cameras connected now.
+        /// </summary>
+        public bool IsErrorLogEnabledRaw
+        {
+            get => bool.TryParse(Properties.Settings.Default.System[ErrorLogKey, "False"], out var on) && on;
+            set
+            {
+                Properties.Settings.Default.System[ErrorLogKey] = value.ToString();
+                foreach (var camera in _appCore.Cameras) camera.IsErrorLogEnabled = value;
+                NotifyOfPropertyChange();
+            }
+        }
         #endregion
 
         #region DeviatePoint Property

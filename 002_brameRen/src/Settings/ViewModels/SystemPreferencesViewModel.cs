@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Threading.Tasks;
+using System.Threading;
 using Caliburn.Micro;
 using brameRen.Common.Utils;
 using brameRen.Client.Common.Interfaces;
@@ -47,23 +49,23 @@ namespace brameRen.Settings.ViewModels
         /// Pages are added in display order: capture first, then about. OnActivate relies on this
         /// order to pick the capture page.
         /// </summary>
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
             Items.Add(SettingsCapture);
 			Items.Add(SettingsAbout);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             // Only the first activation selects a page, so the user's last page is kept on later
             // activations.
             if (ActiveItem == null)
             {
-                // This calls the conductor's ActivateItem(IScreen) overload, not the private
-                // parameterless method.
-                ActivateItem(Items.FirstOrDefault());
+                // This calls the conductor's ActivateItemAsync(IScreen), not the private
+                // parameterless ActivateItem.
+                await ActivateItemAsync(Items.FirstOrDefault(), cancellationToken);
             }
         }
 

@@ -24,7 +24,7 @@ namespace brameRen.Settings.ViewModels
             get
             {
                 // TryDeactivate(true) closes the screen, which dismisses the popup that hosts it.
-                return _closeCommand ?? (_closeCommand = ActionCommand.Do(() => { this.TryDeactivate(true); }));
+                return _closeCommand ?? (_closeCommand = ActionCommand.Do(() => { ScreenExtensions.TryDeactivateAsync(this, true); }));
             }
         }
     }

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace brameRen.License.Views
+{
+    public partial class LicenseView : UserControl
+    {
+        public LicenseView()
+        {
+            InitializeComponent();
+        }
+    }
+}
