@@ -30,8 +30,6 @@ namespace brameRen.Settings.ViewModels
         }
 
         public override string DisplayName => "HDMI";
-
-        public override bool IsEnabled => PropertyProvider?.HdmiLayout.IsAvailable ?? false;
     }
 
     /// <summary>

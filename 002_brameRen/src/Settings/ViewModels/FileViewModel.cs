@@ -247,8 +247,8 @@ namespace brameRen.Settings.ViewModels
         /// <summary>
         /// Turns the host and local storage modes into one list entry. Checks run in order and the
         /// first match wins: host IfPresent/Enable with local Disable gives HOST; local
-        /// IfPresent/Enable with host Disable gives LOCAL; both Enable gives BOTH. Anything else, including
-        /// either side disabled or null, gives AUTO.
+        /// IfPresent/Enable with host Disable gives LOCAL; both Enable gives BOTH. Anything
+        /// else, including either side not IsEnabled or null, gives AUTO.
         /// </summary>
         private void CameraStoragePropertiesChanged()
         {
