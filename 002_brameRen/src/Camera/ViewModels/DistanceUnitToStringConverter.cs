@@ -10,7 +10,7 @@ using brameRen.Common.Contracts;
 namespace brameRen.Camera.ViewModels
 {
 	/// <summary>
-	/// Turns a distance unit into its label. Inches get an empty label.
+	/// Turns a distance unit into its label. Unknown gets an empty label.
 	/// </summary>
 	public sealed class DistanceUnitToStringConverter : IValueConverter
 	{
@@ -18,11 +18,11 @@ namespace brameRen.Camera.ViewModels
 		{
 			switch ((DistanceUnits)(value))
 			{
-				case DistanceUnits.Inches:
+				case DistanceUnits.Unknown:
 					return string.Empty;
 				case DistanceUnits.Meters:
 					return "m";
-				case DistanceUnits.Feet:
+				case DistanceUnits.Miles:
 					return "M";
 			}
 

@@ -120,7 +120,7 @@ namespace brameRen.Camera.ViewModels
             {
                 CurrentTrack = 360;
                 CurrentDeviation = 0;
-                DistanceUnits = DistanceUnits.NauticalMiles;
+                DistanceUnits = DistanceUnits.Miles;
                 return;
             }
 

@@ -1,5 +1,7 @@
 using System;
 using System.Linq.Expressions;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using Caliburn.Micro;
 using LogoFX.Client.Mvvm.ViewModel.Extensions;
@@ -151,24 +153,24 @@ namespace brameRen.Client.Common.ViewModels
         {
 
             // Simple controls apply when the vertical responsive status is at or below Minimal1.
-            IsControlsInSimpleView = _layoutAgent.VerticalResponsiveStatus <= MonitorResolutionType.Minimal1;
+            IsControlsInSimpleView = _layoutAgent.VerticalResponsiveStatus <= ResponsiveModeEnum.Minimal1;
         }
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
             // The layout handler is attached here and detached only when the screen closes, so a
             // plain deactivation keeps it subscribed.
             _layoutAgent.LayoutChanged += LayoutAgentOnLayoutChanged;
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             if (close)
             {
                 _layoutAgent.LayoutChanged -= LayoutAgentOnLayoutChanged;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
         #endregion
     }

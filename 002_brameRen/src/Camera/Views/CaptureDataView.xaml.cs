@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace brameRen.Camera.Views
+{
+    public partial class CaptureDataView : UserControl
+    {
+        public CaptureDataView()
+        {
+            InitializeComponent();
+        }
+    }
+}

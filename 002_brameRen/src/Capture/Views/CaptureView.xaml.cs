@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace brameRen.Capture.Views
+{
+    public partial class CaptureView : UserControl
+    {
+        public CaptureView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace brameRen.Capture.Views
+{
+    public partial class OnlineCaptureView : UserControl
+    {
+        public OnlineCaptureView()
+        {
+            InitializeComponent();
+        }
+    }
+}

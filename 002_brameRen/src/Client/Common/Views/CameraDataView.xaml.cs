@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace brameRen.Client.Common.Views
+{
+    public partial class CameraDataView : UserControl
+    {
+        public CameraDataView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace brameRen.ControlPanel.Views
+{
+    public partial class GpsDataView : UserControl
+    {
+        public GpsDataView()
+        {
+            InitializeComponent();
+        }
+    }
+}
