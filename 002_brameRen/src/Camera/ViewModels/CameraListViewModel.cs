@@ -14,6 +14,8 @@ using LogoFX.Client.Mvvm.ViewModel.Services;
 using LogoFX.Core;
 using System;
 using System.Collections.Specialized;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Data;
 
 namespace brameRen.Camera.ViewModels
@@ -311,13 +313,14 @@ namespace brameRen.Camera.ViewModels
                 .ForEach(item =>
                 {
                     item.PropertyChanged -= CameraOnPropertyChanged;
-                    item.Deactivate(true);
-                    // SelectedCamera is dereferenced here, so removals assume a camera is already
-                    // selected.
-                    if (SelectedCamera.Equals(item))
+                    // The selection leaves a removed tile before it closes, so the closed tile
+                    // never builds a new image when it is unselected.
+                    if (Equals(SelectedCamera, item))
                     {
                         selectionFlag = true;
+                        SelectedCamera = null;
                     }
+                    item.DeactivateAsync(true);
                 });
 
 
@@ -326,7 +329,7 @@ namespace brameRen.Camera.ViewModels
                 .ForEach(item =>
                 {
                     item.PropertyChanged += CameraOnPropertyChanged;
-                    item.TryActivate();
+                    ScreenExtensions.TryActivateAsync(item);
                 });
 
             // The count is taken from the sorted view after adds and removes are applied, and
@@ -363,9 +366,9 @@ namespace brameRen.Camera.ViewModels
             LayoutLogic(_layoutLogicData);
         }
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             // Seeds the count before any collection change arrives; reading Cameras here also
             // builds the wrapped collection.
@@ -375,17 +378,17 @@ namespace brameRen.Camera.ViewModels
             _layoutAgent.LayoutChanged += LayoutAgentOnLayoutChanged;
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
-            LineDeviation.TryActivate();
+            await ScreenExtensions.TryActivateAsync(LineDeviation);
 
             if (_cameraCollection != null)
             {
                 foreach (var item in _cameraCollection)
                 {
-                    item.TryActivate();
+                    await ScreenExtensions.TryActivateAsync(item);
                 }
             }
         }
@@ -394,9 +397,9 @@ namespace brameRen.Camera.ViewModels
         /// Layout and collection handlers are detached only on close, so deactivating without
         /// closing keeps the grid tracking changes.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            LineDeviation.TryDeactivate(close);
+            await ScreenExtensions.TryDeactivateAsync(LineDeviation, close);
             if (close)
             {
                 _layoutAgent.LayoutChanged -= LayoutAgentOnLayoutChanged;
@@ -406,7 +409,7 @@ namespace brameRen.Camera.ViewModels
             {
                 foreach (var item in _cameraCollection)
                 {
-                    item.TryDeactivate(close);
+                    await ScreenExtensions.TryDeactivateAsync(item, close);
                 }
             }
 
@@ -424,7 +427,7 @@ namespace brameRen.Camera.ViewModels
                 disposable?.Dispose();
             }
 
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         private void LayoutLogic(LayoutLogicData layoutLogicData)

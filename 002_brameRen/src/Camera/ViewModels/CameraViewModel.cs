@@ -4,6 +4,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -24,6 +26,7 @@ using LogoFX.Client.Mvvm.Commanding;
 using LogoFX.Client.Mvvm.ViewModel.Contracts;
 using LogoFX.Client.Mvvm.ViewModel.Services;
 using brameRen.Client.Common.Models;
+using brameRen.Client.Common.ViewModels;
 using brameRen.Common.Model;
 
 namespace brameRen.Camera.ViewModels
@@ -424,19 +427,19 @@ namespace brameRen.Camera.ViewModels
 
         #region ViewModelBase
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
-            Image.TryActivate();
+            await base.OnActivateAsync(cancellationToken);
+            await ScreenExtensions.TryActivateAsync(Image);
         }
 
         /// <summary>
         /// On close, subscriptions are removed in the reverse of the order used in OnInitialize.
         /// The image is deactivated first, while it still exists, before ResetImage disposes it.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            Image.TryDeactivate(close);
+            await ScreenExtensions.TryDeactivateAsync(Image, close);
 
             if (close)
             {
@@ -447,12 +450,12 @@ namespace brameRen.Camera.ViewModels
                 _layoutAgent.LayoutChanged -= LayoutAgentOnLayoutChanged;
             }
 
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
             Camera.Events += CameraOnEvents;
             // These proxies are created here rather than in the constructor, so they stay null
             // until the screen is initialized.
@@ -480,16 +483,16 @@ namespace brameRen.Camera.ViewModels
         {
             switch (cameraEventArgs.Reason)
             {
-                case CameraEventArgs.EventType.GenericCameraEvent:
-                    // Only GenericCameraEvent raises a box; other event types are ignored.
+                case CameraEventArgs.EventType.MissingImageId:
+                    // Only MissingImageId raises a box; other event types are ignored.
                     if (_isMessagePresenting[cameraEventArgs.Reason])
                     {
                         return;
                     }
                     
-                    // Any unit type other than BACK_RIGHT, including unknown ones, is reported as
+                    // Any unit type other than PhysicalRight, including unknown ones, is reported as
                     // the left back.
-                    var backName = cameraEventArgs.CamData.CameraType == CameraEventArgs.UnitType.BACK_RIGHT
+                    var backName = cameraEventArgs.CamData.CameraType == CameraEventArgs.UnitType.PhysicalRight
                         ? "RIGHT"
                         : "LEFT";
                     var messageText = Environment.NewLine

@@ -1,14 +1,16 @@
 using System.Collections;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Caliburn.Micro;
 using brameRen.Client.Common.DataServices;
 using brameRen.Client.Common.Interfaces;
 using brameRen.Client.Common.Models;
 using brameRen.Client.Common.UIServices;
+using brameRen.Client.Common.ViewModels;
 using brameRen.Common;
 using brameRen.Common.Capturing;
-using brameRen.Common.Context;
 using brameRen.Common.Core;
 using brameRen.Common.Model;
 using brameRen.Common.Processing;
@@ -61,9 +63,9 @@ namespace brameRen.Camera.ViewModels
                 {
                     return;
                 }
-                _activeCamera?.TryDeactivate(false);
+                ScreenExtensions.TryDeactivateAsync(_activeCamera, false);
                 _activeCamera = value;
-                _activeCamera?.TryActivate();
+                ScreenExtensions.TryActivateAsync(_activeCamera);
                 NotifyOfPropertyChange(() => ActiveCamera);
             }
         }
@@ -98,7 +100,7 @@ namespace brameRen.Camera.ViewModels
         private IEnumerable CreateCameras()
         {
             var result = new WrappingCollection
-                             { FactoryMethod = i => new CameraDataViewModel(new CameraData((ICameraData)(i as ICameraPropertyProvider))) };
+                             { FactoryMethod = i => new CameraDataViewModel(new CameraData((brameRen.Common.Capturing.ICameraData)(i as ICameraPropertyProvider))) };
 
             // Held weakly so the collection does not keep this screen alive.
             result.CollectionChanged += WeakDelegate.From(new NotifyCollectionChangedEventHandler(CamerasOnCollectionChanged));
@@ -111,15 +113,16 @@ namespace brameRen.Camera.ViewModels
         {
             var old = args.OldItems;
             // Removed cameras are closed (TryDeactivate(true)), not just deactivated.
-            old?.OfType<CameraDataViewModel>().ForEach(item => item.TryDeactivate(true));
+            old?.OfType<CameraDataViewModel>().ForEach(item => item.DeactivateAsync(true));
                 // strictly to release associated resources
             var items = args.NewItems;
-            // Only the first camera added while none is active becomes active; later additions
-            // leave the current choice alone.
+            // The selected camera's data becomes active (the first camera's while none is
+            // selected); later additions leave the current choice alone.
+            var selected = _selectionSynchService.SelectedCamera;
             items?.OfType<CameraDataViewModel>().ForEach(
                 item =>
                     {
-                        if (ActiveCamera == null)
+                        if (ActiveCamera == null && (selected == null || item.Model.Id == selected.GetHashCode()))
                         {
                             ActiveCamera = item;
                         }
@@ -150,27 +153,27 @@ namespace brameRen.Camera.ViewModels
         /// The selection subscription is made here and removed only when the screen closes, so
         /// plain deactivation keeps following the selection.
         /// </summary>
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             _selectionSynchService.PropertyChanged += SelectionSynchServiceOnPropertyChanged;
             FormattedContext = "AutoExposureVertical2";
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            ProcessingData.TryActivate();
+            await ScreenExtensions.TryActivateAsync(ProcessingData);
 
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             if (close)
             {
                 _selectionSynchService.PropertyChanged -= SelectionSynchServiceOnPropertyChanged;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
     }
 }

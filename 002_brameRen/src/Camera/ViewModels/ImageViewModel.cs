@@ -16,6 +16,7 @@ using brameRen.Client.Common.LayoutManagers;
 using brameRen.Client.Common.Models;
 using brameRen.Client.Common.Notifications;
 using brameRen.Client.Common.UIServices;
+using brameRen.Client.Common.ViewModels;
 using brameRen.Client.Shared.Controls.Zoomer;
 using brameRen.Common.Capturing;
 using brameRen.Common.Contracts;
@@ -250,25 +251,25 @@ namespace brameRen.Camera.ViewModels
 		    FocusDistanceUnits = appCore.FocusDistanceUnits;
 
             // Trigger notifications on property change
-		    _camera.Target?.FocusDriveDistanceTarget.WeakPropertyChanged(this, (@this, o, arg3) =>
+		    _camera.Target?.FocusDriveDistanceTarget.WeakPropertyChanged(this, (o, @this, arg3) =>
 		    {
 		        @this.NotifyOfPropertyChange("FocusDriveDistanceTargetMin");
 		    });
-            _camera.Target?.FocusDriveEncoderTarget.WeakPropertyChanged(this, (@this, o, arg3) =>
+            _camera.Target?.FocusDriveEncoderTarget.WeakPropertyChanged(this, (o, @this, arg3) =>
             {
                 @this.NotifyOfPropertyChange("FocusDriveDistanceTargetMin");
                 @this.NotifyOfPropertyChange("FocusDriveDistanceTargetMax");
                 @this.NotifyOfPropertyChange("FocusDistanceTarget");
             });
 
-            _camera.Target?.FocusDistance.WeakPropertyChanged(this, (@this, o, arg3) =>
+            _camera.Target?.FocusDistance.WeakPropertyChanged(this, (o, @this, arg3) =>
             {
                 @this.NotifyOfPropertyChange("FocusDriveDistanceTargetMax");
                 @this.NotifyOfPropertyChange("FocusDriveDistanceTargetMin");
                 @this.NotifyOfPropertyChange("FocusDistance");
                 @this.NotifyOfPropertyChange("FocusDistanceTarget");
             });
-            _camera.Target?.FocusEncoder.WeakPropertyChanged(this, (@this, o, arg3) =>
+            _camera.Target?.FocusEncoder.WeakPropertyChanged(this, (o, @this, arg3) =>
             {
                 @this.NotifyOfPropertyChange("FocusDriveDistanceTargetMax");
                 @this.NotifyOfPropertyChange("FocusDriveDistanceTargetMin");
@@ -373,7 +374,7 @@ namespace brameRen.Camera.ViewModels
 
 	    private ILayoutAgent _layoutAgent;
 
-	    public ImageViewModel(IXCamera camera, Client.Common.UIServices.brameRen.Client.Common.UIServices.IProcessingService processingService, ICaptureModeAgent captureModeAgent, IDataService dataService, IAppCore appCore)
+	    public ImageViewModel(IXCamera camera, IProcessingService processingService, ICaptureModeAgent captureModeAgent, IDataService dataService, IAppCore appCore)
 			: base(new ActiveImage(camera))
 		{
 			_captureModeAgent = captureModeAgent;
@@ -540,14 +541,14 @@ namespace brameRen.Camera.ViewModels
 				{
 					// The old info view model is deactivated before the new one is stored and
 					// activated, so only one is ever active.
-					_imageInfoViewModel.TryDeactivate(true);
+					ScreenExtensions.TryDeactivateAsync(_imageInfoViewModel, true);
 				}
 				_imageInfoViewModel = value;
 				NotifyOfPropertyChange(() => ImageInfo);
 
 				if (_imageInfoViewModel != null)
 				{
-					_imageInfoViewModel.TryActivate();
+					ScreenExtensions.TryActivateAsync(_imageInfoViewModel);
 				}
 
 				// The zoomer depends on ImageInfo being present, so its availability is re-raised.

@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Caliburn.Micro;
@@ -9,7 +11,6 @@ using brameRen.Client.Common.Models;
 using brameRen.Client.Common.UIServices;
 using brameRen.Client.Shared.Controls;
 using brameRen.Common;
-using brameRen.Common.Context;
 using brameRen.Common.Core;
 using brameRen.Common.Model;
 using brameRen.Common.Processing;
@@ -138,7 +139,7 @@ namespace brameRen.Camera.ViewModels
         /// Proxies are built here rather than in the constructor, so they stay null until the
         /// screen initializes.
         /// </summary>
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             TotalCapturesSavedCount = brameRen.Common.Utils.PropertyProxy.Create(_appCore, inst => inst.TotalCapturesSavedCount);
             TotalCapturesFailedCount = brameRen.Common.Utils.PropertyProxy.Create(_appCore, inst => inst.TotalCapturesFailedCount);
@@ -164,28 +165,28 @@ namespace brameRen.Camera.ViewModels
             brameRen.Common.Utils.WeakEventHandler.CollectionChanged(_dataService.CamerasNotification, this, (cams, a, arg3) => a.IsBlinking = a._dataService.CameraCount == 0);
             IsBlinking = _dataService.CameraCount == 0;
 
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
         }
 
         /// <summary>
         /// Subscriptions follow activation; OnDeactivate removes them from the same model list.
         /// </summary>
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             foreach (var offlineProcessingModel in _dataModelsFactory.OfflineProcessingModels)
             {
                 offlineProcessingModel.PropertyChanged += OnOfflineProcessingModelOnPropertyChanged;
             }
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             foreach (var offlineProcessingModel in _dataModelsFactory.OfflineProcessingModels)
             {
                 offlineProcessingModel.PropertyChanged -= OnOfflineProcessingModelOnPropertyChanged;
             }
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
 
         /// <summary>
@@ -200,10 +201,10 @@ namespace brameRen.Camera.ViewModels
 
             var savingStatus = appCore.SavingStatus;
             @this.IsSavingWarning = savingStatus.Rate != SavingToCaptureRate.Normal;
-            // The dialog is shown only on a change into WillFail straight from Normal or Delayed
-            // and only while no earlier dialog is open, so staying in WillFail or passing through
+            // The dialog is shown only on a change into Slow straight from Normal or Delayed
+            // and only while no earlier dialog is open, so staying in Slow or passing through
             // Critical does not show it again.
-            var notNormalStatusShowing = !@this._savingStatusDialogShowing && savingStatus.Rate == SavingToCaptureRate.WillFail && @this._savingStatusWasNormal;
+            var notNormalStatusShowing = !@this._savingStatusDialogShowing && savingStatus.Rate == SavingToCaptureRate.Slow && @this._savingStatusWasNormal;
             @this._savingStatusWasNormal = savingStatus.Rate == SavingToCaptureRate.Normal || savingStatus.Rate == SavingToCaptureRate.Delayed;
             if (notNormalStatusShowing)
             {
