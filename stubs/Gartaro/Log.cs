@@ -20,6 +20,7 @@ namespace GARTARO.C1.Framework
         // The second naming the code uses: Log.Levels.Error, Log.Tags.View.
         public static class Levels { public const TraceLevel Error = TraceLevel.Error; }
         public static class Tags { public const TraceTag View = TraceTag.View; }
+        public const TraceTag defaultTag = TraceTag.Default;
 
         private static readonly object FileLock = new object();
         private static string _logFile;
@@ -81,6 +82,12 @@ namespace GARTARO.C1.Framework
                 catch (IOException) { }
             }
         }
+    }
+
+    // The component tags the camera code logs under.
+    public static class LogComponent
+    {
+        public const Log.TraceTag Camera = Log.TraceTag.Capture;
     }
 
     // Tags of the engine's processing run.

@@ -10,9 +10,9 @@ namespace brameRen.Common.Capturing
     using Common.Core;
     using Common.Utils;
     using GARTARO.C1.Framework;
-    using P1.CaptureCore;
-    using PropertyId = P1.CaptureCore.EnumIxdeVikCameraPropertyId;
-    using PropertyEntry = System.Tuple<P1.CaptureCore.EnumIxdeVikCameraPropertyId, P1.CaptureCore.EnumIxdeVikCameraPropertyId, P1.CaptureCore.EnumCameraPropertyId, string>;
+    using global::P1.CaptureCore;
+    using PropertyId = global::P1.CaptureCore.EnumIxdeVikCameraPropertyId;
+    using PropertyEntry = System.Tuple<global::P1.CaptureCore.EnumIxdeVikCameraPropertyId, global::P1.CaptureCore.EnumIxdeVikCameraPropertyId, global::P1.CaptureCore.EnumCameraPropertyId, string>;
 
     /// <summary>
     /// Keeps the camera's auto exposure state. Items holds ISO, aperture and shutter, and its order

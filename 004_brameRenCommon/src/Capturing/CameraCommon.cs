@@ -101,7 +101,7 @@ namespace brameRen.Common.Capturing
         /// Prefers the image line number, then the number in line, then the object Id. Each
         /// property fetched is disposed.
         /// </summary>
-        public static uint GetCaptureNumber(P1.CaptureCore.ICaptureObject img)
+        public static uint GetCaptureNumber(global::P1.CaptureCore.ICaptureObject img)
         {
             uint id;
             using (var pt = img.GetProperty((uint) CameraManager.EnumObjectPropertyId.IMAGE_LINE_NUMBER))

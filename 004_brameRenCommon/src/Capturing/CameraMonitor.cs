@@ -198,7 +198,7 @@ namespace brameRen.Common.Capturing
 		/// <summary>
 		/// Held weakly so that the monitor does not keep the camera alive.
 		/// </summary>
-		private readonly WeakReference<Camera> _camera;
+		private readonly LogoFX.Core.WeakReference<Camera> _camera;
 
 		protected virtual void RaiseFailedEvent(ImageInfo data, EventHandler<CameraFailureEventArgs> eventHandler)
 		{
@@ -215,7 +215,7 @@ namespace brameRen.Common.Capturing
 			if (camera == null)
 				throw new ArgumentNullException("camera");
 			{
-				_camera = WeakReference<Camera>.Create(camera);
+				_camera = LogoFX.Core.WeakReference<Camera>.Create(camera);
 
 				_name = string.Format("Monitor of {0} S/N {1}", camera.CameraName, camera.CameraSerial);
 
@@ -250,7 +250,7 @@ namespace brameRen.Common.Capturing
 				// If capture was disabled at connect time, the first change only brings the flag
 				// up to date. Only later true/false edges are treated as capture steps.
 				var onConnectCaptureEnabledPassed = camera.CaptureEnabled.Value;
-				camera.CaptureEnabled.PropertyChanged(this, (property, a, args) =>
+				WeakEventHandler.PropertyChanged(camera.CaptureEnabled, this, (property, a, args) =>
 				{
 					if (args.PropertyName != nameof(camera.CaptureEnabled.Value))
 						return;

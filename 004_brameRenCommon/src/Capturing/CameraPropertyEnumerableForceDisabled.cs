@@ -1,5 +1,5 @@
 using brameRen.Common.Core;
-using brameRen.Common.Core.HackedCaptureCoreProperties;
+using static brameRen.Common.Core.HackedCaptureCoreProperties;
 using P1.CaptureCore;
 
 namespace brameRen.Common.Capturing
@@ -13,8 +13,7 @@ namespace brameRen.Common.Capturing
         public CameraPropertyEnumerableForceDisabled(EnumIxdeVikCameraPropertyId property, IXCameraPropertyProvider camera, string valueStringFormat = null, int offValue = -1)
             : base(property, camera, valueStringFormat, offValue)
         {
-            // Runs after the base constructor, so any availability the base derived is overwritten
-            // with false.
+            // The overrides below keep both flags false whatever later observer callbacks set.
             IsAvailable = false;
         }
 
@@ -29,6 +28,10 @@ namespace brameRen.Common.Capturing
         {
             IsAvailable = false;
         }
+
+        public override bool IsEnabled => false;
+
+        public override bool IsAvailable => false;
     }
 
     /// <summary>
@@ -54,12 +57,15 @@ namespace brameRen.Common.Capturing
         {
             IsAvailable = false;
         }
+
+        public override bool IsEnabled => false;
+
+        public override bool IsAvailable => false;
     }
 
     /// <summary>
-    /// Hides IsEnabled, IsAvailable and Value with "new", so the false values and exceptions apply
-    /// only when accessed through this type; access through the base type or an interface reaches
-    /// the base members.
+    /// IsEnabled and IsAvailable are overridden, so they read false through any type. Value is hidden
+    /// with "new": its exception applies only when accessed through this type.
     /// </summary>
     internal class BindingCameraPropertyForceDisabled<TValue> : BindingCameraProperty<TValue>
     {
@@ -83,12 +89,12 @@ namespace brameRen.Common.Capturing
         {
         }
 
-        public new bool IsEnabled
+        public override bool IsEnabled
         {
             get { return false; }
         }
 
-        public new bool IsAvailable
+        public override bool IsAvailable
         {
             get { return false; }
         }

@@ -32,7 +32,6 @@ using brameRen.Common.Utils;
 using LogoFX.Client.Mvvm.Model.Contracts;
 using LogoFX.Core;
 using Newtonsoft.Json;
-using P1.AppCore;
 using GARTARO.C1.Common;
 using GARTARO.C1.Framework;
 using P1.COPE.Core;
@@ -421,7 +420,7 @@ namespace brameRen.Common.Core
 			_focusDistanceUnits =
 				new CollectionPresenter<FocusDistanceUnits>(
 					Enum.GetValues(typeof(FocusDistanceUnits)).OfType<FocusDistanceUnits>(),
-					u => u == brameRen.Common.Contracts.FocusDistanceUnits.MotorSteps ? "Motor Steps" : u.ToString());
+					u => u == brameRen.Common.Contracts.FocusDistanceUnits.Steps ? "Motor Steps" : u.ToString());
 
 			ImageCoreProcessor.Factory.Initialize();
 			// ReSharper disable once AssignNullToNotNullAttribute
@@ -586,6 +585,10 @@ namespace brameRen.Common.Core
 			if (propertyChangedEventArgs.PropertyName.Equals(nameof(IXCamera.CanTakeBlackReference)))
 			{
 				CalculateIsAnyCameraCanTakeBlackReference();
+			}
+			if (propertyChangedEventArgs.PropertyName.Equals(nameof(IXCamera.IsLiveViewAvailable)))
+			{
+				CalculateIsLiveViewAvailable();
 			}
 		}
 
@@ -1190,7 +1193,7 @@ namespace brameRen.Common.Core
 			}
 		}
 
-		private Timer<LogoFX.Core.WeakReference<AppCore>> CreateHardwareTimer()
+		private Multimedia.Timer<LogoFX.Core.WeakReference<AppCore>> CreateHardwareTimer()
 		{
 			var timer = Timer.Create(LogoFX.Core.WeakReference<AppCore>.Create(this));
 			timer.Mode = TimerMode.Periodic;
@@ -1233,7 +1236,7 @@ namespace brameRen.Common.Core
 			return timer;
 		}
 
-		private Timer<LogoFX.Core.WeakReference<IXCamera>> CreateTimerForCamera(IXCamera camera)
+		private Multimedia.Timer<LogoFX.Core.WeakReference<IXCamera>> CreateTimerForCamera(IXCamera camera)
 		{
 			var cameraSerial = camera.CameraSerial;
 			var cameraName = camera.CameraName;
@@ -1901,13 +1904,13 @@ namespace brameRen.Common.Core
 		public Task RemoveRecipe(IProcessingRecipe p)
 		{
 			ProcessResipes.Remove(p);
-			return Task.Factory.StartNew(() => AppPreferences.RemoveRecipePerfsForSerials(_screensAssembly, p.Id));
+			return Task.Factory.StartNew(() => AppPreferences.RemoveRecipePerfsForSerials(_screensAssembly, new[] { p.Id }));
 		}
 
 		public Task RemoveCameraPropertyProvider(ICameraPropertyProvider p)
 		{
 			OfflineCameras.Remove(p);
-			return Task.Factory.StartNew(() => AppPreferences.RemoveCameraPerfsForSerials(_screensAssembly, p.CameraSerial));
+			return Task.Factory.StartNew(() => AppPreferences.RemoveCameraPerfsForSerials(_screensAssembly, new[] { p.CameraSerial }));
 		}
 
 		#endregion
@@ -2011,7 +2014,7 @@ namespace brameRen.Common.Core
 
 		private static readonly List<ModelId> MultiHeadModels = new List<ModelId>
         {
-            ModelId.MultiHeadCamera,
+            // No model id of 001 stands for a multi-head unit: its heads are told by their system serial.
         };
 
         internal static async Task InitializeAvailabilityAndStates(Commutator commutator, AppCore @this)

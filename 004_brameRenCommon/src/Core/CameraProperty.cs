@@ -215,7 +215,7 @@ namespace brameRen.Common.Core
 
         public string StringFormat { get; }
 
-        public bool IsEnabled
+        public virtual bool IsEnabled
         {
             get => this._cachedIsEnabled;
 
@@ -226,7 +226,7 @@ namespace brameRen.Common.Core
             }
         }
 
-        public bool IsAvailable
+        public virtual bool IsAvailable
         {
             get => this._cachedIsAvailable;
 

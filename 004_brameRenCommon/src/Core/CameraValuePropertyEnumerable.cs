@@ -1,9 +1,8 @@
 using P1.CaptureCore;
-using P1.CaptureCore.Cameras;
 using System;
 using System.Linq;
 using brameRen.Common.Capturing;
-using HackedCaptureCoreProperties;
+using static brameRen.Common.Core.HackedCaptureCoreProperties;
 
 namespace brameRen.Common.Core
 {

@@ -10,12 +10,7 @@ using brameRen.Common.Multimedia;
 using brameRen.Common.Processing;
 using brameRen.Utils;
 using brameRen.WebProtocol;
-using GARTARO.C1.Common.Communications;
-using P1.COPE.Core;
 using brameRen.Common.Utils;
-using P1.Utils.Configuration;
-using PrecomputedBandSupport;
-using PropertyId = brameRen.Common.Capturing.PropertyId;
 
 namespace brameRen.Common.Core
 {

@@ -1,5 +1,4 @@
 using System;
-using brameRen.Common.Configuration;
 
 namespace brameRen.Common.Core
 {

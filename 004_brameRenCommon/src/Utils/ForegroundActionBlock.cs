@@ -36,26 +36,40 @@ namespace brameRen.Common.Utils
         {
             var d = Dispatcher;
             if (d == null || d.CheckAccess()) action();
-            else d.Invoke(action);
+            else OnDispatcher(d, action);
         }
 
         public static T Invoke<T>(Func<T> func)
         {
             var d = Dispatcher;
-            return d == null || d.CheckAccess() ? func() : d.Invoke(func);
+            return d == null || d.CheckAccess() ? func() : OnDispatcher(d, func);
         }
 
         public static Task InvokeAsync(Action action)
         {
             var d = Dispatcher;
-            return d == null ? Task.Run(action) : d.InvokeAsync(action).Task;
+            return d == null ? Task.Run(action) : OnDispatcherAsync(d, action);
         }
 
         public static Task InvokeAsync(Func<Task> func)
         {
             var d = Dispatcher;
-            return d == null ? Task.Run(func) : d.InvokeAsync(func).Task.Unwrap();
+            return d == null ? Task.Run(func) : OnDispatcherAsync(d, func);
         }
+
+        // The dispatcher calls are kept apart so the methods above also compile where the
+        // dispatcher lacks them (Mono's WindowsBase) and no UI runs.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void OnDispatcher(Dispatcher d, Action action) => d.Invoke(action);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static T OnDispatcher<T>(Dispatcher d, Func<T> func) => d.Invoke(func);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Task OnDispatcherAsync(Dispatcher d, Action action) => d.InvokeAsync(action).Task;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Task OnDispatcherAsync(Dispatcher d, Func<Task> func) => d.InvokeAsync(func).Task.Unwrap();
 
         private static Dispatcher ApplicationDispatcher()
         {

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using brameRen.Common.Capturing;
+using brameRen.Common.Contracts;
+using P1.CaptureCore;
+using Xunit;
+
+namespace brameRen.Tests.Cameras
+{
+    public class CameraCaptureTests
+    {
+        static string NewFolder() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        [Fact]
+        public void ACaptureIsSavedIntoTheCaptureFolderAndCounted()
+        {
+            var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = NewFolder();
+
+            camera.Capture("First.IIQ").Wait(5000);
+
+            Assert.True(File.Exists(Path.Combine(camera.CaptureDirectory, "First.IIQ")));
+            Assert.Equal((1m, 1m, 0m, 0m), (camera.TakenImageCount, camera.SavedImageCount, camera.FailedImageCount, camera.PendingImageCount));
+        }
+
+        [Fact]
+        public void ACaptureWithNowhereToSaveCountsAsFailedAndIsNoLongerPending()
+        {
+            var camera = CameraPropertyTests.NewCamera();
+
+            Assert.ThrowsAny<Exception>(() => camera.Capture("Lost.IIQ").Wait(5000));
+
+            Assert.Equal((1m, 0m, 1m, 0m), (camera.TakenImageCount, camera.SavedImageCount, camera.FailedImageCount, camera.PendingImageCount));
+        }
+
+        [Fact]
+        public void TheProviderHandsOutACameraForEachConnectedCamera()
+        {
+            var core = new CaptureCore(new DeviceManager("serial=A1;system=S1;unit=L|serial=A2;system=S1;unit=R"));
+            var added = new List<Camera>();
+            core.CameraAddedEventHandler += c => added.Add((Camera)c);
+
+            Assert.True(core.Initialize());
+
+            added.Sort((a, b) => string.CompareOrdinal(a.CameraSerial, b.CameraSerial));
+            Assert.Equal(new[] { "A1", "A2" }, added.ConvertAll(c => c.CameraSerial));
+            Assert.Equal(new[] { "Left", "Right" }, added.ConvertAll(c => c.UnitType.ToString()));
+        }
+
+        [Fact]
+        public void TheHeadsOfAUnitCaptureTogetherAndCountAsOne()
+        {
+            var heads = new List<Camera>();
+            var core = new CaptureCore(new DeviceManager("serial=B2;system=S2;unit=R|serial=B1;system=S2;unit=L"));
+            core.CameraAddedEventHandler += c => heads.Add((Camera)c);
+            core.Initialize();
+            var unit = new MultiHeadCamera(heads);
+            Assert.True(unit.Initialize().Result);
+            unit.CaptureDirectory = NewFolder();
+            var saved = new CountdownEvent(2);
+            unit.PropertyDataChanged += (s, e) => { if (e.PropertyName == nameof(IXCamera.SavedImageCount)) saved.Signal(); };
+
+            Assert.True(unit.ShutterRelease());
+
+            Assert.True(saved.Wait(5000));
+            Assert.Equal(("S2", "B1", 2m), (unit.CameraSerial, unit.Left.CameraSerial, unit.SavedImageCount));
+        }
+    }
+}
