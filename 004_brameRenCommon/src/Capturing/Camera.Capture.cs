@@ -42,8 +42,11 @@ namespace brameRen.Common.Capturing
 
         public void SetLiveViewEnabled(bool newValue)
         {
-            if (_camera.SetLiveView(newValue))
-                OnPropertyChanged(nameof(IsLiveViewEnabled));
+            if (!_camera.SetLiveView(newValue))
+                return;
+            if (!newValue)
+                ActiveLiveViewImage = null;
+            OnPropertyChanged(nameof(IsLiveViewEnabled));
         }
 
         public void AddFlightPlanData(TakenImageData data) =>

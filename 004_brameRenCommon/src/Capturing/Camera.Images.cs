@@ -1,15 +1,26 @@
 namespace brameRen.Common.Capturing
 {
+    using System;
     using System.Drawing;
+    using System.IO;
+    using System.Runtime.CompilerServices;
     using System.Threading;
     using System.Threading.Tasks;
+    using Common.ImageCore;
+    using Common.Utils;
+    using GARTARO.C1.Common.ImageCore;
+    using GARTARO.C1.Framework;
+    using global::P1.COPE.Core;
     using global::P1.CaptureCore;
 
-    /// <summary>The images of a camera: the last capture and the live-view frames.</summary>
+    /// <summary>The images of a camera: the last capture, its metadata and the live-view frames.</summary>
     internal partial class Camera
     {
         private ICaptureImage _activeCaptureImage;
         private ILiveViewImage _activeLiveViewImage;
+        private CaptureImage _received;
+        private ICaptureImageProperties _receivedProperties;
+        private IBitmapEngine _liveBitmapEngine;
 
         public IImage ActiveImage => (IImage)ActiveLiveViewImage ?? ActiveCaptureImage;
 
@@ -40,26 +51,99 @@ namespace brameRen.Common.Capturing
                 SetCustomWhiteBalance(await image.PickWhiteBalance(point));
         }
 
-        public void ResetZoomedImage() => ActiveImage?.ResetZoomedImage();
+        public void ResetZoomedImage()
+        {
+            if (IsLiveViewEnabled)
+                _camera.LiveViewCrop = Rectangle.Empty;
+            ActiveImage?.ResetZoomedImage();
+        }
 
+        /// <summary>In live view the camera is asked for frames of the source part of the sensor.</summary>
         public void ProcessZoomedImageAsync(Rectangle source, Rectangle destination, out CancellationTokenSource cancellationToken)
         {
             cancellationToken = null;
+            if (IsLiveViewEnabled)
+                _camera.LiveViewCrop = source;
             ActiveImage?.ProcessZoomedImageAsync(source, destination, out cancellationToken);
+        }
+
+        /// <summary>The capture's metadata from its XMP, as known before the file is saved.</summary>
+        private ICaptureImageProperties PropertiesOf(global::P1.CaptureCore.ICaptureImage image) =>
+            CaptureImageProperties.CreateFromCaptureImageProperties(null, p =>
+            {
+                var xmp = new XmpHelper(image.Xmp);
+                p.CameraSerial = CameraSerial;
+                p.XmpMetadata = image.Xmp;
+                p.CaptureNumber = image.Id;
+                p.CameraTime = GetCameraTime();
+                try { p.GpsId = xmp.GpsEventId(); p.GpsDateTime = xmp.GpsTime(out var timescale); p.GpsTimescale = timescale; }
+                catch (FormatException) { }
+                using (var line = image.GetProperty((uint)CameraManager.EnumObjectPropertyId.IMAGE_LINE_NUMBER))
+                using (var number = image.GetProperty((uint)CameraManager.EnumObjectPropertyId.IMAGE_NUMBER_IN_LINE))
+                    (p.LineNumber, p.NumberInLine) = (line?.GetValueUInt32() ?? uint.MaxValue, number?.GetValueUInt32() ?? uint.MaxValue);
+            });
+
+        /// <summary>The saved file's metadata as the image engine reads it, with the flight-plan numbers of the capture.</summary>
+        private ICaptureImageProperties PropertiesOfFile(string path, ICaptureImageProperties received)
+        {
+            using (var settings = new SimpleImageSettings(path, ProcessingEngine.ImgCore, false))
+            {
+                var info = ImageInfo.Create(settings.Handle, path);
+                if (info == null)
+                    return received;
+                return CaptureImageProperties.CreateFromCaptureImageProperties(CaptureImageProperties.CreateFromImageInfo(info), p =>
+                {
+                    p.CameraSerial = p.CameraSerial ?? CameraSerial;
+                    (p.LineNumber, p.NumberInLine) = (received.LineNumber, received.NumberInLine);
+                });
+            }
         }
 
         private void OnImageReceived(CaptureEvent e)
         {
+            _receivedProperties = PropertiesOf(e.Image);
+            _received = null;
+            OnScreen(() => _received = CaptureImage.CreateFromImage(e.Image, _receivedProperties, e.Path, _afterDarkCalibration, null, true));
         }
 
+        /// <summary>EXIF/ID logs, the IXFlight event and the last capture.</summary>
         private void OnImageSaved(CaptureEvent e)
         {
+            var properties = _receivedProperties ?? PropertiesOf(e.Image);
+            try { properties = PropertiesOfFile(e.Path, properties); }
+            catch (Exception ex) { Log.LogException(Log.TraceLevel.Error, LogComponent.Camera, ex, $"{CameraSerial}: metadata of {e.Path} not read: "); }
+            AddFileToExifLog(e.Path, properties);
+            var image = _received;
+            LastSavedImageData = new SavedImageData { Path = e.Path, IsDarkCalibrated = _afterDarkCalibration, FstopExposureLevel = image?.FstopExposureLevel ?? 0 };
+            _afterDarkCalibration = false;
+            if (SystemSerial != null && properties.GpsId == 0)
+                RaiseCameraEvent(this, new CameraEventArgs(new CameraEventArgs.CameraData(PhysicalUnit)));
+            RaiseCameraEvent(this, new CameraEventArgs(new CameraEventArgs.ImageData(properties, Path.GetFileName(e.Path))));
+            if (image != null)
+                ActiveCaptureImage = image;
         }
 
-        private void OnLiveViewImage(global::P1.CaptureCore.ILiveViewImage image)
+        private void OnLiveViewImage(global::P1.CaptureCore.ILiveViewImage frame) => OnScreen(() =>
         {
-        }
+            var live = LiveViewImage.CreateFromImage(frame, _liveBitmapEngine ?? (_liveBitmapEngine = new DefaultBitmapEngine()));
+            if (live.IsZoomedImage && ActiveLiveViewImage is LiveViewImage shown)
+            {
+                shown.CreateLiveZoomedImage(frame, live.RequestedCrop);
+                return;
+            }
+            live.CreateLiveThumbnail(frame);
+            ActiveLiveViewImage = live;
+        });
 
-        private ICaptureImageProperties PropertiesOf(global::P1.CaptureCore.ICaptureImage image) => null;
+        /// <summary>
+        /// Runs a step that needs the WPF imaging types; where they can't load (no WPF) the step is
+        /// logged and skipped and the capture goes on.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OnScreen(Action step)
+        {
+            try { step(); }
+            catch (Exception ex) { Log.LogException(Log.TraceLevel.Error, LogComponent.Camera, ex, $"{CameraSerial}: image step failed: "); }
+        }
     }
 }

@@ -54,6 +54,8 @@ namespace brameRen.Common.Capturing
         {
             if (e.PropertyName == nameof(LastSavedImageData))
                 LastSavedImageData = ((Camera)sender).LastSavedImageData;
+            else if (e.PropertyName == nameof(ActiveCaptureImage))
+                JoinCaptures();
             else if (!CountNames.Contains(e.PropertyName))
                 OnPropertyChanged(e.PropertyName);
         }

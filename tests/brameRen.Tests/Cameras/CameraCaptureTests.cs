@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using brameRen.Common.Capturing;
 using brameRen.Common.Contracts;
@@ -16,7 +17,7 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void ACaptureIsSavedIntoTheCaptureFolderAndCounted()
         {
-            var camera = CameraPropertyTests.NewCamera();
+            using var camera = CameraPropertyTests.NewCamera();
             camera.CaptureDirectory = NewFolder();
 
             camera.Capture("First.IIQ").Wait(5000);
@@ -26,9 +27,31 @@ namespace brameRen.Tests.Cameras
         }
 
         [Fact]
+        public void ACaptureIsLoggedBesideTheImageWithItsFlightPlanDataAndAnnounced()
+        {
+            var folder = NewFolder();
+            var announced = new List<string>();
+            using (var camera = CameraPropertyTests.NewCamera("serial=SN2;gps=47.5,8.25,450;imu=0.5,-1.2,90"))
+            {
+                camera.CaptureDirectory = folder;
+                camera.Events += (s, e) => announced.Add($"{e.Reason} {e.ImgData?.Name} {e.ImgData?.Properties.GpsId}");
+                camera.AddFlightPlanData(new TakenImageData { GpsEventId = 42, LineNumber = 7, NumberInLine = 3, UtcMicroSeconds = 1700000000000000 });
+
+                camera.Capture("Logged.IIQ").Wait(5000);
+            }
+
+            var exif = File.ReadAllLines(Path.Combine(folder, "ExifLog.csv"));
+            Assert.StartsWith("Filename,GPS Event,", exif[0]);
+            Assert.Equal(new[] { "Logged.IIQ", "42", "7", "3" }, exif[1].Split(',').Where((f, i) => i == 0 || i == 1 || i == 4 || i == 5));
+            Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "ExifTabLog.txt")).Length);
+            Assert.EndsWith("\tLogged.IIQ", File.ReadAllLines(Path.Combine(folder, "ImageIdLog.txt"))[1]);
+            Assert.Equal(new[] { "ImageTaken Logged.IIQ 42" }, announced);
+        }
+
+        [Fact]
         public void ACaptureWithNowhereToSaveCountsAsFailedAndIsNoLongerPending()
         {
-            var camera = CameraPropertyTests.NewCamera();
+            using var camera = CameraPropertyTests.NewCamera();
 
             Assert.ThrowsAny<Exception>(() => camera.Capture("Lost.IIQ").Wait(5000));
 
@@ -47,6 +70,7 @@ namespace brameRen.Tests.Cameras
             added.Sort((a, b) => string.CompareOrdinal(a.CameraSerial, b.CameraSerial));
             Assert.Equal(new[] { "A1", "A2" }, added.ConvertAll(c => c.CameraSerial));
             Assert.Equal(new[] { "Left", "Right" }, added.ConvertAll(c => c.UnitType.ToString()));
+            added.ForEach(c => c.Dispose());
         }
 
         [Fact]
@@ -66,6 +90,7 @@ namespace brameRen.Tests.Cameras
 
             Assert.True(saved.Wait(5000));
             Assert.Equal(("S2", "B1", 2m), (unit.CameraSerial, unit.Left.CameraSerial, unit.SavedImageCount));
+            heads.ForEach(h => h.Dispose());
         }
     }
 }

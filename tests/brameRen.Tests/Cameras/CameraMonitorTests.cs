@@ -28,7 +28,7 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void ReleaseReadyReceivedAndSavedOfOneImageMatchWithoutFailures()
         {
-            var camera = CameraPropertyTests.NewCamera();
+            using var camera = CameraPropertyTests.NewCamera();
             camera.CaptureDirectory = Path.GetTempPath();
             var monitor = new CameraMonitor(camera);
             var failures = new List<string>();
@@ -47,7 +47,7 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void AnImageThatNeverArrivesIsReportedWhenTheNextOneDoes()
         {
-            var camera = CameraPropertyTests.NewCamera();
+            using var camera = CameraPropertyTests.NewCamera();
             camera.CaptureDirectory = Path.GetTempPath();
             var monitor = new CameraMonitor(camera);
             var lost = new List<uint>();

@@ -25,7 +25,7 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void AValueIsReadWrittenAndComesBackThroughTheObserver()
         {
-            var camera = NewCamera();
+            using var camera = NewCamera();
             var transparency = camera.HdmiTransparency;
             var changes = new List<string>();
             transparency.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
@@ -42,7 +42,8 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void ARangePropertyShowsItsRangeAndTheCameraClampsAWrite()
         {
-            var threshold = NewCamera().FocusPeakingThreshold;
+            using var camera = NewCamera();
+            var threshold = camera.FocusPeakingThreshold;
             Assert.Equal((0u, 100u), (threshold.MinValue, threshold.MaxValue));
 
             threshold.Value = 150;
@@ -53,7 +54,8 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void AReadOnlyPropertyIsAvailableButNotEnabled()
         {
-            var count = NewCamera().CaptureCount;
+            using var camera = NewCamera();
+            var count = camera.CaptureCount;
             Assert.True(count.IsAvailable);
             Assert.False(count.IsEnabled);
             Assert.Null(count.MutableCurrent);
@@ -62,7 +64,7 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void AForceDisabledPropertyStaysOffAfterTheCameraReportsIt()
         {
-            var camera = NewCamera();
+            using var camera = NewCamera();
             camera.CaptureDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             IBindingCameraProperty<uint> counter = new BindingCameraPropertyForceDisabled<uint>(EnumCameraPropertyId.Capture_Count, camera);
             var saved = new ManualResetEventSlim();
@@ -78,7 +80,8 @@ namespace brameRen.Tests.Cameras
         [Fact]
         public void HackedPropertiesAreFoundByGroupAndNameAndTheOthersGetSpareIds()
         {
-            var native = NewCamera().Native;
+            using var camera = NewCamera();
+            var native = camera.Native;
             var found = HackedCaptureCoreProperties.ForCamera(native, new Dictionary<int, HackedCaptureCoreProperties.HackedCaptureCorePropertyDescriptor>
             {
                 [0] = new HackedCaptureCoreProperties.HackedCaptureCorePropertyDescriptor(new[] { "Video", "hdmi" }, "LAYOUT{old name}"),
