@@ -137,6 +137,7 @@ namespace brameRen.Common.Core
 				{
 					_webClients.Clear();
 				}
+				IxFlightClient = null;
 
 				_webServer.Dispose();
 				WebServerStatus = "Not running.";

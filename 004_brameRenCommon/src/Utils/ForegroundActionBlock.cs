@@ -45,6 +45,14 @@ namespace brameRen.Common.Utils
             return d == null || d.CheckAccess() ? func() : OnDispatcher(d, func);
         }
 
+        // Kept apart so that a WindowsBase without these overloads (Mono) fails only when a
+        // dispatcher is really there.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void OnDispatcher(Dispatcher d, Action action) => d.Invoke(action);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static T OnDispatcher<T>(Dispatcher d, Func<T> func) => d.Invoke(func);
+
         public static Task InvokeAsync(Action action)
         {
             var d = Dispatcher;
@@ -57,14 +65,7 @@ namespace brameRen.Common.Utils
             return d == null ? Task.Run(func) : OnDispatcherAsync(d, func);
         }
 
-        // The dispatcher calls are kept apart so the methods above also compile where the
-        // dispatcher lacks them (Mono's WindowsBase) and no UI runs.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void OnDispatcher(Dispatcher d, Action action) => d.Invoke(action);
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static T OnDispatcher<T>(Dispatcher d, Func<T> func) => d.Invoke(func);
-
+        // Kept apart as well: Mono's WindowsBase lacks InvokeAsync.
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static Task OnDispatcherAsync(Dispatcher d, Action action) => d.InvokeAsync(action).Task;
 

@@ -10,6 +10,8 @@ using Xunit;
 
 namespace brameRen.Tests.Cameras
 {
+    using Camera = brameRen.Common.Capturing.Camera;
+
     public class CameraCaptureTests
     {
         static string NewFolder() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

@@ -7,6 +7,8 @@ using Xunit;
 
 namespace brameRen.Tests.Cameras
 {
+    using Camera = brameRen.Common.Capturing.Camera;
+
     public class CameraMonitorTests
     {
         /// <summary>Releases the shutter on the monitor and the camera and waits for the camera to be ready again.</summary>

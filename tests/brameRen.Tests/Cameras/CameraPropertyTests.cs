@@ -10,6 +10,8 @@ using Xunit;
 
 namespace brameRen.Tests.Cameras
 {
+    using Camera = brameRen.Common.Capturing.Camera;
+
     public class CameraPropertyTests
     {
         /// <summary>A Camera over one simulated camera of the SDK stand-in.</summary>
