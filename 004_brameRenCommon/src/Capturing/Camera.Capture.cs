@@ -128,6 +128,7 @@ namespace brameRen.Common.Capturing
                         Count(ref _failed, 1, nameof(FailedImageCount));
                         Count(ref _pending, -1, nameof(PendingImageCount));
                     }
+                    _received.TryRemove(n, out _);
                     ImageTransferInProgress = false;
                     EndOneShot(e.Error ?? "Capture failed.");
                     break;

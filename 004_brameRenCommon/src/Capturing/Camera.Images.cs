@@ -1,6 +1,7 @@
 namespace brameRen.Common.Capturing
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Drawing;
     using System.IO;
     using System.Runtime.CompilerServices;
@@ -18,8 +19,8 @@ namespace brameRen.Common.Capturing
     {
         private ICaptureImage _activeCaptureImage;
         private ILiveViewImage _activeLiveViewImage;
-        private CaptureImage _received;
-        private ICaptureImageProperties _receivedProperties;
+        /// <summary>Captures received and not yet saved, by capture number.</summary>
+        private readonly ConcurrentDictionary<uint, Received> _received = new ConcurrentDictionary<uint, Received>();
         private IBitmapEngine _liveBitmapEngine;
 
         public IImage ActiveImage => (IImage)ActiveLiveViewImage ?? ActiveCaptureImage;
@@ -99,23 +100,31 @@ namespace brameRen.Common.Capturing
             }
         }
 
+        private sealed class Received
+        {
+            public ICaptureImageProperties Properties;
+            public CaptureImage Image;
+            public bool IsDarkCalibrated;
+        }
+
+        /// <summary>The first capture after a black reference is the dark-calibrated one.</summary>
         private void OnImageReceived(CaptureEvent e)
         {
-            _receivedProperties = PropertiesOf(e.Image);
-            _received = null;
-            OnScreen(() => _received = CaptureImage.CreateFromImage(e.Image, _receivedProperties, e.Path, _afterDarkCalibration, null, true));
+            var received = _received[e.CaptureNumber] = new Received { Properties = PropertiesOf(e.Image), IsDarkCalibrated = _afterDarkCalibration };
+            _afterDarkCalibration = false;
+            OnScreen(() => received.Image = CaptureImage.CreateFromImage(e.Image, received.Properties, e.Path, received.IsDarkCalibrated, null, true));
         }
 
         /// <summary>EXIF/ID logs, the IXFlight event and the last capture.</summary>
         private void OnImageSaved(CaptureEvent e)
         {
-            var properties = _receivedProperties ?? PropertiesOf(e.Image);
+            var received = _received.TryRemove(e.CaptureNumber, out var r) ? r : new Received { Properties = PropertiesOf(e.Image) };
+            var properties = received.Properties;
             try { properties = PropertiesOfFile(e.Path, properties); }
             catch (Exception ex) { Log.LogException(Log.TraceLevel.Error, LogComponent.Camera, ex, $"{CameraSerial}: metadata of {e.Path} not read: "); }
             AddFileToExifLog(e.Path, properties);
-            var image = _received;
-            LastSavedImageData = new SavedImageData { Path = e.Path, IsDarkCalibrated = _afterDarkCalibration, FstopExposureLevel = image?.FstopExposureLevel ?? 0 };
-            _afterDarkCalibration = false;
+            var image = received.Image;
+            LastSavedImageData = new SavedImageData { Path = e.Path, IsDarkCalibrated = received.IsDarkCalibrated, FstopExposureLevel = image?.FstopExposureLevel ?? 0 };
             if (SystemSerial != null && properties.GpsId == 0)
                 RaiseCameraEvent(this, new CameraEventArgs(new CameraEventArgs.CameraData(PhysicalUnit)));
             RaiseCameraEvent(this, new CameraEventArgs(new CameraEventArgs.ImageData(properties, Path.GetFileName(e.Path))));

@@ -61,6 +61,38 @@ namespace brameRen.Tests.Cameras
         }
 
         [Fact]
+        public void OnlyTheCaptureAfterABlackReferenceIsMarkedDarkCalibrated()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = NewFolder();
+            Assert.True(camera.CanTakeBlackReference);
+            Assert.True(camera.TakeBlackReference());
+            Thread.Sleep(500);
+
+            camera.Capture("Dark.IIQ").Wait(5000);
+            var first = camera.LastSavedImageData.IsDarkCalibrated;
+            camera.Capture("Next.IIQ").Wait(5000);
+
+            Assert.Equal((true, false), (first, camera.LastSavedImageData.IsDarkCalibrated));
+        }
+
+        [Fact]
+        public void LiveViewIsSwitchedOnAndOffOnTheCamera()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            var changes = new List<string>();
+            camera.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            Assert.True(camera.IsLiveViewAvailable);
+
+            camera.SetLiveViewEnabled(true);
+            Assert.True(camera.IsLiveViewEnabled && camera.Native.IsLiveViewActive);
+            camera.SetLiveViewEnabled(false);
+
+            Assert.False(camera.IsLiveViewEnabled);
+            Assert.Equal(2, changes.Count(n => n == nameof(IXCamera.IsLiveViewEnabled)));
+        }
+
+        [Fact]
         public void TheProviderHandsOutACameraForEachConnectedCamera()
         {
             var core = new CaptureCore(new DeviceManager("serial=A1;system=S1;unit=L|serial=A2;system=S1;unit=R"));
