@@ -1,7 +1,6 @@
 namespace brameRen.Common.Capturing
 {
     using System;
-    using System.Drawing;
     using System.IO;
     using System.Threading;
     using System.Threading.Tasks;

@@ -3,15 +3,12 @@ namespace brameRen.Common.Capturing
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using System.Drawing;
     using System.Linq;
-    using System.Threading;
     using System.Threading.Tasks;
     using Common.Contracts;
     using Common.Core;
     using Common.Processing;
     using Common.Utils;
-    using global::P1.CaptureCore;
     using ColorRGB = GARTARO.C1.Common.ColorRGB;
 
     /// <summary>

@@ -40,6 +40,11 @@ namespace brameRen.Common.Capturing
                             r?.SystemTypes?.PresentationView,
                             this,
                             (_, b, __) => b.FilterSourceCollection()));
+                    _recipes.ForEach(r =>
+                        WeakEventHandler.CurrentChanged(
+                            r?.CameraTypes?.PresentationView,
+                            this,
+                            (_, c, __) => c.FilterSourceCollection()));
                     InitRecipesView();
                     // Subscribe only after the view exists, because the handler reads
                     // ProcessingRecipes.
