@@ -13,7 +13,7 @@ namespace brameRen.Common.Capturing
         /// A missing property is logged and replaced by an empty or zero value, so creation
         /// continues without it.
         /// </summary>
-        public static LiveViewImage CreateFromImage(P1.CaptureCore.ILiveViewImage liveViewImage, IBitmapEngine bitmapEngine)
+        public static LiveViewImage CreateFromImage(global::P1.CaptureCore.ILiveViewImage liveViewImage, IBitmapEngine bitmapEngine)
         {
             var result = new LiveViewImage(bitmapEngine);
             using (var requestedCropProperty = liveViewImage.GetProperty(CaptureObjectProperty.imgRequestedCrop))
@@ -97,12 +97,12 @@ namespace brameRen.Common.Capturing
         public bool IsZoomedImage { get; private set; }
 
 
-        public void CreateLiveThumbnail(P1.CaptureCore.ILiveViewImage image)
+        public void CreateLiveThumbnail(global::P1.CaptureCore.ILiveViewImage image)
         {
             LiveImageToBitmap(image, (ptr, w, h, s, stride) => CreateThumbnail(ptr, w, h, s, stride, OrientationAngle, true));
         }
 
-        public void CreateLiveZoomedImage(P1.CaptureCore.ILiveViewImage image, Rectangle requestedCrop)
+        public void CreateLiveZoomedImage(global::P1.CaptureCore.ILiveViewImage image, Rectangle requestedCrop)
         {
             // Frames whose crop differs from ZoomedImageCrop are dropped silently, with nothing
             // logged.
@@ -118,7 +118,7 @@ namespace brameRen.Common.Capturing
         /// </summary>
         /// <param name="image">capture image</param>
         /// <param name="action">callback method for storing live image</param>
-        unsafe private static void LiveImageToBitmap(ICaptureImage image, Action<IntPtr, int, int, int, int> action)
+        unsafe private static void LiveImageToBitmap(global::P1.CaptureCore.ICaptureImage image, Action<IntPtr, int, int, int, int> action)
         {
             try
             {

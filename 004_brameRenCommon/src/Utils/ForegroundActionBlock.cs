@@ -56,14 +56,21 @@ namespace brameRen.Common.Utils
         public static Task InvokeAsync(Action action)
         {
             var d = Dispatcher;
-            return d == null ? Task.Run(action) : d.InvokeAsync(action).Task;
+            return d == null ? Task.Run(action) : OnDispatcherAsync(d, action);
         }
 
         public static Task InvokeAsync(Func<Task> func)
         {
             var d = Dispatcher;
-            return d == null ? Task.Run(func) : d.InvokeAsync(func).Task.Unwrap();
+            return d == null ? Task.Run(func) : OnDispatcherAsync(d, func);
         }
+
+        // Kept apart as well: Mono's WindowsBase lacks InvokeAsync.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Task OnDispatcherAsync(Dispatcher d, Action action) => d.InvokeAsync(action).Task;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Task OnDispatcherAsync(Dispatcher d, Func<Task> func) => d.InvokeAsync(func).Task.Unwrap();
 
         private static Dispatcher ApplicationDispatcher()
         {

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using brameRen.Common.Capturing;
+using brameRen.Common.Contracts;
+using P1.CaptureCore;
+using Xunit;
+
+namespace brameRen.Tests.Cameras
+{
+    using Camera = brameRen.Common.Capturing.Camera;
+
+    public class CameraCaptureTests
+    {
+        static string NewFolder() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        [Fact]
+        public void ACaptureIsSavedIntoTheCaptureFolderAndCounted()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = NewFolder();
+
+            camera.Capture("First.IIQ").Wait(5000);
+
+            Assert.True(File.Exists(Path.Combine(camera.CaptureDirectory, "First.IIQ")));
+            Assert.Equal((1m, 1m, 0m, 0m), (camera.TakenImageCount, camera.SavedImageCount, camera.FailedImageCount, camera.PendingImageCount));
+        }
+
+        [Fact]
+        public void ACaptureIsLoggedBesideTheImageWithItsFlightPlanDataAndAnnounced()
+        {
+            var folder = NewFolder();
+            var announced = new List<string>();
+            using (var camera = CameraPropertyTests.NewCamera("serial=SN2;gps=47.5,8.25,450;imu=0.5,-1.2,90"))
+            {
+                camera.CaptureDirectory = folder;
+                camera.Events += (s, e) => announced.Add($"{e.Reason} {e.ImgData?.Name} {e.ImgData?.Properties.GpsId}");
+                camera.AddFlightPlanData(new TakenImageData { GpsEventId = 42, LineNumber = 7, NumberInLine = 3, UtcMicroSeconds = 1700000000000000 });
+
+                camera.Capture("Logged.IIQ").Wait(5000);
+            }
+
+            var exif = File.ReadAllLines(Path.Combine(folder, "ExifLog.csv"));
+            Assert.StartsWith("Filename,GPS Event,", exif[0]);
+            Assert.Equal(new[] { "Logged.IIQ", "42", "7", "3" }, exif[1].Split(',').Where((f, i) => i == 0 || i == 1 || i == 4 || i == 5));
+            Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "ExifTabLog.txt")).Length);
+            Assert.EndsWith("\tLogged.IIQ", File.ReadAllLines(Path.Combine(folder, "ImageIdLog.txt"))[1]);
+            Assert.Equal(new[] { "ImageTaken Logged.IIQ 42" }, announced);
+        }
+
+        [Fact]
+        public void ACaptureWithNowhereToSaveCountsAsFailedAndIsNoLongerPending()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+
+            Assert.ThrowsAny<Exception>(() => camera.Capture("Lost.IIQ").Wait(5000));
+
+            Assert.Equal((1m, 0m, 1m, 0m), (camera.TakenImageCount, camera.SavedImageCount, camera.FailedImageCount, camera.PendingImageCount));
+        }
+
+        [Fact]
+        public void OnlyTheCaptureAfterABlackReferenceIsMarkedDarkCalibrated()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = NewFolder();
+            Assert.True(camera.CanTakeBlackReference);
+            Assert.True(camera.TakeBlackReference());
+            Thread.Sleep(500);
+
+            camera.Capture("Dark.IIQ").Wait(5000);
+            var first = camera.LastSavedImageData.IsDarkCalibrated;
+            camera.Capture("Next.IIQ").Wait(5000);
+
+            Assert.Equal((true, false), (first, camera.LastSavedImageData.IsDarkCalibrated));
+        }
+
+        [Fact]
+        public void LiveViewIsSwitchedOnAndOffOnTheCamera()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            var changes = new List<string>();
+            camera.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            Assert.True(camera.IsLiveViewAvailable);
+
+            camera.SetLiveViewEnabled(true);
+            Assert.True(camera.IsLiveViewEnabled && camera.Native.IsLiveViewActive);
+            camera.SetLiveViewEnabled(false);
+
+            Assert.False(camera.IsLiveViewEnabled);
+            Assert.Equal(2, changes.Count(n => n == nameof(IXCamera.IsLiveViewEnabled)));
+        }
+
+        [Fact]
+        public void TheProviderHandsOutACameraForEachConnectedCamera()
+        {
+            var core = new CaptureCore(new DeviceManager("serial=A1;system=S1;unit=L|serial=A2;system=S1;unit=R"));
+            var added = new List<Camera>();
+            core.CameraAddedEventHandler += c => added.Add((Camera)c);
+
+            Assert.True(core.Initialize());
+
+            added.Sort((a, b) => string.CompareOrdinal(a.CameraSerial, b.CameraSerial));
+            Assert.Equal(new[] { "A1", "A2" }, added.ConvertAll(c => c.CameraSerial));
+            Assert.Equal(new[] { "Left", "Right" }, added.ConvertAll(c => c.UnitType.ToString()));
+            added.ForEach(c => c.Dispose());
+        }
+
+        [Fact]
+        public void TheHeadsOfAUnitCaptureTogetherAndCountAsOne()
+        {
+            var heads = new List<Camera>();
+            var core = new CaptureCore(new DeviceManager("serial=B2;system=S2;unit=R|serial=B1;system=S2;unit=L"));
+            core.CameraAddedEventHandler += c => heads.Add((Camera)c);
+            core.Initialize();
+            var unit = new MultiHeadCamera(heads);
+            Assert.True(unit.Initialize().Result);
+            unit.CaptureDirectory = NewFolder();
+            var saved = new CountdownEvent(2);
+            unit.PropertyDataChanged += (s, e) => { if (e.PropertyName == nameof(IXCamera.SavedImageCount)) saved.Signal(); };
+
+            Assert.True(unit.ShutterRelease());
+
+            Assert.True(saved.Wait(5000));
+            Assert.Equal(("S2", "B1", 2m), (unit.CameraSerial, unit.Left.CameraSerial, unit.SavedImageCount));
+            heads.ForEach(h => h.Dispose());
+        }
+    }
+}
