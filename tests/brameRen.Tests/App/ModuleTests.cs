@@ -4,6 +4,7 @@ using brameRen.Client.Common.Models;
 using brameRen.Client.Common.UIServices;
 using brameRen.Common.Model;
 using brameRen.Properties;
+using brameRen.Shell.ViewModels;
 using Caliburn.Micro;
 using LogoFX.Client.Bootstrapping.Adapters.SimpleContainer;
 using Solid.Practices.IoC;
@@ -25,6 +26,8 @@ namespace brameRen.Tests.App
         [InlineData(typeof(IGpsDataModel), typeof(GpsDataModel))]
         [InlineData(typeof(IApplicationSettingsService), typeof(ApplicationSettingsService))]
         [InlineData(typeof(IDataService), typeof(DataService))]
+        [InlineData(typeof(IProcessingService), typeof(ProcessingService))]
+        [InlineData(typeof(IMainViewModel), typeof(MainViewModel))]
         public void ModuleRegistrationResolvesToOneInstance(Type service, Type implementation)
         {
             var container = new ExtendedSimpleContainerAdapter();
