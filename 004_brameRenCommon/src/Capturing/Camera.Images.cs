@@ -8,6 +8,7 @@ namespace brameRen.Common.Capturing
     using System.Threading;
     using System.Threading.Tasks;
     using Common.ImageCore;
+    using Common.Processing;
     using Common.Utils;
     using GARTARO.C1.Common.ImageCore;
     using GARTARO.C1.Framework;
@@ -130,7 +131,18 @@ namespace brameRen.Common.Capturing
             RaiseCameraEvent(this, new CameraEventArgs(new CameraEventArgs.ImageData(properties, Path.GetFileName(e.Path))));
             if (image != null)
                 ActiveCaptureImage = image;
+            if (BatchProcessor.Instance.IsEnqueueForBatchProcessing)
+                BatchProcessor.Instance.EnqueueFromQueue(new[] { ExportRequest(e.Path) });
         }
+
+        /// <summary>With the IsEnqueueForBatchProcessing preference each saved capture is exported beside itself as JPEG.</summary>
+        private BatchRequest ExportRequest(string path) => new BatchRequest
+        {
+            ProcessingType = ProcessingType.ExportFromRaw,
+            Owner = new OwnerInfo { Name = CameraName, Id = CameraSerial },
+            SourceFiles = { new BatchJobSourceFile { Path = path, Type = BatchJobFileType.Source_Rgb } },
+            Products = { new BatchProcessor.BatchJobProduct { File = new BatchJobFile { Path = Path.ChangeExtension(path, ".jpg"), Type = BatchJobFileType.Export } } }
+        };
 
         private void OnLiveViewImage(global::P1.CaptureCore.ILiveViewImage frame) => OnScreen(() =>
         {

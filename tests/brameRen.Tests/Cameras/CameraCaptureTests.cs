@@ -127,4 +127,25 @@ namespace brameRen.Tests.Cameras
             heads.ForEach(h => h.Dispose());
         }
     }
+
+    /// <summary>Runs alone: it feeds the shared BatchProcessor, as the processing service tests do.</summary>
+    [Collection(nameof(brameRen.Tests.ProcessingScreens.ProcessingServiceTests))]
+    public class CameraEnqueueTests
+    {
+        [Fact]
+        public void WithTheEnqueuePreferenceASavedCaptureIsQueuedForExport()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var batch = brameRen.Common.Processing.BatchProcessor.Instance;
+            int finished = batch.DoneCount + batch.FailedCount;
+            batch.IsEnqueueForBatchProcessing = true;
+            try { camera.Capture("Queued.IIQ").Wait(5000); }
+            finally { batch.IsEnqueueForBatchProcessing = false; }
+
+            var path = Path.Combine(camera.CaptureDirectory, "Queued.IIQ");
+            Assert.True(SpinWait.SpinUntil(() => batch.RequestQueue.Invoke(q => q.Any(r => r.SourceFiles[0].Path == path)), 5000));
+            Assert.True(SpinWait.SpinUntil(() => batch.DoneCount + batch.FailedCount > finished, 10000));
+        }
+    }
 }
