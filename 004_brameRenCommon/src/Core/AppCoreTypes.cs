@@ -9,13 +9,13 @@ namespace brameRen.Common.Core
         public SavingStatusInfo(SavingToCaptureRate rate, decimal pendingCount)
         {
             Rate = rate;
-            PendingCount = pendingCount;
+            Delta = pendingCount;
         }
 
         public SavingToCaptureRate Rate { get; }
 
         /// <summary>Captures taken but neither saved nor failed.</summary>
-        public decimal PendingCount { get; }
+        public decimal Delta { get; }
     }
 
     public class CaptureTimerErrorEventArgs : EventArgs
