@@ -16,7 +16,7 @@ namespace brameRen.Tests.ProcessingScreens
     {
         static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "brameRen.Tests.ProcessingService")).FullName;
 
-        static BatchRequest Export(OwnerInfo owner, string name) => new BatchRequest
+        internal static BatchRequest Export(OwnerInfo owner, string name) => new BatchRequest
         {
             Owner = owner,
             SourceFiles = { new BatchJobSourceFile { Path = Path.Combine(Folder, name + ".IIQ"), Type = BatchJobFileType.Source_Rgb } },

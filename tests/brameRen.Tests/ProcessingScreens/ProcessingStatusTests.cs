@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using brameRen.Client.Common.DataServices;
+using brameRen.Client.Common.Models;
+using brameRen.Client.Common.UIServices;
+using brameRen.Common.Processing;
+using brameRen.Processing.ViewModels;
+using Caliburn.Micro;
+using LogoFX.Client.Mvvm.Commanding;
+using Moq;
+using Xunit;
+
+namespace brameRen.Tests.ProcessingScreens
+{
+    [Collection(nameof(ProcessingServiceTests))]
+    public class ProcessingStatusTests
+    {
+        [Fact]
+        public async Task TheQueuePageListsOwnerGroupsAndKeepsOneExpanded()
+        {
+            var service = new ProcessingService();
+            var factory = new Mock<IDataModelsFactory>();
+            factory.SetupGet(f => f.OfflineProcessingModels).Returns(new IOfflineProcessingModel[0]);
+            factory.SetupGet(f => f.ProcessingStatusModel).Returns(new ProcessingStatusModel(new ActionCommand(service.ClearDoneJobs)));
+            var page = new ProcessingStatusViewModel(factory.Object, service);
+            await ScreenExtensions.TryActivateAsync(page);
+            OwnerInfo first = new OwnerInfo { Name = "A", Id = Guid.NewGuid().ToString() }, second = new OwnerInfo { Name = "B", Id = Guid.NewGuid().ToString() };
+            service.PauseProcessing();
+            try
+            {
+                BatchProcessor.Instance.EnqueueFromQueue(new[] { ProcessingServiceTests.Export(first, "a"), ProcessingServiceTests.Export(second, "b") });
+                var items = page.Items;
+                Func<System.Collections.Generic.List<OwnerInfoWithJobsViewModel>> mine = () => items.Cast<OwnerInfoWithJobsViewModel>().Where(o => o.Model == first || o.Model == second).ToList();
+                Assert.True(SpinWait.SpinUntil(() => { try { return mine().Count == 2; } catch (InvalidOperationException) { return false; } }, 5000)); // the groups arrive later
+                var owners = mine();
+
+                owners[0].IsExpanded = true;
+                owners[1].IsExpanded = true;
+                Assert.False(owners[0].IsExpanded);
+                var task = owners[1].Items.Cast<ProcessingTaskWrapperViewModel>().Single();
+                owners[1].SelectedItem = task;
+                Assert.Same(task.SubViewModel, page.SelectedItem);
+                Assert.True(((ProcessingTaskViewModel)task.SubViewModel).CanPause);
+            }
+            finally
+            {
+                foreach (var job in BatchProcessor.Instance.Jobs.Where(j => j.OwnerInfo == first || j.OwnerInfo == second)) service.Cancel(job);
+                service.StartProcessing();
+            }
+        }
+    }
+}
