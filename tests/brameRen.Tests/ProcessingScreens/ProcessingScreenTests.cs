@@ -5,17 +5,19 @@ using System.Threading.Tasks;
 using brameRen.Client.Common.DataServices;
 using brameRen.Client.Common.Models;
 using brameRen.Client.Common.UIServices;
+using brameRen.Common.Core;
 using brameRen.Common.Processing;
 using brameRen.Processing.ViewModels;
 using Caliburn.Micro;
 using LogoFX.Client.Mvvm.Commanding;
+using LogoFX.Client.Mvvm.ViewModel.Services;
 using Moq;
 using Xunit;
 
 namespace brameRen.Tests.ProcessingScreens
 {
     [Collection(nameof(ProcessingServiceTests))]
-    public class ProcessingStatusTests
+    public class ProcessingScreenTests
     {
         [Fact]
         public async Task TheQueuePageListsOwnerGroupsAndKeepsOneExpanded()
@@ -49,6 +51,37 @@ namespace brameRen.Tests.ProcessingScreens
                 foreach (var job in BatchProcessor.Instance.Jobs.Where(j => j.OwnerInfo == first || j.OwnerInfo == second)) service.Cancel(job);
                 service.StartProcessing();
             }
+        }
+    
+        [Fact]
+        public async Task TheProcessingScreenHasThePreferencesTabFirstAndOneTabPerRecipe()
+        {
+            var service = new ProcessingService();
+            var recipe = new Mock<IProcessingRecipe>();
+            recipe.SetupGet(r => r.Name).Returns("Recipe 1");
+            var offline = new Mock<IOfflineProcessingModel>();
+            offline.SetupGet(m => m.Recipe).Returns(recipe.Object);
+            var factory = new Mock<IDataModelsFactory>();
+            factory.SetupGet(f => f.OfflineProcessingModels).Returns(new System.Collections.ObjectModel.ObservableCollection<IOfflineProcessingModel> { offline.Object });
+            factory.SetupGet(f => f.ProcessingPreferencesModel).Returns(new ProcessingPreferencesModel());
+            var services = new Mock<IUiServices>();
+            services.Setup(s => s.GetService<IDataModelsFactory>()).Returns(factory.Object);
+            UIServicesContext.Current = services.Object;
+            var creator = new Mock<IViewModelCreatorService>();
+            var preferences = new ProcessingPreferencesViewModel(service, creator.Object);
+            creator.Setup(c => c.CreateViewModel<IProcessingPreferencesViewModel>()).Returns(preferences);
+            var screen = new ProcessingViewModel(new Mock<IAppCore>().Object, service, creator.Object);
+
+            await ScreenExtensions.TryActivateAsync(screen);
+            Assert.Same(preferences, screen.Items[0]);
+            Assert.Equal("Recipe 1", ((OfflineProcessingViewModel)screen.Items[1]).DisplayName);
+            Assert.Same(screen.Items[1], screen.ActiveItem);
+
+            screen.StopProcessingCommand.Execute(null);
+            Assert.True(service.IsCurrentlyPaused);
+            screen.StartProcessingCommand.Execute(null);
+            Assert.False(service.IsCurrentlyPaused);
+            Assert.Same(preferences, screen.ActiveItem);
         }
     }
 }
