@@ -1,49 +1,45 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using brameRen.Client.Common.Models;
 using brameRen.Client.Common.UIServices;
 using brameRen.Common.Core;
-using brameRen.Common.Processing;
 using LogoFX.Client.Mvvm.Commanding;
 
 namespace brameRen.Client.Common.DataServices
 {
     /// <summary>
-    /// Builds the processing screens' models once: one offline model per recipe of the core, kept in
-    /// step as recipes are added and removed.
+    /// The processing data models: one offline model per recipe of the app core, following its
+    /// recipe list; the queue's "clear done" goes to the processing service.
     /// </summary>
     public class DataModelsFactoryFactory : IDataModelsFactory
     {
-        private readonly BindingList<IProcessingRecipe> _recipes;
-        private readonly ObservableCollection<IOfflineProcessingModel> _offlineModels = new ObservableCollection<IOfflineProcessingModel>();
+        private readonly IAppCore _appCore;
+        private readonly ObservableCollection<IOfflineProcessingModel> _offlineProcessingModels = new ObservableCollection<IOfflineProcessingModel>();
 
         public DataModelsFactoryFactory(IAppCore appCore, IProcessingService processingService)
         {
+            _appCore = appCore;
             ProcessingStatusModel = new ProcessingStatusModel(new ActionCommand(processingService.ClearDoneJobs));
-            _recipes = appCore.ProcessResipes;
-            if (_recipes == null) return;
-            _recipes.ListChanged += (s, e) => Sync();
-            Sync();
+            appCore.ProcessResipes.ListChanged += (s, e) => SyncRecipes();
+            SyncRecipes();
         }
 
-        public IEnumerable<IOfflineProcessingModel> OfflineProcessingModels => _offlineModels;
-
+        public IEnumerable<IOfflineProcessingModel> OfflineProcessingModels => _offlineProcessingModels;
         public ProcessingPreferencesModel ProcessingPreferencesModel { get; } = new ProcessingPreferencesModel();
-
         public ProcessingStatusModel ProcessingStatusModel { get; }
 
-        private void Sync()
+        private void SyncRecipes()
         {
-            var recipes = _recipes.ToList();
-            foreach (var gone in _offlineModels.Where(m => !recipes.Contains(m.Recipe)).ToList())
+            var recipes = _appCore.ProcessResipes.ToList();
+            foreach (var model in _offlineProcessingModels.Where(m => !recipes.Contains(m.Recipe)).ToList())
             {
-                _offlineModels.Remove(gone);
-                (gone as OfflineProcessingModel)?.Dispose();
+                _offlineProcessingModels.Remove(model);
+                (model as IDisposable)?.Dispose();
             }
-            foreach (var recipe in recipes.Where(r => _offlineModels.All(m => m.Recipe != r)))
-                _offlineModels.Add(new OfflineProcessingModel(recipe));
+            foreach (var recipe in recipes.Where(r => _offlineProcessingModels.All(m => m.Recipe != r)))
+                _offlineProcessingModels.Add(new OfflineProcessingModel(recipe));
         }
     }
 }
