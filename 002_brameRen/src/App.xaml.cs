@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using Caliburn.Micro;
+using brameRen.Camera.ViewModels;
 using brameRen.Capture.ViewModels;
 using brameRen.ControlPanel.ViewModels;
+using brameRen.Processing.ViewModels;
 using brameRen.Settings.ViewModels;
 using LogoFX.Client.Bootstrapping;
 using LogoFX.Client.Bootstrapping.Adapters.SimpleContainer;
