@@ -25,6 +25,7 @@ using static System.ComponentModel.CollectionViewExtensions;
 
 namespace brameRen.Tests.Capture
 {
+    [Collection("UIServicesContext")]
     public class CaptureTests
     {
         internal static void UseServices(ISelectionSynchService selection = null)

@@ -11,6 +11,7 @@ using static System.ComponentModel.CollectionViewExtensions;
 
 namespace brameRen.Tests.Capture
 {
+    [Collection("UIServicesContext")]
     public class FocusTests
     {
         // The focus value typed in the selected unit reaches the camera as metres or encoder steps.

@@ -15,6 +15,7 @@ using Xunit;
 namespace brameRen.Tests.Settings
 {
     // One class: the tests share the ambient UIServicesContext.
+    [Collection("UIServicesContext")]
     public class SettingsTests
     {
         private const string Template = "<?xml version=\"1.0\" encoding=\"utf-16\"?><SegmentCollection><FreeTextSegment><Content>cap-</Content></FreeTextSegment><BindableSegment><Content>XXXXXX</Content><DisplayName>[CAP NUM]</DisplayName></BindableSegment><FreeTextSegment><Content /></FreeTextSegment></SegmentCollection>";
