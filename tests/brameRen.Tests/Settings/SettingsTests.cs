@@ -7,6 +7,9 @@ using System.Threading.Tasks;
 using brameRen.Client.Common.UIServices;
 using brameRen.Common.Capturing;
 using brameRen.Common.Core;
+using brameRen.Common.Preferences;
+using brameRen.Common.Utils;
+using brameRen.Client.Common.Models.SegmentedString;
 using brameRen.Settings.CameraCoupling.ViewModels;
 using brameRen.Settings.ViewModels;
 using Moq;
@@ -170,6 +173,33 @@ namespace brameRen.Tests.Settings
             Assert.Null(page.RevertSettingsCommand);
             Assert.Null(page.ApplySettingsNowCommand);
             Assert.Null(page.ApplySettingsOnRestartCommand);
+        }
+
+        // The template preference as FileViewModel declares it.
+        [CamerasContainer(typeof(brameRen.Tests.Common.PreferencesTests.Store), "Cameras")]
+        public class TemplatePrefs
+        {
+            [PrefsProperty("test.Template", typeof(ICameraPropertyProvider), "FilenamePrefix", DefaultPreferenceValue = SettingsTests.Template,
+                ValueToCameraConverterType = typeof(FileViewModel), CameraToValueConverterProperty = nameof(FileViewModel.FilenameTemplateToFileNameService),
+                ValueToCameraConverterProperty = nameof(FileViewModel.FileNameServiceToFilenameTemplate), PrefsToValueConverterType = typeof(FileViewModel),
+                PrefsToValueConverterProperty = nameof(FileViewModel.DeserializeFileNameService), ValueToPrefsConverterProperty = nameof(FileViewModel.SerializeFileNameService))]
+            public PropertyProxy<IFileNameBuildingService<ICaptureImageProperties>> Template { get; set; }
+        }
+
+        [Fact]
+        public void FileNameTemplateEditsAreWrittenToThePreferenceAtOnce()
+        {
+            var camera = Camera("CS077");
+            camera.SetupProperty(c => c.FilenamePrefix);
+            var prefs = new TemplatePrefs();
+            AppPreferences.BindProperties(prefs, camera.Object);
+            var service = (FileNameBuildingService)prefs.Template.Value;
+
+            service.Segments.Add(new FreeTextSegment { Content = "x" });
+            service.Segments[0].Content = "flight-";
+
+            Assert.Contains("flight-</Content>", brameRen.Tests.Common.PreferencesTests.Store.Cameras["CS077"]["test.Template"]);
+            Assert.Contains("<Content>x</Content>", brameRen.Tests.Common.PreferencesTests.Store.Cameras["CS077"]["test.Template"]);
         }
     }
 }

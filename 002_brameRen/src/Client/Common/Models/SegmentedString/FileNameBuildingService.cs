@@ -57,7 +57,7 @@ namespace brameRen.Client.Common.Models.SegmentedString
     /// <summary>
     /// A file name template: free text and capture values in order.
     /// </summary>
-    public class FileNameBuildingService : IFileNameBuildingService<ICaptureImageProperties>
+    public class FileNameBuildingService : PropertyChangedBase, IFileNameBuildingService<ICaptureImageProperties>
     {
         private static readonly BindableSegment[] AllSegments =
         {
@@ -73,6 +73,12 @@ namespace brameRen.Client.Common.Models.SegmentedString
         public FileNameBuildingService(Func<BindableSegment, bool> filter)
         {
             AvailableSegments = AllSegments.Where(filter ?? (s => true)).ToList();
+            // Added, removed and edited segments change the example, so the template's preference is written again.
+            Segments.CollectionChanged += (s, e) =>
+            {
+                foreach (var segment in e.NewItems?.Cast<Segment>() ?? Enumerable.Empty<Segment>()) segment.PropertyChanged += (o, a) => NotifyOfPropertyChange(nameof(ExampleFileName));
+                NotifyOfPropertyChange(nameof(ExampleFileName));
+            };
         }
 
         /// <summary>
