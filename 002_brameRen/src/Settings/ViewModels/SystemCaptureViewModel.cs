@@ -456,11 +456,12 @@ namespace brameRen.Settings.ViewModels
         public PropertyProxy<bool> IsErrorLogEnabled { get; private set; }
 
         /// <summary>
-        /// Writes the preference and the cameras connected now.
+        /// Writes the preference and the cameras connected now. Read through the dictionary's
+        /// indexer with a default: the container's own two-string indexer reads XML entries.
         /// </summary>
         public bool IsErrorLogEnabledRaw
         {
-            get => bool.TryParse(Properties.Settings.Default.System[ErrorLogKey, "False"], out var on) && on;
+            get => bool.TryParse(((PreferncesDictionary<string, string>)Properties.Settings.Default.System)[ErrorLogKey, "False"], out var on) && on;
             set
             {
                 Properties.Settings.Default.System[ErrorLogKey] = value.ToString();
