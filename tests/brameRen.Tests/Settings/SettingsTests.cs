@@ -9,12 +9,14 @@ using brameRen.Common.Capturing;
 using brameRen.Common.Core;
 using brameRen.Settings.CameraCoupling.ViewModels;
 using brameRen.Settings.ViewModels;
+using Caliburn.Micro;
 using Moq;
 using Xunit;
 
 namespace brameRen.Tests.Settings
 {
-    // One class: the tests share the ambient UIServicesContext.
+    // One class: the tests share the ambient UIServicesContext (and run apart from the capture tests that set it too).
+    [Collection(nameof(brameRen.Tests.ProcessingScreens.ProcessingServiceTests))]
     public class SettingsTests
     {
         private const string Template = "<?xml version=\"1.0\" encoding=\"utf-16\"?><SegmentCollection><FreeTextSegment><Content>cap-</Content></FreeTextSegment><BindableSegment><Content>XXXXXX</Content><DisplayName>[CAP NUM]</DisplayName></BindableSegment><FreeTextSegment><Content /></FreeTextSegment></SegmentCollection>";
@@ -170,6 +172,24 @@ namespace brameRen.Tests.Settings
             Assert.Null(page.RevertSettingsCommand);
             Assert.Null(page.ApplySettingsNowCommand);
             Assert.Null(page.ApplySettingsOnRestartCommand);
+        }
+
+        [Fact]
+        public async Task AReopenedCaptureModeScreenStillWritesThePreference()
+        {
+            var appCore = AppCore();
+            appCore.SetupProperty(a => a.CaptureMode);
+            var services = new Mock<IUiServices>();
+            services.Setup(s => s.GetService<IAppCore>()).Returns(appCore.Object);
+            UIServicesContext.Current = services.Object;
+            var screen = new CaptureModeViewModel();
+
+            await ScreenExtensions.TryActivateAsync(screen);
+            await ScreenExtensions.TryDeactivateAsync(screen, true);
+            await ScreenExtensions.TryActivateAsync(screen);
+            screen.CaptureMode.Value = CameraCaptureMode.Auto;
+
+            Assert.Equal(CameraCaptureMode.Auto, appCore.Object.CaptureMode);
         }
     }
 }
