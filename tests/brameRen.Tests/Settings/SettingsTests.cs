@@ -12,12 +12,13 @@ using brameRen.Common.Utils;
 using brameRen.Client.Common.Models.SegmentedString;
 using brameRen.Settings.CameraCoupling.ViewModels;
 using brameRen.Settings.ViewModels;
+using Caliburn.Micro;
 using Moq;
 using Xunit;
 
 namespace brameRen.Tests.Settings
 {
-    // One class: the tests share the ambient UIServicesContext.
+    // One class: the tests share the ambient UIServicesContext (and run apart from the capture tests that set it too).
     [Collection("UIServicesContext")]
     public class SettingsTests
     {
@@ -201,6 +202,24 @@ namespace brameRen.Tests.Settings
 
             Assert.Contains("flight-</Content>", brameRen.Tests.Common.PreferencesTests.Store.Cameras["CS077"]["test.Template"]);
             Assert.Contains("<Content>x</Content>", brameRen.Tests.Common.PreferencesTests.Store.Cameras["CS077"]["test.Template"]);
+        }
+
+        [Fact]
+        public async Task AReopenedCaptureModeScreenStillWritesThePreference()
+        {
+            var appCore = AppCore();
+            appCore.SetupProperty(a => a.CaptureMode);
+            var services = new Mock<IUiServices>();
+            services.Setup(s => s.GetService<IAppCore>()).Returns(appCore.Object);
+            UIServicesContext.Current = services.Object;
+            var screen = new CaptureModeViewModel();
+
+            await ScreenExtensions.TryActivateAsync(screen);
+            await ScreenExtensions.TryDeactivateAsync(screen, true);
+            await ScreenExtensions.TryActivateAsync(screen);
+            screen.CaptureMode.Value = CameraCaptureMode.Auto;
+
+            Assert.Equal(CameraCaptureMode.Auto, appCore.Object.CaptureMode);
         }
     }
 }
