@@ -14,7 +14,6 @@ namespace brameRen.Client.Common.UIServices
     public class IxFlightService : PropertyChangedBase, IiXFlightService
     {
         private IWebProtocol _followed;
-        private FlightNavigationData _navigationData;
         private IFlightDeviationSetup _client;
 
         public IxFlightService(IAppCore appCore)
@@ -37,7 +36,7 @@ namespace brameRen.Client.Common.UIServices
         {
             if (ReferenceEquals(protocol, _followed)) return;
             _followed = protocol;
-            var navigationData = _navigationData = new FlightNavigationData();
+            var navigationData = new FlightNavigationData();
             Execute.BeginOnUIThread(() => Client = null);
             if (protocol == null) return;
             protocol.RegisterForMessage<IxFlightService, IxFlightProtocol.FlightDeviationSetup>(this, (@this, setup) =>
