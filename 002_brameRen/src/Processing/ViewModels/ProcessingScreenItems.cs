@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -11,6 +10,7 @@ using brameRen.Client.Common.Interfaces;
 using brameRen.Client.Common.Models;
 using brameRen.Client.Common.UIServices;
 using brameRen.Common.Processing;
+using brameRen.Common.Utils;
 using LogoFX.Client.Mvvm.ViewModel;
 
 namespace brameRen.Processing.ViewModels
@@ -34,15 +34,7 @@ namespace brameRen.Processing.ViewModels
 
         public string FileName => Path.GetFileName(Model.File?.Path);
 
-        public string Kind
-        {
-            get
-            {
-                var type = Model.File?.Type ?? BatchJobFileType.Export;
-                var member = typeof(BatchJobFileType).GetField(type.ToString());
-                return member.GetCustomAttributes(typeof(DescriptionAttribute), false).OfType<DescriptionAttribute>().FirstOrDefault()?.Description ?? type.ToString();
-            }
-        }
+        public string Kind => (Model.File?.Type ?? BatchJobFileType.Export).GetDescription();
     }
 
     /// <summary>
