@@ -12,10 +12,6 @@ namespace brameRen.Common.Utils
     /// </summary>
     public class MTObservableCollection<T> : ObservableCollection<T>
     {
-        public MTObservableCollection() { }
-
-        public MTObservableCollection(IEnumerable<T> items) : base(items) { }
-
         public override event NotifyCollectionChangedEventHandler CollectionChanged;
 
         public void AddRange(IEnumerable<T> items)
