@@ -1,6 +1,5 @@
 // Stand-in for System.Windows.Interactivity's behavior base: a Freezable, so bindings set on a
 // behavior get the DataContext of the element it is attached to.
-using System;
 
 namespace System.Windows.Interactivity
 {

@@ -1,7 +1,6 @@
 // Stand-in for the LogoFX bootstrapper extensions UseCommanding and UseViewModelCreatorService.
 using System.Windows.Input;
 using LogoFX.Client.Bootstrapping;
-using LogoFX.Client.Mvvm.ViewModel.Services;
 using Solid.Practices.IoC;
 
 namespace LogoFX.Client.Mvvm.Commanding

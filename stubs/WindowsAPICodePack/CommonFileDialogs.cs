@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
-using Win32 = Microsoft.Win32;
 using Forms = System.Windows.Forms;
 
 namespace Microsoft.WindowsAPICodePack.Dialogs

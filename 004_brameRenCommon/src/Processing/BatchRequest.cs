@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Threading.Tasks;
 using P1.FourBand;
 
 namespace brameRen.Common.Processing
