@@ -32,9 +32,7 @@ namespace brameRen.MessageBox
     {
         public string Title { get; set; }
         public string Text { get; set; }
-        public MessageBoxImage Image { get; set; }
         public bool IsError { get; set; }
-        public bool CanBeClosed { get; set; }
         public IList<MessageBoxButtonItem> Buttons { get; } = new List<MessageBoxButtonItem>();
         public ICommand CloseCommand { get; set; }
     }
@@ -63,7 +61,7 @@ namespace brameRen.MessageBox
             }
             if (buttons == MessageBoxButton.OKCancel || buttons == MessageBoxButton.YesNoCancel)
                 choices.Add(Tuple.Create(cancelText, MessageBoxResult.Cancel, cancelAction));
-            return Enqueue(title, innerText, image, choices, canBeClosed, isError);
+            return Enqueue(title, innerText, choices, canBeClosed, isError);
         }
 
         public Task<MessageBoxResult> Show(string title, string innerText, MessageBoxButton buttons) =>
@@ -74,7 +72,7 @@ namespace brameRen.MessageBox
 
         // A button for each text given.
         public Task<MessageBoxResult> Show(string title, string innerText, string cancelText, string yesText, string noText) =>
-            Enqueue(title, innerText, MessageBoxImage.None, new[]
+            Enqueue(title, innerText, new[]
                 {
                     Tuple.Create(yesText, MessageBoxResult.Yes, (Action)null),
                     Tuple.Create(noText, MessageBoxResult.No, (Action)null),
@@ -96,11 +94,11 @@ namespace brameRen.MessageBox
         public Task<MessageBoxResult> ShowError(string title, string innerText) =>
             Show(title, innerText, MessageBoxImage.Error, MessageBoxButton.OK, isError: true);
 
-        private Task<MessageBoxResult> Enqueue(string title, string text, MessageBoxImage image, IList<Tuple<string, MessageBoxResult, Action>> choices,
+        private Task<MessageBoxResult> Enqueue(string title, string text, IList<Tuple<string, MessageBoxResult, Action>> choices,
             bool canBeClosed, bool isError)
         {
             var completion = new TaskCompletionSource<MessageBoxResult>();
-            var item = new MessageBoxItem { Title = title, Text = text, Image = image, IsError = isError, CanBeClosed = canBeClosed };
+            var item = new MessageBoxItem { Title = title, Text = text, IsError = isError };
             void Answer(MessageBoxResult result, Action action)
             {
                 if (!Messages.Remove(item)) return;
