@@ -3,7 +3,6 @@ using brameRen.Client.Common.Models;
 using brameRen.Common.Capturing;
 using brameRen.Common.Core;
 using brameRen.Common.Model;
-using brameRen.Common.Utils;
 using LogoFX.Client.Mvvm.Commanding;
 using LogoFX.Client.Mvvm.ViewModel;
 
@@ -20,15 +19,9 @@ namespace brameRen.ExposureLevel.ViewModels
         public ExposureSectionViewModel(IAppCore appCore, IXCamera camera, IDataService dataService)
             : base(new WeakReferenceModel<IXCamera>(camera))
         {
-            IsLiveViewEnabled = PropertyProxy.Create(appCore, c => c.IsLiveViewEnabled);
-            IsSingleCamera = PropertyProxy.Create(dataService, d => d.CameraCount, n => n == 1);
         }
 
         public IXCamera Camera => Model.Target;
-
-        public PropertyProxy<bool> IsLiveViewEnabled { get; }
-
-        public PropertyProxy<bool> IsSingleCamera { get; }
 
         public ICommand ShutterReleaseCommand => _shutterReleaseCommand ?? (_shutterReleaseCommand =
             ActionCommand.When(() => Camera?.CaptureEnabled?.Value ?? false).Do(() => Camera?.ShutterRelease())
