@@ -61,7 +61,7 @@ namespace brameRen.MessageBox
             }
             if (buttons == MessageBoxButton.OKCancel || buttons == MessageBoxButton.YesNoCancel)
                 choices.Add(Tuple.Create(cancelText, MessageBoxResult.Cancel, cancelAction));
-            return Enqueue(title, innerText, choices, canBeClosed, isError);
+            return Enqueue(title, innerText, choices, canBeClosed, isError || image == MessageBoxImage.Error);
         }
 
         public Task<MessageBoxResult> Show(string title, string innerText, MessageBoxButton buttons) =>

@@ -53,7 +53,7 @@ namespace brameRen.Tests.Capture
         // 10 LEDs: 5 per row; a deviation of 100 (the allowed one) lights a whole row. The left row
         // lights from the centre end for a deviation to the right (positive), the right row from its start.
         [Theory]
-        [InlineData(10u, -40, "00000", "11100")]
+        [InlineData(10u, -40, "00000", "11000")]
         [InlineData(10u, 40, "00011", "00000")]
         [InlineData(10u, 500, "11111", "00000")]
         [InlineData(10u, -500, "00000", "11111")]
@@ -83,6 +83,9 @@ namespace brameRen.Tests.Capture
             var appCore = new Mock<IAppCore>();
             appCore.Setup(a => a.IxFlightClient).Returns(() => connected);
             var service = new IxFlightService(appCore.Object);
+            var creator = new Mock<IViewModelCreatorService>();
+            creator.Setup(c => c.CreateViewModel<LineDeviationLedViewModel>()).Returns(() => new LineDeviationLedViewModel());
+            var leds = new LineDeviationViewModel(service, null, creator.Object);
             using (var server = new WebServer("127.0.0.1", port, (l, s, e) => { }))
             {
                 server.ClientConnected += (s, e) => { connected = e.Protocol; appCore.Raise(a => a.PropertyChanged += null, new PropertyChangedEventArgs(nameof(IAppCore.IxFlightClient))); };
@@ -98,6 +101,18 @@ namespace brameRen.Tests.Capture
                     Assert.Equal(10u, service.Client.LedCount);
                     Assert.Equal(50u, service.Client.AllowedHorizontalDeviation);
                     Assert.Equal(90u, service.Client.NavigationData.AircraftGroundTrack);
+
+                    // Back on the line every light goes off; a second setup brings its own navigation data.
+                    writer.WriteLine("{\"MessageType\":2,\"Id\":3,\"Data\":{\"AircraftDeviation\":-20}}");
+                    Assert.True(SpinWait.SpinUntil(() => Lit(leds.RightLeds) == "11000", 5000));
+                    writer.WriteLine("{\"MessageType\":2,\"Id\":4,\"Data\":{\"AircraftDeviation\":0}}");
+                    Assert.True(SpinWait.SpinUntil(() => Lit(leds.LeftLeds) + Lit(leds.RightLeds) == "0000000000", 5000));
+                    var first = service.Client;
+                    writer.WriteLine("{\"MessageType\":1,\"Id\":5,\"Data\":{\"LedCount\":4,\"DistanceUnits\":1,\"ProjectName\":\"P\",\"AllowedHorizontalDeviation\":50}}");
+                    writer.WriteLine("{\"MessageType\":2,\"Id\":6,\"Data\":{\"AircraftDeviation\":-10}}");
+                    Assert.True(SpinWait.SpinUntil(() => leds.CurrentDeviation == -10, 5000));
+                    Assert.NotSame(first.NavigationData, service.Client.NavigationData);
+                    Assert.Equal("0000", Lit(leds.LeftLeds) + Lit(leds.RightLeds));
                 }
                 Assert.True(SpinWait.SpinUntil(() => service.Client == null, 5000));
             }

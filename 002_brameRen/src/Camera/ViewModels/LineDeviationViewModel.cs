@@ -154,14 +154,9 @@ namespace brameRen.Camera.ViewModels
                     case nameof(IFlightNavigationData.AircraftDeviation):
                         model.CurrentDeviation = navigationData.AircraftDeviation;
 
-                        // At most one light is cleared here; the full row updates below decide the
-                        // final selection.
-                        var selectedLed = model._leftLeds.FirstOrDefault(m => m.IsSelected) ??
-                            model._rightLeds.FirstOrDefault(m => m.IsSelected);
-                        if (selectedLed != null)
-                        {
-                            selectedLed.IsSelected = false;
-                        }
+                        // Every light is cleared first.
+                        model._leftLeds.ForEach(m => m.IsSelected = false);
+                        model._rightLeds.ForEach(m => m.IsSelected = false);
 
                         // A null deviation leaves every light off.
                         if (!model.CurrentDeviation.HasValue)
@@ -179,12 +174,12 @@ namespace brameRen.Camera.ViewModels
                             // light.
                             if (selectedIndex >= model._rightLeds.Count)
                             {
-                                selectedIndex = model._rightLeds.Count - 1;
+                                selectedIndex = model._rightLeds.Count;
                             }
                             model._leftLeds.ForEach(m => m.IsSelected = false);
                             // The right row fills outward from the centre: index 2 lights right
-                            // 0..2.
-                            model._rightLeds.ForEach((m, i) => m.IsSelected = (i <= selectedIndex));
+                            // 0..1, mirroring the left row.
+                            model._rightLeds.ForEach((m, i) => m.IsSelected = (i < selectedIndex));
                         }
                         else if (selectedIndex < 0)
                         {

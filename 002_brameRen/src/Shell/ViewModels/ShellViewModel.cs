@@ -45,7 +45,7 @@ namespace brameRen.Shell.ViewModels
             await ActivateItemAsync(Main, cancellationToken);
             if (_appCore == null) return;
             _appCore.GenericError += (s, e) => MessageBox.ShowError(e.Title, e.Message);
-            _appCore.CaptureTimerError += (s, e) => MessageBox.ShowError("Capture timer error", CaptureTimerErrorText(e));
+            _appCore.CaptureTimerError += (s, e) => MessageBox.ShowError("Capture error", CaptureTimerErrorText(e));
             _appCore.LeafShutterMaintenance += (s, e) => MessageBox.Show("Leaf shutter maintenance", LeafShutterText(e),
                 e.Type == LeafShutterMaintenanceEventArgs.EventType.Limit ? MessageBoxImage.Error : MessageBoxImage.Warning, MessageBoxButton.OK);
             _appCore.TryToRestoreBatchQueue(async () =>
@@ -62,7 +62,10 @@ namespace brameRen.Shell.ViewModels
         private static string CaptureTimerErrorText(CaptureTimerErrorEventArgs e)
         {
             var camera = string.IsNullOrEmpty(e.CameraName) ? "" : $" Camera {e.CameraName} ({e.CameraSerial}).";
-            return $"The capture timer was stopped: {e.ErrorReason}.{camera}";
+            // Only a timer raises Disconnected; hardware reasons also come from one-off and dark-reference captures.
+            return e.ErrorReason == CaptureTimerErrorEventArgs.Reason.Disconnected
+                ? $"The capture timer was stopped: {e.ErrorReason}.{camera}"
+                : $"The hardware capture failed: {e.ErrorReason}.{camera}";
         }
 
         private static string LeafShutterText(LeafShutterMaintenanceEventArgs e)

@@ -42,7 +42,7 @@ namespace brameRen.Client.Common.UIServices
             protocol.RegisterForMessage<IxFlightService, IxFlightProtocol.FlightDeviationSetup>(this, (@this, setup) =>
                 Execute.BeginOnUIThread(() =>
                 {
-                    if (ReferenceEquals(@this._followed, protocol)) @this.Client = new FlightDeviationSetup(setup, navigationData);
+                    if (ReferenceEquals(@this._followed, protocol)) @this.Client = new FlightDeviationSetup(setup, navigationData = new FlightNavigationData());
                 }));
             protocol.RegisterForMessage<IxFlightService, IxFlightProtocol.NavigationData>(this, (@this, data) =>
                 Execute.BeginOnUIThread(() => navigationData.Update(data)));
