@@ -38,6 +38,7 @@ namespace P1.CaptureCore
         volatile bool _busy, _darkCalibrated;
         Timer _liveTimer;
         int _liveFrame, _inFrame;
+        string _captureDirectory;
 
         public SimulatedCamera(CameraDefinition def)
         {
@@ -52,7 +53,7 @@ namespace P1.CaptureCore
         public string SystemSerialNumber => _def.SystemSerial;
         public int UnitNumber => _def.Unit;
         public bool IsConnected { get; private set; }
-        public string CaptureDirectory { get; set; }
+        public string CaptureDirectory { get => _captureDirectory; set { _captureDirectory = value; Changed((uint)X.Storage_Capacity); } }
         public Func<ICaptureImage, string> FileName { get; set; }
         public Rectangle LiveViewCrop { get; set; }
         public bool IsLiveViewActive => _liveTimer != null;
@@ -114,6 +115,7 @@ namespace P1.CaptureCore
                 _props[Convert.ToUInt32(id)].ReadOnlyIf(() => !AutoExposure);
             AddEnum(P.Shutter_Mode, exp, "Shutter Mode", 0, "0=Leaf Shutter|1=Electronic Shutter");
             AddEnum(P.White_Balance_Mode, "Image", "White Balance", 0, "0=Auto|1=Daylight|2=Cloudy|3=Custom");
+            Add(P.Custom_White_Balance, "Image", "Custom White Balance", T.String, "1,1,1");
             AddEnum(P.Image_Compression, "Image", "Image Compression", 0, "0=Raw Large|1=Raw Small");
             AddEnum(P.Orientation_Mode, "Image", "Orientation", 0, "0=Landscape|90=Portrait 90|180=Landscape 180|270=Portrait 270");
 
@@ -384,6 +386,7 @@ namespace P1.CaptureCore
                     throw new IOException("No capture directory is set.");
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
                 raw.Write(path);
+                Changed((uint)X.Storage_Capacity);
                 Raise(CaptureEventKind.ImageSaved, n, image, path);
             }
             catch (Exception e)

@@ -74,7 +74,7 @@ namespace brameRen.Common.Capturing
         }
 
         /// <summary>
-        /// The SDK's file name for a capture: the one-shot name, else the prefix and the default name;
+        /// The SDK's file name for a capture: the one-shot name, else the template's (empty: the default name);
         /// a head of a multi-head unit adds its unit letter, so both heads can share a folder.
         /// </summary>
         private string FileNameOf(global::P1.CaptureCore.ICaptureImage image)
@@ -83,7 +83,8 @@ namespace brameRen.Common.Capturing
             if (name != null || (FilenamePrefix == null && SystemSerial == null))
                 return name;
             var unit = SystemSerial == null ? "" : UnitType == MultiHeadUnitType.Left ? "_L" : "_R";
-            return FilenamePrefix?.Invoke(PropertiesOf(image)) + $"CF{image.Id:D6}{unit}.IIQ";
+            var prefix = FilenamePrefix?.Invoke(PropertiesOf(image));
+            return (string.IsNullOrEmpty(prefix) ? $"CF{image.Id:D6}" : prefix) + $"{unit}.IIQ";
         }
 
         private void Count(ref decimal field, decimal delta, string name)

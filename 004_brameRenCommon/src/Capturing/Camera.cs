@@ -114,8 +114,8 @@ namespace brameRen.Common.Capturing
 
         public string CameraName
         {
-            get => Text((uint)P.Camera_Name) ?? CameraSerial;
-            set => Write((uint)P.Camera_Name, p => p.SetValue(value));
+            get => Text((uint)P.Camera_Name) is string name && name != "" ? name : CameraSerial;
+            set { if (!string.IsNullOrEmpty(value)) Write((uint)P.Camera_Name, p => p.SetValue(value)); }
         }
 
         public string CameraTypeName => CameraType == CameraType.MultiHead ? $"{UnitType} head" : "Single head";
@@ -394,6 +394,7 @@ namespace brameRen.Common.Capturing
                     return;
                 _camera.CaptureDirectory = value;
                 OnPropertyChanged();
+                OnPropertyChanged(nameof(FreeDiskSpace));
             }
         }
 

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using brameRen.Client.Common.Models;
 using brameRen.Common.Capturing;
 using brameRen.Common.Contracts;
+using brameRen.Settings.ViewModels;
 using P1.CaptureCore;
 using Xunit;
 
@@ -48,6 +50,39 @@ namespace brameRen.Tests.Cameras
             Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "ExifTabLog.txt")).Length);
             Assert.EndsWith("\tLogged.IIQ", File.ReadAllLines(Path.Combine(folder, "ImageIdLog.txt"))[1]);
             Assert.Equal(new[] { "ImageTaken Logged.IIQ 42" }, announced);
+        }
+
+        // The default template, and [LINE] and [LINE NUM] with nothing queued from the IXFlight peer (as the EXIF log writes them).
+        [Theory]
+        [InlineData("<FreeTextSegment><Content>cap-</Content></FreeTextSegment><BindableSegment><Content>XXXXXX</Content><DisplayName>[CAP NUM]</DisplayName></BindableSegment>", "cap-000001.IIQ")]
+        [InlineData("<FreeTextSegment><Content>L</Content></FreeTextSegment><BindableSegment><Content>LINE</Content><DisplayName>[LINE]</DisplayName></BindableSegment>" +
+            "<FreeTextSegment><Content>_N</Content></FreeTextSegment><BindableSegment><Content>NUM</Content><DisplayName>[LINE NUM]</DisplayName></BindableSegment>", "LXXXX_NXXXX.IIQ")]
+        public void ACaptureIsSavedUnderTheTemplatesName(string segments, string name)
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = NewFolder();
+            var saved = new ManualResetEventSlim();
+            camera.PropertyDataChanged += (s, e) => { if (e.PropertyName == nameof(Camera.SavedImageCount)) saved.Set(); };
+            var template = FileViewModel.DeserializeFileNameService($"<SegmentCollection>{segments}</SegmentCollection>", camera);
+            camera.FilenamePrefix = FileViewModel.FileNameServiceToFilenameTemplate(template, camera);
+
+            Assert.True(camera.ShutterRelease());
+
+            Assert.True(saved.Wait(5000));
+            Assert.Equal(name, Path.GetFileName(camera.LastSavedImageData.Path));
+        }
+
+        [Fact]
+        public void TheLowDiskFlagTurnsOnWhenTheCaptureFolderBecomesUnusable()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = NewFolder();
+            var data = new CameraData(camera);
+            Assert.False(data.IsFreeDiskSpaceLow);
+
+            camera.CaptureDirectory = "";
+
+            Assert.True(data.IsFreeDiskSpaceLow);
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using brameRen.Common.Capturing;
 using brameRen.Common.Core;
+using brameRen.Common.Preferences;
+using brameRen.Common.Utils;
 using P1.CaptureCore;
 using Xunit;
 
@@ -39,6 +41,38 @@ namespace brameRen.Tests.Cameras
                 Assert.Equal(70u, native.GetValueUInt32());
             Assert.Contains("Value", changes);
             Assert.Equal(70u, transparency.Value);
+        }
+
+        // The camera-name preference as FileViewModel declares it (the page itself needs WPF for the camera's storage lists).
+        [CamerasContainer(typeof(brameRen.Tests.Common.PreferencesTests.Store), "Cameras")]
+        public class NamePrefs
+        {
+            [PrefsProperty("CameraName", typeof(ICameraPropertyProvider), "CameraName", DefaultPreferenceValue = "")]
+            public PropertyProxy<string> CameraName { get; set; }
+        }
+
+        [Fact]
+        public void TheDevicesNameShowsUntilANameTypedOnTheFilePageReachesTheCamera()
+        {
+            using var camera = NewCamera("name=Cam;serial=SN16;model=0x110");
+            var page = new NamePrefs();
+            AppPreferences.BindProperties(page, (ICameraPropertyProvider)camera);
+            Assert.Equal(("Cam", "Cam"), (camera.CameraName, page.CameraName.Value));
+
+            page.CameraName.Value = "Wing";
+
+            Assert.Equal(("Wing", "Wing"), (camera.CameraName, camera.Native.Name));
+        }
+
+        [Fact]
+        public void APickedWhiteBalanceIsWrittenToTheCamera()
+        {
+            using var camera = NewCamera();
+
+            camera.SetCustomWhiteBalance(new GARTARO.C1.Common.ColorRGB(1f, 2f, 1.5f));
+
+            using (var native = camera.Native.GetProperty((uint)EnumCameraPropertyId.Custom_White_Balance))
+                Assert.Equal("1,2,1.5", native.ToString());
         }
 
         [Fact]

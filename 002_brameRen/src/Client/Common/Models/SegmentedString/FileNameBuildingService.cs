@@ -66,8 +66,8 @@ namespace brameRen.Client.Common.Models.SegmentedString
             new BindableSegment("[CAM TIME]", "HHMMSS", p => p.CameraTime.ToString("HHmmss", CultureInfo.InvariantCulture)),
             new BindableSegment("[GPS ID]", "GPSID", p => p.GpsId.ToString(CultureInfo.InvariantCulture)),
             new BindableSegment("[SERIAL]", "SERIAL", p => p.CameraSerial),
-            new BindableSegment("[LINE]", "LINE", p => p.LineNumber.ToString(CultureInfo.InvariantCulture)),
-            new BindableSegment("[LINE NUM]", "NUM", p => p.NumberInLine.ToString(CultureInfo.InvariantCulture))
+            new BindableSegment("[LINE]", "LINE", p => p.LineNumber != uint.MaxValue ? p.LineNumber.ToString(CultureInfo.InvariantCulture) : "XXXX"),
+            new BindableSegment("[LINE NUM]", "NUM", p => p.NumberInLine != uint.MaxValue ? p.NumberInLine.ToString(CultureInfo.InvariantCulture) : "XXXX")
         };
 
         public FileNameBuildingService(Func<BindableSegment, bool> filter)
