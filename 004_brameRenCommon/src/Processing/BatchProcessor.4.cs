@@ -191,7 +191,7 @@ namespace brameRen.Common.Processing
             if (ImgCoreDll.ICIF_CanHandle(path, out uint supports) != IC_Result.IC_OK || (supports & 0x8) != 0x8)
                 return Task.Run(() => read(path));
 
-            var tiff = Path.Combine(tempDirectory ?? Path.GetTempPath(), Path.GetFileNameWithoutExtension(path) + ".tif");
+            var tiff = Path.Combine(tempDirectory ?? Path.GetTempPath(), $"{Path.GetFileNameWithoutExtension(path)}_{Guid.NewGuid():N}.tif");
             var file = new FileToProcess
             {
                 SourcePath = path,
@@ -201,9 +201,13 @@ namespace brameRen.Common.Processing
             var exportJob = BatchJob.Create(() => file, PipelineTypes.ImageCore, new[] { new BatchJobSourceFile { Path = path, Type = BatchJobFileType.Source_Rgb } }, OwnerInfo.Internal);
             var exported = file.ExportTaskCompletion.Task;
             post(exportJob);
-            return exported.ContinueWith(_ => exportJob.Status == BatchJobStatus.Failed || exportJob.Status == BatchJobStatus.Cancelling
-                ? throw new IOException($"Export of {path} to TIFF failed.")
-                : read(tiff), TaskScheduler.Default);
+            return exported.ContinueWith(_ =>
+            {
+                if (exportJob.Status == BatchJobStatus.Failed || exportJob.Status == BatchJobStatus.Cancelling)
+                    throw new IOException($"Export of {path} to TIFF failed.");
+                try { return read(tiff); }
+                finally { File.Delete(tiff); }
+            }, TaskScheduler.Default);
         }
 
         /// <summary>

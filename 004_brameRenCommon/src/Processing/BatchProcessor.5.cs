@@ -55,7 +55,8 @@ namespace brameRen.Common.Processing
 
         /// <summary>
         /// A job of the pipeline; its parameters are made when first read. Entering Succeeded or
-        /// Failed counts the job, unless it is one of the processor's own sub-jobs.
+        /// Failed counts the job, unless it is one of the processor's own sub-jobs; a job with a
+        /// warning is counted as a warning only, not also as done.
         /// </summary>
         private sealed class BatchJob<T> : IHavePipelineType, IHoldBatchProducts
         {
@@ -89,6 +90,7 @@ namespace brameRen.Common.Processing
             IBatchJobProgressInfo IBatchJob.ProgressInfo => ProgressInfo;
             public Progressor Progressor { get; }
             public SubProgerssor SubProgressor { get; }
+            public bool HasWarning { get; set; }
 
             public BatchJobStatus Status
             {
@@ -99,7 +101,7 @@ namespace brameRen.Common.Processing
                     _status = value;
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Status)));
                     if (OwnerInfo == Processing.OwnerInfo.Internal) return;
-                    if (value == BatchJobStatus.Succeeded) ForegroundActionBlock.SharedBlock.Post(() => Instance.DoneCount++);
+                    if (value == BatchJobStatus.Succeeded && !HasWarning) ForegroundActionBlock.SharedBlock.Post(() => Instance.DoneCount++);
                     if (value == BatchJobStatus.Failed) ForegroundActionBlock.SharedBlock.Post(() => Instance.FailedCount++);
                 }
             }

@@ -275,6 +275,8 @@ namespace brameRen.Common.Processing
 							// and only on the final pass; a retry still needs them for stacking.
 							if (!shouldReprocess)
 							{
+								// A warning counted above makes the job a warning rather than a done one.
+								batchJob.HasWarning |= ret2 != (short)PO4BT_ProcessorReturn.PO4BT_ProcessorReturn_Success;
 								await nirDistortionFreeImageSaver;
 								nirDistortionFreeImage.Dispose(); nirDistortionFreeImage = null;
 
@@ -519,6 +521,7 @@ namespace brameRen.Common.Processing
 										}
 
 										ForegroundActionBlock.SharedBlock.Post(() => { Instance.WarningCount++; });				
+										job.HasWarning = true;
 										// Accepted warnings count as success so the fused image is
 										// returned.
 										ret = (short)PO4BT_ProcessorReturn.PO4BT_ProcessorReturn_Success;

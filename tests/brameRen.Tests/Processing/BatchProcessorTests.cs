@@ -84,14 +84,14 @@ namespace brameRen.Tests.Processing
             Assert.Equal(2, Processor.RequestQueue.Count(r => r.SourceFiles[0].Path == source));
         }
 
-        static string WriteTiff(string name, Color color)
+        static string WriteTiff(string name, Color color, bool ramp = true)
         {
             var path = Path.Combine(Folder, name);
             using (var bitmap = new Bitmap(32, 24))
             {
                 for (int y = 0; y < bitmap.Height; y++)
                     for (int x = 0; x < bitmap.Width; x++)
-                        bitmap.SetPixel(x, y, Color.FromArgb(color.R, color.G, (x * 8 + y * 5) % 256));
+                        bitmap.SetPixel(x, y, Color.FromArgb(color.R, color.G, ramp ? (x * 8 + y * 5) % 256 : color.B));
                 bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Tiff);
             }
             return path;
@@ -130,6 +130,35 @@ namespace brameRen.Tests.Processing
                 // NDVI = (NIR - R) / (NIR + R) from -1..1 to 0..255: NIR well above red gives well above the middle.
                 Assert.True(ndvi.GetPixel(16, 12).R > 170);
             }
+        }
+
+        [Fact]
+        public void ACirPairWithAStackingWarningIsCountedOnceSoTheProgressStopsAt100Percent()
+        {
+            int total = Processor.TotalCount, warnings = Processor.WarningCount, finished = Processor.DoneCount + Processor.WarningCount + Processor.FailedCount;
+            var output = Directory.CreateDirectory(Path.Combine(Folder, "warned")).FullName;
+            // A flat NIR image gives the tie points nothing to match: stacking ends with a warning.
+            var request = new BatchRequest
+            {
+                ProcessingType = ProcessingType.Cir,
+                SourceFiles =
+                {
+                    new BatchJobSourceFile { Path = WriteTiff("warned-rgb.tif", Color.FromArgb(50, 100, 0)), Type = BatchJobFileType.Source_Rgb },
+                    new BatchJobSourceFile { Path = WriteTiff("warned-nir.tif", Color.FromArgb(200, 200, 200), false), Type = BatchJobFileType.Source_Nir }
+                },
+                Products = { new BatchProcessor.BatchJobProduct { File = new BatchJobFile { Path = Path.Combine(output, "warned-irg.tif"), Type = BatchJobFileType.Cir_Irg } } },
+                Cir = new BatchProcessor.CirParams { TempDirectory = output, Rgb = new DistortionFreeParams(), Nir = new DistortionFreeParams() }
+            };
+
+            Processor.EnqueueFromQueue(new[] { request });
+
+            Assert.True(WaitFor(() => request.Products.All(p => p.Status == BatchJobResult.Done) && !Processor.RequestQueue.Contains(request)), BatchProcessor.GetFailedJobsContents());
+            var counted = new ManualResetEventSlim();
+            brameRen.Common.Utils.ForegroundActionBlock.SharedBlock.Post(counted.Set);
+            Assert.True(counted.Wait(5000));
+            Assert.Equal(warnings + 1, Processor.WarningCount);
+            // The readers' progress: (done + warning + failed) / total.
+            Assert.Equal(Processor.TotalCount - total, Processor.DoneCount + Processor.WarningCount + Processor.FailedCount - finished);
         }
     }
 }
