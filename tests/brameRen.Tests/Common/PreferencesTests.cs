@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Xml.Serialization;
@@ -50,6 +51,9 @@ namespace brameRen.Tests.Common
         {
             [PrefsProperty("test.Name", typeof(IProcessingRecipe), "Name")]
             public PropertyProxy<string> Name { get; set; }
+
+            [PrefsProperty("test.RgbWatchFolder", typeof(IProcessingRecipe), "RgbWatchFolder")]
+            public PropertyProxy<string> RgbWatchFolder { get; set; }
         }
 
         // What the settings loader does on save and at the next start.
@@ -73,6 +77,7 @@ namespace brameRen.Tests.Common
             var recipe = new Mock<IProcessingRecipe>();
             recipe.SetupGet(r => r.Id).Returns(id);
             recipe.SetupProperty(r => r.Name, name);
+            recipe.SetupProperty(r => r.RgbWatchFolder);
             return recipe;
         }
 
@@ -109,6 +114,7 @@ namespace brameRen.Tests.Common
             var recipePrefs = new RecipePrefs();
             AppPreferences.BindProperties(recipePrefs, recipe.Object);
             recipePrefs.Name.Value = "Night";
+            recipePrefs.RgbWatchFolder.Value = @"D:\rgb";
 
             Store.Cameras = SaveAndLoad(Store.Cameras);
             Store.Recipes = SaveAndLoad(Store.Recipes);
@@ -116,12 +122,17 @@ namespace brameRen.Tests.Common
             var otherCamera = Camera("CF002", @"C:\other");
             AppPreferences.BindProperties(new CameraPrefs(), sameCamera.Object);
             AppPreferences.BindProperties(new CameraPrefs(), otherCamera.Object);
+            // Recipes are read back as AppCore reads them at start: each stored id, then its members.
+            var recipeIds = new List<string>();
+            AppPreferences.ParseRecipePerfsAttrForSerial(typeof(PreferencesTests).Assembly, recipeIds.Add);
+            Assert.Contains("recipe-1", recipeIds);
             var sameRecipe = Recipe("recipe-1", "Default");
-            AppPreferences.BindProperties(new RecipePrefs(), sameRecipe.Object);
+            using (AppPreferences.SetPropertiesFromPrefes(typeof(PreferencesTests).Assembly, sameRecipe.Object)) { }
 
             Assert.Equal(@"D:\captures", sameCamera.Object.CaptureDirectory);
             Assert.Equal(@"C:\other", otherCamera.Object.CaptureDirectory);
             Assert.Equal("Night", sameRecipe.Object.Name);
+            Assert.Equal(@"D:\rgb", sameRecipe.Object.RgbWatchFolder);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -82,6 +83,42 @@ namespace brameRen.Tests.ProcessingScreens
             screen.StartProcessingCommand.Execute(null);
             Assert.False(service.IsCurrentlyPaused);
             Assert.Same(preferences, screen.ActiveItem);
+        }
+
+        static IProcessingRecipe Recipe(string id)
+        {
+            var recipe = new Mock<IProcessingRecipe>();
+            recipe.SetupGet(r => r.Id).Returns(id);
+            recipe.SetupProperty(r => r.Name, "Recipe");
+            recipe.SetupProperty(r => r.RgbWatchFolder);
+            return recipe.Object;
+        }
+
+        [Fact]
+        public async Task AnAddedRecipeGetsATabThatNamesItAndSetsItsWatchFolder()
+        {
+            var recipes = new BindingList<IProcessingRecipe> { Recipe("NoRecipe") };
+            var appCore = new Mock<IAppCore>();
+            appCore.SetupGet(a => a.ProcessResipes).Returns(recipes);
+            appCore.Setup(a => a.AddNewRecipe()).Callback(() => recipes.Add(Recipe(SerialNumberAnalyzer.RecipePrefix + "1")));
+            var service = new ProcessingService();
+            var services = new Mock<IUiServices>();
+            services.Setup(s => s.GetService<IDataModelsFactory>()).Returns(new DataModelsFactoryFactory(appCore.Object, service));
+            UIServicesContext.Current = services.Object;
+            var creator = new Mock<IViewModelCreatorService>();
+            creator.Setup(c => c.CreateViewModel<IProcessingPreferencesViewModel>()).Returns(new ProcessingPreferencesViewModel(service, creator.Object));
+            var screen = new ProcessingViewModel(appCore.Object, service, creator.Object);
+            await ScreenExtensions.TryActivateAsync(screen);
+
+            screen.AddNewItemCommand.Execute(null);
+            var tab = (OfflineProcessingViewModel)screen.ActiveItem;
+            tab.Name.Value = "Night";
+            tab.RgbWatchFolder.Value = @"D:\rgb";
+
+            Assert.Equal(2, screen.Items.Count); // the queue page and the new recipe; the "no recipe" entry has no tab
+            Assert.Same(recipes[1], tab.Model.Recipe);
+            Assert.Equal("Night", recipes[1].Name);
+            Assert.Equal(@"D:\rgb", recipes[1].RgbWatchFolder);
         }
     }
 }

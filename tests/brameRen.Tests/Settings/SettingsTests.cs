@@ -10,6 +10,7 @@ using brameRen.Common.Core;
 using brameRen.Common.Preferences;
 using brameRen.Common.Utils;
 using brameRen.Client.Common.Models.SegmentedString;
+using brameRen.Settings.AutoExposure.ViewModels;
 using brameRen.Settings.CameraCoupling.ViewModels;
 using brameRen.Settings.ViewModels;
 using Caliburn.Micro;
@@ -220,6 +221,23 @@ namespace brameRen.Tests.Settings
             screen.CaptureMode.Value = CameraCaptureMode.Auto;
 
             Assert.Equal(CameraCaptureMode.Auto, appCore.Object.CaptureMode);
+        }
+
+        [Fact]
+        public void MovingShutterUpReordersTheAutoExposureItems()
+        {
+            var items = new ObservableList<IAutoExposureProperty>(new[] { "ISO", "APERTURE", "SHUTTER" }.Select(n => Mock.Of<IAutoExposureProperty>(p => p.Name == n)));
+            var model = new AutoExposureModel(Mock.Of<IAutoExposureSettings>(s => s.Items == items));
+            var shown = false;
+            model.PropertyChanged += (s, e) => shown |= e.PropertyName == nameof(AutoExposureModel.Items);
+            IOrderChanger shutter = model.Items.Single(i => i.Item.Name == "SHUTTER");
+
+            shutter.UpCommand.Execute(null);
+
+            Assert.Equal(new[] { "ISO", "SHUTTER", "APERTURE" }, items.Select(i => i.Name));
+            Assert.Equal(1, shutter.Index);
+            Assert.True(shown);
+            Assert.False(model.Items.First().UpCommand.CanExecute(null));
         }
     }
 }

@@ -9,8 +9,10 @@ using Caliburn.Micro;
 using brameRen.Client.Common.Interfaces;
 using brameRen.Client.Common.Models;
 using brameRen.Client.Common.UIServices;
+using brameRen.Common.Preferences;
 using brameRen.Common.Processing;
 using brameRen.Common.Utils;
+using brameRen.Settings.ViewModels;
 using LogoFX.Client.Mvvm.ViewModel;
 
 namespace brameRen.Processing.ViewModels
@@ -38,17 +40,31 @@ namespace brameRen.Processing.ViewModels
     }
 
     /// <summary>
-    /// One recipe tab of the processing screen.
+    /// One recipe tab of the processing screen: the recipe's name and watch folders, kept in the
+    /// preferences under the recipe's Id.
     /// </summary>
-    public class OfflineProcessingViewModel : Screen, IRemovable
+    [RecipeContainer(typeof(Properties.Settings), "Default.Recipes")]
+    public class OfflineProcessingViewModel : CameraPreferencesVmBase<OfflineProcessingViewModel, IProcessingRecipe>, IRemovable
     {
         public OfflineProcessingViewModel(IOfflineProcessingModel model)
         {
             Model = model;
             DisplayName = model.Recipe?.Name;
+            PropertyProvider = model.Recipe;
+            WeakEventHandler.PropertyChanged(model.Recipe, this, (r, vm, e) => { if (e.PropertyName == nameof(IProcessingRecipe.Name)) vm.DisplayName = r.Name; });
         }
 
         public IOfflineProcessingModel Model { get; }
+
+        [PrefsProperty("brameRen.Processing.ViewModels.OfflineProcessingViewModel.Name", typeof(IProcessingRecipe), nameof(IProcessingRecipe.Name))]
+        public PropertyProxy<string> Name { get; set; }
+
+        [PrefsProperty("brameRen.Processing.ViewModels.OfflineProcessingViewModel.RgbWatchFolder", typeof(IProcessingRecipe), nameof(IProcessingRecipe.RgbWatchFolder))]
+        public PropertyProxy<string> RgbWatchFolder { get; set; }
+
+        [PrefsProperty("brameRen.Processing.ViewModels.OfflineProcessingViewModel.NirWatchFolder", typeof(IProcessingRecipe), nameof(IProcessingRecipe.NirWatchFolder))]
+        public PropertyProxy<string> NirWatchFolder { get; set; }
+
         public bool IsRemovable => true;
         public bool CanBeRemoved => Model.Recipe != null;
         public bool Remove() => CanBeRemoved;

@@ -109,6 +109,14 @@ namespace brameRen.Processing.ViewModels
         }
 
         private ICommand _addNewItemCommand;
+        public ICommand AddNewItemCommand
+        {
+            get
+            {
+                return _addNewItemCommand ??
+                       (_addNewItemCommand = ActionCommand.Do(() => _appCore.AddNewRecipe()));
+            }
+        }
 
         #endregion
         private WithSelection _recipes;

@@ -10,8 +10,9 @@ using LogoFX.Client.Mvvm.Commanding;
 namespace brameRen.Client.Common.DataServices
 {
     /// <summary>
-    /// The processing data models: one offline model per recipe of the app core, following its
-    /// recipe list; the queue's "clear done" goes to the processing service.
+    /// The processing data models: one offline model per recipe of the app core (not its "no
+    /// recipe" entry), following its recipe list; the queue's "clear done" goes to the processing
+    /// service.
     /// </summary>
     public class DataModelsFactoryFactory : IDataModelsFactory
     {
@@ -38,7 +39,7 @@ namespace brameRen.Client.Common.DataServices
                 _offlineProcessingModels.Remove(model);
                 (model as IDisposable)?.Dispose();
             }
-            foreach (var recipe in recipes.Where(r => _offlineProcessingModels.All(m => m.Recipe != r)))
+            foreach (var recipe in recipes.Where(r => SerialNumberAnalyzer.IsRecipeSerial(r.Id) && _offlineProcessingModels.All(m => m.Recipe != r)))
                 _offlineProcessingModels.Add(new OfflineProcessingModel(recipe));
         }
     }
