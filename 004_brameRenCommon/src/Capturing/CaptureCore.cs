@@ -9,7 +9,8 @@ namespace brameRen.Common.Capturing
     /// <summary>
     /// Camera discovery over the camera SDK: raises CameraAddedEventHandler with a Camera for each
     /// camera that connects (made by a CameraAdded handler when there is one) and
-    /// CameraRemovedEventHandler with the same object when it goes.
+    /// CameraRemovedEventHandler with the same object when it goes, then disposes it (its logs are
+    /// released, so the camera logs again when it comes back).
     /// </summary>
     internal sealed class CaptureCore : ICameraProvider, IDisposable
     {
@@ -58,8 +59,10 @@ namespace brameRen.Common.Capturing
 
         private void OnCameraDisconnected(ICamera native)
         {
-            if (_cameras.TryRemove(native, out var camera))
-                CameraRemovedEventHandler?.Invoke(camera);
+            if (!_cameras.TryRemove(native, out var camera))
+                return;
+            CameraRemovedEventHandler?.Invoke(camera);
+            (camera as IDisposable)?.Dispose();
         }
 
         public void Dispose() => _devices.Dispose();

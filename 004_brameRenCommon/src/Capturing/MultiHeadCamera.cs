@@ -3,20 +3,23 @@ namespace brameRen.Common.Capturing
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.IO;
     using System.Linq;
     using System.Threading.Tasks;
     using Common.Contracts;
     using Common.Core;
     using Common.Processing;
     using Common.Utils;
+    using global::P1.CaptureCore;
     using ColorRGB = GARTARO.C1.Common.ColorRGB;
 
     /// <summary>
     /// The two heads of a multi-head unit as one camera, known by the unit's system serial. Settings
     /// are read from the left head and written to both; captures, live view and flight-plan data go
-    /// to both; counts are the sums of the heads'.
+    /// to both; counts are the sums of the heads'. The unit keeps the EXIF/ID logs of both heads in
+    /// its capture folder.
     /// </summary>
-    internal partial class MultiHeadCamera : ProcessingRecipeProvider, IXCamera, IXCameraInternal
+    internal partial class MultiHeadCamera : ProcessingRecipeProvider, IXCamera, IXCameraInternal, ICameraObserver
     {
         private static readonly string[] CountNames = { nameof(PendingImageCount), nameof(TakenImageCount), nameof(SavedImageCount), nameof(FailedImageCount) };
         private readonly Camera[] _heads;
@@ -38,8 +41,10 @@ namespace brameRen.Common.Capturing
         {
             if (Left.SystemSerial == null || Left.SystemSerial != Right.SystemSerial || !_heads.All(h => h.IsOnline))
                 return Task.FromResult(false);
+            Left.Native.RegisterObserver(this);
             foreach (var head in _heads)
             {
+                head.IsExifLogEnabled = false;
                 head.PropertyChanged += OnHeadPropertyChanged;
                 head.PropertyDataChanged += OnHeadPropertyDataChanged;
                 head.Events += OnHeadEvent;
@@ -63,7 +68,26 @@ namespace brameRen.Common.Capturing
             OnPropertyDataChanged(sum - (e.NewValue - e.OldValue), sum, e.PropertyName);
         }
 
-        private void OnHeadEvent(IXCamera head, CameraEventArgs args) => RaiseCameraEvent(this, args);
+        private void OnHeadEvent(IXCamera head, CameraEventArgs args)
+        {
+            if (args.ImgData != null)
+                lock (_heads)
+                    AddFileToExifLog(Path.Combine(CaptureDirectory, args.ImgData.Name), args.ImgData.Properties);
+            RaiseCameraEvent(this, args);
+        }
+
+        /// <summary>A setting written to the left head is written to the right head too.</summary>
+        void ICameraObserver.OnPropertyChanged(ICamera left, uint id)
+        {
+            using (var from = left.GetProperty(id))
+            using (var to = Right.Native.GetProperty(id))
+                if (to != null && !to.IsReadOnly() && !to.IsDisabled() && !from.IsDisabled())
+                    to.SetValue(from);
+        }
+
+        void ICameraObserver.OnPropertyDescriptorChanged(ICamera camera, uint id) { }
+        void ICameraObserver.OnCaptureEvent(ICamera camera, CaptureEvent captureEvent) { }
+        void ICameraObserver.OnLiveViewImage(ICamera camera, global::P1.CaptureCore.ILiveViewImage image) { }
 
         private decimal Sum(string count) => _heads.Sum(h =>
             count == nameof(PendingImageCount) ? h.PendingImageCount : count == nameof(TakenImageCount) ? h.TakenImageCount
@@ -76,12 +100,15 @@ namespace brameRen.Common.Capturing
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
+                Left.Native.UnregisterObserver(this);
                 foreach (var head in _heads)
                 {
                     head.PropertyChanged -= OnHeadPropertyChanged;
                     head.PropertyDataChanged -= OnHeadPropertyDataChanged;
                     head.Events -= OnHeadEvent;
                 }
+            }
             base.Dispose(disposing);
         }
 

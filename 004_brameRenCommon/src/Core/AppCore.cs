@@ -2164,7 +2164,7 @@ namespace brameRen.Common.Core
         private string MessageForHeadTimeout(string cameraSerial, Camera.MultiHeadUnitType unitType)
         {
 	        return $"Multi-head camera S/N {cameraSerial} failed to connect. " +
-				$"Check {(unitType == Camera.MultiHeadUnitType.Left ? "left" : "right") } unit.";
+				$"Check {(unitType == Camera.MultiHeadUnitType.Left ? "right" : "left") } unit.";
         }
 
         private void CaptureCoreOnCameraRemovedEventHandler(ICommonCamera commonCamera)

@@ -117,6 +117,7 @@ namespace brameRen.Tests.Cameras
             var unit = new MultiHeadCamera(heads);
             Assert.True(unit.Initialize().Result);
             unit.CaptureDirectory = NewFolder();
+            unit.HdmiTransparency.Value = 30;
             var saved = new CountdownEvent(2);
             unit.PropertyDataChanged += (s, e) => { if (e.PropertyName == nameof(IXCamera.SavedImageCount)) saved.Signal(); };
 
@@ -124,7 +125,40 @@ namespace brameRen.Tests.Cameras
 
             Assert.True(saved.Wait(5000));
             Assert.Equal(("S2", "B1", 2m), (unit.CameraSerial, unit.Left.CameraSerial, unit.SavedImageCount));
+            Assert.Equal(30u, unit.Right.HdmiTransparency.Value);
+            unit.Dispose();
             heads.ForEach(h => h.Dispose());
+            var rows = File.ReadAllLines(Path.Combine(unit.CaptureDirectory, "ExifLog.csv")).Skip(1).Select(r => r.Split(',')[0]);
+            Assert.Equal(heads.Select(h => Path.GetFileName(h.LastSavedImageData.Path)).OrderBy(n => n), rows.OrderBy(n => n));
+        }
+
+        [Fact]
+        public void ACameraThatComesBackLogsItsNextCapture()
+        {
+            // The setting file's folder is made after Start, so only the test's Rescan calls read it.
+            var folder = NewFolder();
+            var setting = Path.Combine(folder, "cameras.txt");
+            var devices = new DeviceManager(setting);
+            var core = new CaptureCore(devices);
+            var cameras = new List<Camera>();
+            core.CameraAddedEventHandler += c => cameras.Add((Camera)c);
+            core.Initialize();
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(setting, "serial=C1");
+            devices.Rescan();
+            cameras[0].CaptureDirectory = folder;
+            cameras[0].Capture("Before.IIQ").Wait(5000);
+
+            File.WriteAllText(setting, "");
+            devices.Rescan();
+            File.WriteAllText(setting, "serial=C1");
+            devices.Rescan();
+            cameras[1].CaptureDirectory = folder;
+            cameras[1].Capture("After.IIQ").Wait(5000);
+            core.Dispose();
+            cameras[1].Dispose();
+
+            Assert.EndsWith("\tAfter.IIQ", File.ReadAllLines(Path.Combine(folder, "ImageIdLog.txt")).Last());
         }
     }
 
