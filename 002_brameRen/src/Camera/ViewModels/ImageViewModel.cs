@@ -472,6 +472,8 @@ namespace brameRen.Camera.ViewModels
 
                 // Runs on every real change of IsInZoom, whether it entered or left zoom.
                 _captureModeAgent.SwitchPresentationLogic();
+
+				NotifyOfPropertyChange(() => IsInZoom);
 			}
 		}
 
