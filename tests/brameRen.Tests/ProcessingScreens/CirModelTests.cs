@@ -53,17 +53,27 @@ namespace brameRen.Tests.ProcessingScreens
             var folder = Folder("rgb");
             Capture(folder, "r1.IIQ", 1, "10:00:00");
             Capture(folder, "r2.IIQ", 2, "10:00:01");
-            CirModel.CancellableCounterWithProgress<List<string>, string> loader = null;
+            CirModel.CancellableCounterWithProgress<List<string>, string> loader = null, reset = null;
             loader = CirModel.CancellableCounterWithProgress.Create<List<string>, string>((list, path) =>
             {
                 list.Add(path);
                 loader.TokenSource.Cancel();
                 return list;
             });
+            // A reset while loading (Load pressed again) stops the running load.
+            reset = CirModel.CancellableCounterWithProgress.Create<List<string>, string>((list, path) =>
+            {
+                list.Add(path);
+                reset.Reset();
+                return list;
+            });
+            var resetLoad = CirModel.StartLoadTaskFor(folder, new List<string>(), reset);
 
             Assert.Null(await CirModel.StartLoadTaskFor(folder, new List<string>(), loader));
             Assert.Equal("Cancelled.", loader.ProgressLabel);
             Assert.Null(CirModel.StartLoadTaskFor(Path.Combine(folder, "none"), new List<string>(), loader));
+            Assert.Null(await resetLoad);
+            Assert.Equal("Cancelled.", reset.ProgressLabel);
         }
     }
 }

@@ -28,6 +28,7 @@ namespace brameRen.Processing.CirInputDialog
             if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
                 return null;
 
+            var token = loader.TokenSource.Token;
             var task = Task<TCollection>.Factory.StartNew(
                 () =>
                 {
@@ -57,9 +58,13 @@ namespace brameRen.Processing.CirInputDialog
                         // Each path passes through IncrementCounter, which throws
                         // OperationCanceledException once the token is cancelled. That exception
                         // is caught below, so the task ends with a default result.
-                        return filteredPaths.Aggregate(collection, loader.IncrementCounter);
+                        return filteredPaths.Aggregate(collection, (c, p) =>
+                        {
+                            token.ThrowIfCancellationRequested();
+                            return loader.IncrementCounter(c, p);
+                        });
                     }
-                    catch (OperationCanceledException)
+                    catch (Exception ex) when (ex is OperationCanceledException || ex is ObjectDisposedException && token.IsCancellationRequested)
                     {
                         Log.LogLine(Log.TraceLevel.Notice, Log.TraceTag.GENERAL,
                             "CIR processing:"+"Gathering of GPS information from files operation has canceled.");
@@ -74,7 +79,7 @@ namespace brameRen.Processing.CirInputDialog
                     // collection that is null, which the continuation reports as "Cancelled." or
                     // "Failed!".
                     return default(TCollection);
-                }, loader.TokenSource.Token);
+                }, token);
 
             // The continuation runs on the synchronization context captured when this method is
             // called. It must therefore be called from the UI thread for the property updates to
@@ -93,7 +98,7 @@ namespace brameRen.Processing.CirInputDialog
                         // requested.
                         loader.ProgressLabel = result != null
                             ? string.Format("{0} files loaded.", result.OfType<object>().Count())
-                            : (loader.TokenSource.IsCancellationRequested ? "Cancelled." : "Failed!");
+                            : (token.IsCancellationRequested ? "Cancelled." : "Failed!");
                         return result;
                     }, TaskScheduler.FromCurrentSynchronizationContext());
         }
