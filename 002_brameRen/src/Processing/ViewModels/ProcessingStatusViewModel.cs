@@ -282,6 +282,8 @@ namespace brameRen.Processing.ViewModels
 
             CurrentOwnerIsExpanded = true;
             CurrentOwner = newOwner.ActiveItem;
+            BindNotifier.UnNotifyOn(newOwner, "SelectedItem");
+            BindNotifier.NotifyOn(newOwner, "SelectedItem", OnExpandedOwnerSelectedItemChanged);
         }
 
         /// <summary>
@@ -326,6 +328,10 @@ namespace brameRen.Processing.ViewModels
         void OnOwnerCollapsed(object sender, EventArgs e)
         {
             CurrentOwnerIsExpanded = false;
+            if (_expandedOwner != null)
+            {
+                BindNotifier.UnNotifyOn(_expandedOwner, "SelectedItem");
+            }
             _expandedOwner = null;
         }
 
