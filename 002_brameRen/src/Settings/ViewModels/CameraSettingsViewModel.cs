@@ -164,7 +164,10 @@ namespace brameRen.Settings.ViewModels
             Items.Add(GpsViewModel);
             Items.Add(HdmiViewModel);
             Items.Add(NetworkViewModel);
-            Items.Add(FmcViewModel);
+            if (Camera.FmcMode.IsAvailable)
+            {
+                Items.Add(FmcViewModel);
+            }
             Items.Add(ServiceViewModel);
             Items.Add(AboutViewModel);
         }
