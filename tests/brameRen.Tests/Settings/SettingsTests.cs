@@ -81,8 +81,9 @@ namespace brameRen.Tests.Settings
             };
             foreach (var (choice, host, local) in expected)
             {
-                var hostStorage = Storage(StorageMode.Enable);
-                var localStorage = Storage(StorageMode.Disable);
+                // Starts from a combination that reads as another entry, so the choice is written.
+                var hostStorage = Storage(choice == "LOCAL" ? StorageMode.Enable : StorageMode.Disable);
+                var localStorage = Storage(choice == "LOCAL" ? StorageMode.Disable : StorageMode.Enable);
                 var camera = Camera("CS001");
                 camera.Setup(c => c.CaptureSetupHostStorage).Returns(hostStorage.Object);
                 camera.Setup(c => c.CaptureSetupLocalStorage).Returns(localStorage.Object);
@@ -92,6 +93,13 @@ namespace brameRen.Tests.Settings
                 Assert.Equal((host, local), (hostStorage.Object.Current, localStorage.Object.Current));
                 Assert.Equal(choice, new FileViewModel(camera.Object).SelectedStorage);
             }
+
+            // A combination without its own entry reads as AUTO and is not written back.
+            var disabled = Camera("CS001");
+            disabled.Setup(c => c.CaptureSetupHostStorage).Returns(Storage(StorageMode.Disable).Object);
+            disabled.Setup(c => c.CaptureSetupLocalStorage).Returns(Storage(StorageMode.Disable).Object);
+            Assert.Equal("AUTO", new FileViewModel(disabled.Object).SelectedStorage);
+            Assert.Equal((StorageMode.Disable, StorageMode.Disable), (disabled.Object.CaptureSetupHostStorage.Current, disabled.Object.CaptureSetupLocalStorage.Current));
         }
 
         [Fact]

@@ -270,7 +270,7 @@ namespace brameRen.Settings.ViewModels
                             {
                                 if (localStorage.IsCurrentEquals(StorageMode.Disable))
                                 {
-                                    SelectedStorage = Host;
+                                    ShowStorageFromProvider(Host);
                                     return;
                                 }
                             }
@@ -288,7 +288,7 @@ namespace brameRen.Settings.ViewModels
                             {
                                 if (hostStorage.IsCurrentEquals(StorageMode.Disable))
                                 {
-                                    SelectedStorage = Local;
+                                    ShowStorageFromProvider(Local);
                                     return;
                                 }
                             }
@@ -303,7 +303,7 @@ namespace brameRen.Settings.ViewModels
                             {
                                 if (hostStorage.IsCurrentEquals(StorageMode.Enable))
                                 {
-                                    SelectedStorage = Both;
+                                    ShowStorageFromProvider(Both);
                                     return;
                                 }
                             }
@@ -311,7 +311,7 @@ namespace brameRen.Settings.ViewModels
                     }
                 }
 
-                SelectedStorage = Auto;
+                ShowStorageFromProvider(Auto);
             }
             else
             {
@@ -319,6 +319,15 @@ namespace brameRen.Settings.ViewModels
                 // rebuilds it for whichever provider is set then.
                 _storageList = null;
             }
+        }
+
+        /// <summary>
+        /// Shows the entry read from the providers without writing it back to them.
+        /// </summary>
+        private void ShowStorageFromProvider(string value)
+        {
+            _selectedStorage = value;
+            NotifyOfPropertyChange(() => SelectedStorage);
         }
 
         #endregion // Model Provider Overrides
