@@ -31,14 +31,15 @@ namespace brameRen.Settings.ViewModels
 
 
         private ICommand _syncToPcCommand;
+        private bool SyncToPcCommandEnabled => PropertyProvider != null && PropertyProvider.IsCameraTimeAvailable;
         public ICommand SyncToPcCommand
         {
             get
             {
-                // Created once, and its CanExecute is not requeried on provider changes.
+                // Created once, and its CanExecute is requeried on provider changes.
                 return _syncToPcCommand ??
                   (_syncToPcCommand =
-                    ActionCommand.When(() => PropertyProvider != null && PropertyProvider.IsCameraTimeAvailable).Do(
+                    ActionCommand.When(() => SyncToPcCommandEnabled).Do(
                       () =>
                       {
                           // The view model's clock is first set to the computer's local time, then
@@ -46,7 +47,7 @@ namespace brameRen.Settings.ViewModels
                           CameraDateTime = DateTime.Now;
                           SetDateTimeToCamera();
                       }
-                    )
+                    ).RequeryOnPropertyChanged(this, () => SyncToPcCommandEnabled)
                   );
             }
         }
@@ -257,6 +258,12 @@ namespace brameRen.Settings.ViewModels
             CameraDateTime = DateTimeExtensions.UnixEpoch;
 
             _oldPropertyProvider = PropertyProvider;
+
+            NotifyOfPropertyChange(() => SyncToPcCommandEnabled);
+            NotifyOfPropertyChange(() => FormatCardCommandEnabled);
+            NotifyOfPropertyChange(() => RestoreFromCardCommandEnabled);
+            NotifyOfPropertyChange(() => SaveToCardCommandEnabled);
+            NotifyOfPropertyChange(() => RestoreToDefaultsCommandEnabled);
 
             if (PropertyProvider != null)
             {
