@@ -170,8 +170,8 @@ namespace brameRen.Client.Shared.Behaviors
             {
                 // With logical scrolling these panels measure offsets in items, not pixels, so the
                 // container's index replaces its pixel position. For example, index 4 gives offset
-                // 4.5.
-                double itemIndex = itemsControl.ItemContainerGenerator.IndexFromContainer(container) + 0.5;
+                // 4.
+                double itemIndex = itemsControl.ItemContainerGenerator.IndexFromContainer(container);
                 if (((scrollInfo as StackPanel)?.Orientation ?? ((VirtualizingStackPanel)scrollInfo).Orientation) == Orientation.Horizontal)
                 {
                     scrollPos.X = itemIndex;
