@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
@@ -24,7 +25,15 @@ namespace brameRen.Client.Shared.Behaviors
             set => SetValue(CurrentItemProperty, value);
         }
 
+        private INotifyCollectionChanged _observedItems;
+
         #region Implementation of Behavior
+
+        protected override void OnDetaching()
+        {
+            ObserveItems(null);
+            base.OnDetaching();
+        }
 
         protected override void OnAttached()
         {
@@ -40,11 +49,30 @@ namespace brameRen.Client.Shared.Behaviors
 
         private void AssociatedObjectLoaded(object sender, RoutedEventArgs e)
         {
-            // The handler unsubscribes itself, so visibility is recomputed only on the first load;
-            // later item count changes need CurrentItem to change.
+            // The handler unsubscribes itself; later item count changes are tracked through the
+            // parent's item collection.
             AssociatedObject.Loaded -= AssociatedObjectLoaded;
             UpdateVisibility();
         }
+
+        private void ObserveItems(INotifyCollectionChanged items)
+        {
+            if (ReferenceEquals(items, _observedItems))
+            {
+                return;
+            }
+            if (_observedItems != null)
+            {
+                _observedItems.CollectionChanged -= ItemsCollectionChanged;
+            }
+            _observedItems = items;
+            if (_observedItems != null)
+            {
+                _observedItems.CollectionChanged += ItemsCollectionChanged;
+            }
+        }
+
+        private void ItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => UpdateVisibility();
 
         private void UpdateVisibility()
         {
@@ -56,6 +84,7 @@ namespace brameRen.Client.Shared.Behaviors
             // CurrentItem must be an item container; for anything else parent is null and
             // visibility is left unchanged.
             var parent = ItemsControl.ItemsControlFromItemContainer(CurrentItem);
+            ObserveItems(parent?.Items);
             if (parent?.Items == null || parent.Items.Count == 0)
             {
                 return;
