@@ -59,7 +59,12 @@ namespace brameRen.Client.Shared.Behaviors
             Binding binding = BindingOperations.GetBinding(AssociatedObject, ItemsControl.ItemsSourceProperty);
             if (binding != null)
             {
-                // Each call creates a new wrapper; the earlier one is only dropped, not detached.
+                // Each call creates a new wrapper; the earlier one has its binding cleared first.
+                if (_wrapper != null)
+                {
+                    BindingOperations.ClearBinding(_wrapper, BindingWrapper.ItemsSourceProperty);
+                }
+
                 _wrapper = new BindingWrapper(this);
                 _wrapper.DataContext = AssociatedObject.DataContext;
                 BindingOperations.SetBinding(_wrapper, BindingWrapper.ItemsSourceProperty, binding);
