@@ -12,12 +12,12 @@ namespace brameRen.Client.Shared.Controls
     public class HidePriorityDockPanel : DockPanel
     {
         /// <summary>
-        /// The owner type is registered as StackPanel, not this class.
+        /// The owner type is registered as this class.
         /// </summary>
         public static readonly DependencyProperty HideOrientationProperty = DependencyProperty.Register(
             "HideOrientation",
             typeof (Orientation),
-            typeof (StackPanel),
+            typeof (HidePriorityDockPanel),
             new FrameworkPropertyMetadata(Orientation.Vertical, FrameworkPropertyMetadataOptions.AffectsMeasure));
         public Orientation HideOrientation
         {
@@ -88,9 +88,9 @@ namespace brameRen.Client.Shared.Controls
                 }
 
                 actualLength -= length;
-                // Hidden rather than Collapsed, so the DockPanel base measure still reserves the
+                // Collapsed rather than Hidden, so the DockPanel base measure frees the
                 // element's slot.
-                elementToRemove.Visibility = Visibility.Hidden;
+                elementToRemove.Visibility = Visibility.Collapsed;
             }
 
             return base.MeasureOverride(constraint);
