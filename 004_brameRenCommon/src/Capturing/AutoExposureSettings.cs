@@ -318,8 +318,14 @@ namespace brameRen.Common.Capturing
 
         private void ExposureProgramOnCurrentChanged(object sender, EventArgs eventArgs)
         {
-            // An unavailable exposure program counts as not active.
-            IsActive = ExposureProgramProperty.IsAvailable && ExposureProgramProperty.IsCurrentEquals(ExposureProgram.Auto);
+            // An unavailable exposure program counts as not active. The camera's state is mirrored
+            // without writing it back.
+            var isActive = ExposureProgramProperty.IsAvailable && ExposureProgramProperty.IsCurrentEquals(ExposureProgram.Auto);
+            if (isActive == _isActive)
+                return;
+
+            _isActive = isActive;
+            OnPropertyChanged(nameof(IsActive));
         }
 
         #endregion
@@ -340,7 +346,8 @@ namespace brameRen.Common.Capturing
         // ReSharper disable once UnusedMember.Local
         ~AutoExposureSettings()
         {
-            Dispose();
+            // Managed members and their views are not touched from the finalizer thread; they are
+            // released through Dispose.
         }
 
         #endregion
