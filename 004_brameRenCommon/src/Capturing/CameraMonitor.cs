@@ -302,7 +302,7 @@ namespace brameRen.Common.Capturing
 			if (@this._shutterReleaseRequestBlock.TryReceive(out saImgInfo) == false)
 				saImgInfo = new ImageInfoImpl() {ShutterReleaseTimestamp = @this._timestampFactory.Create(saImgId)};
 			else
-				saImgInfo = new ImageInfoImpl() {ShutterReleaseTimestamp = @this._timestampFactory.Create(saImgInfo.ShutterReleaseTimestamp.Time, saImgId)};
+				saImgInfo = new ImageInfoImpl() {ShutterReleaseTimestamp = new Timestamp(saImgInfo.ShutterReleaseTimestamp.Time, saImgId)};
 
 			@this._shutterReleasedBlock.SendAsync(saImgInfo);
 		}
@@ -500,20 +500,20 @@ namespace brameRen.Common.Capturing
 
 		/// <summary>
 		/// The default of uint.MaxValue drains every queue. Each loop stops at the first entry
-		/// above imgId, and that entry has already been taken from the queue.
+		/// above imgId, and that entry stays in the queue.
 		/// </summary>
 		private void ClearAllBefore(uint imgId = Timestamp.ImageIdNone)
 		{
 			ImageInfoImpl sa;
-			while (_shutterReleaseRequestBlock.TryReceive(out sa) && sa.ShutterReleaseTimestamp.ImageId <= imgId)
+			while (_shutterReleaseRequestBlock.TryReceive(x => x.ShutterReleaseTimestamp.ImageId <= imgId, out sa))
 				FailedToTtriggerShutter(sa);
-			while (_shutterReleasedBlock.TryReceive(out sa) && sa.ShutterReleaseTimestamp.ImageId <= imgId)
+			while (_shutterReleasedBlock.TryReceive(x => x.ShutterReleaseTimestamp.ImageId <= imgId, out sa))
 				FailedToReceive(sa);
-			while (_captureEnablededBlock.TryReceive(out sa) && sa.ImageId <= imgId)
+			while (_captureEnablededBlock.TryReceive(x => x.ImageId <= imgId, out sa))
 				FailedToReceive(sa);
-			while (_piplineStarted.TryReceive(out sa) && sa.ImageId <= imgId)
+			while (_piplineStarted.TryReceive(x => x.ImageId <= imgId, out sa))
 				FailedToSave(sa);
-			while (_imageSavingBlock.TryReceive(out sa) && sa.ImageId <= imgId)
+			while (_imageSavingBlock.TryReceive(x => x.ImageId <= imgId, out sa))
 				FailedToSave(sa);
 		}
 

@@ -61,5 +61,23 @@ namespace brameRen.Tests.Cameras
 
             Assert.Equal(new[] { first }, lost);
         }
+
+        [Fact]
+        public void AnOutOfSyncReportKeepsTheLaterImagesPending()
+        {
+            using var camera = CameraPropertyTests.NewCamera();
+            camera.CaptureDirectory = Path.GetTempPath();
+            var monitor = new CameraMonitor(camera);
+            var lost = new List<uint>();
+            monitor.ImageReceivingFailed += (s, e) => lost.Add(e.FailedImageInfo.ImageId);
+
+            var first = Release(camera, monitor);
+            var second = Release(camera, monitor);
+            monitor.ImageReceived(first);
+            monitor.ImageSaved(first);
+            monitor.Dispose();
+
+            Assert.Equal(new[] { second }, lost);
+        }
     }
 }
