@@ -834,7 +834,10 @@ namespace brameRen.Common.Capturing
                                     // after cancellation is dropped instead of returned.
                                     cancellation.ThrowIfCancellationRequested();
 
-                                    return new System.Drawing.Bitmap(bitmap.ToClonedBitmap());
+                                    using (var cloned = bitmap.ToClonedBitmap())
+                                    {
+                                        return new System.Drawing.Bitmap(cloned);
+                                    }
                                 }
                                 catch (OperationCanceledException)
                                 {
