@@ -99,9 +99,9 @@ namespace brameRen.Common.Capturing
                            : leftImagePath.Replace(@"l.tif", @".tif");
             }
 
-            // Joined width is the two widths minus 450, and height is the smaller of the two; a
-            // 10000 plus 10000 pair gives 19550.
-            Dimensions = new Size(leftImage.Dimensions.Width + rightImage.Dimensions.Width - 450, Math.Min(leftImage.Dimensions.Height, rightImage.Dimensions.Height));
+            // Joined width is the two widths minus the overlap, and height is the smaller of the two; a
+            // 10000 plus 10000 pair gives 19100.
+            Dimensions = new Size(leftImage.Dimensions.Width + rightImage.Dimensions.Width - ImageOverlap, Math.Min(leftImage.Dimensions.Height, rightImage.Dimensions.Height));
 
             _isLeftPreviewDirty = true;
             // Thumbnail listeners are weak so the heads do not keep this image alive; each head
@@ -260,6 +260,9 @@ namespace brameRen.Common.Capturing
 
         public Task ProcessToBitmapAsync()
         {
+            if (TiffImage != null)
+                return TiffImage.ProcessToBitmapAsync();
+
             var leftTask = LeftImage.ProcessToBitmapAsync();
             var rightTask = RightImage.ProcessToBitmapAsync();
 
@@ -270,6 +273,9 @@ namespace brameRen.Common.Capturing
         {
             // Points in the right half map into the right head by removing half the width and
             // adding back 450, then the picked balance is copied to the left head so both match.
+            if (TiffImage != null)
+                return TiffImage.PickWhiteBalance(wbPoint);
+
             if (wbPoint.X > Dimensions.Width / 2)
                 return RightImage.PickWhiteBalance(new Point(wbPoint.X - Dimensions.Width / 2 + 450, wbPoint.Y)).
                                   ContinueWith(task =>
@@ -426,6 +432,9 @@ namespace brameRen.Common.Capturing
                         endCopyPixel = rightPixels + rightRowBytes - overlappingRowBytes;
                         while (rightPixels < endCopyPixel)
                             *combinedPixels++ = *rightPixels++;
+
+                        leftPixels += leftPreview.BackBufferStride - leftRowBytes;
+                        rightPixels += rightPreview.BackBufferStride - rightRowBytes;
 
                     } while (combinedPixels < combinedEndPixels);
 
