@@ -1131,7 +1131,7 @@ namespace brameRen.Common.Core
 				ForegroundActionBlock.InvokeAsync(() => errorNotification(CaptureTimerErrorEventArgs.Reason.HardwareError));
 			}).ContinueWith(t =>
 			{
-				if (t.IsFaulted || t.IsCanceled)
+				if (taskTrigger.IsFaulted || taskTrigger.IsCanceled)
 					return t;
 
 				Log.LogLine(TraceLevel.Debug, TraceTag.Application, $"Hardware trigger: triggering capture succeeded.");
@@ -1164,7 +1164,7 @@ namespace brameRen.Common.Core
 			return task;
 		}
 
-		private void CheckForLowPowerModeAndPerform(Action action)
+		private void CheckForLowPowerModeAndPerform(Action action, bool isTimerStart = false)
 		{
 			// if every camera is not available for LowPower mode, then perform action
 			if (Cameras.All(camera => !camera.LowPowerMode.IsEnabled || 
@@ -1176,7 +1176,15 @@ namespace brameRen.Common.Core
 				Commutator.Instance.Controller.WakeCamera().ContinueWith(t =>
 				{
 					if (t.IsFaulted)
+					{
 						Log.LogLine(TraceLevel.Exception, TraceTag.Application, $"ERROR on waking camera up. Message: {t.Exception?.InnerException?.Message}");
+						ForegroundActionBlock.InvokeAsync(() =>
+						{
+							if (isTimerStart)
+								IsTimerRunning = false;
+							NotifyOfCaptureTimerError(new CaptureTimerErrorEventArgs(CaptureTimerErrorEventArgs.Reason.HardwareError));
+						});
+					}
 					else
 						Task.Delay(400).ContinueWith(_ => action()).ConfigureAwait(false);
 				});
@@ -1232,7 +1240,7 @@ namespace brameRen.Common.Core
 					IsTimerRunning = false;
 					NotifyOfCaptureTimerError(new CaptureTimerErrorEventArgs(reason));
 				});
-			});
+			}, true);
 			PropertyChanged += onIntervalChanged;
 			return timer;
 		}
@@ -2197,6 +2205,8 @@ namespace brameRen.Common.Core
                     _dataService.RemoveCamera(cam);
 
                     // Remove parameters from cache.
+                    if (_cameraPrefsCache.TryGetValue(cam.CameraSerial, out var prefsBinding))
+                        prefsBinding?.Dispose();
                     _cameraPrefsCache.Remove(cam.CameraSerial);
                     // If multi-head - dispose additional objects
                     if (isMultiHead)
