@@ -87,8 +87,16 @@ namespace brameRen.Common.Core
         /// The callback holds only a weak reference, so the provider's observer does not keep this
         /// object alive and the finalizer can still unregister it.
         /// </summary>
-        protected virtual PropertyObserver.CameraDataChanged OnCameraPropertyChanged =>
-            (camObject) => OnCameraPropertyChangedImpl(camObject, PropertyId, LogoFX.Core.WeakReference<CameraProperty>.Create(this), DebugPropertyName);
+        protected virtual PropertyObserver.CameraDataChanged OnCameraPropertyChanged
+        {
+            get
+            {
+                var propertyId = PropertyId;
+                var weakSelf = LogoFX.Core.WeakReference<CameraProperty>.Create(this);
+                var debugPropertyName = DebugPropertyName;
+                return (camObject) => OnCameraPropertyChangedImpl(camObject, propertyId, weakSelf, debugPropertyName);
+            }
+        }
 
         /// <summary>
         /// Null by default, so descriptor changes are ignored unless a derived class supplies a
