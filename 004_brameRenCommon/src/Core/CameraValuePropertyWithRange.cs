@@ -83,10 +83,13 @@ namespace brameRen.Common.Core
             {
                 // The observer captures only a weak reference, so a registered callback never
                 // keeps this property alive after its owner lets it go.
+                var weakThis = LogoFX.Core.WeakReference<CameraValuePropertyWithRange>.Create(this);
+                var propertyId = PropertyId;
+                var debugPropertyName = DebugPropertyName;
                 return
                     iCamera =>
-                        OnCPropertyDescriptorChangedImpl(iCamera, PropertyId, LogoFX.Core.WeakReference<CameraValuePropertyWithRange>.Create(this),
-                            DebugPropertyName);
+                        OnCPropertyDescriptorChangedImpl(iCamera, propertyId, weakThis,
+                            debugPropertyName);
             }
             
         }
