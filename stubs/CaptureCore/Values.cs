@@ -38,6 +38,7 @@ namespace P1.CaptureCore
         void GetValue(out Point value);
         void GetValue(out PointF value);
         void GetValue(out Rectangle value);
+        void GetValue(out RectangleF value);
         void GetValue(out ColorARGB value);
         void GetValue(out ColorARGBFloat value);
         void GetValue(out ColorRGB value);
@@ -106,6 +107,7 @@ namespace P1.CaptureCore
         public void GetValue(out Point value) => value = Get<Point>();
         public void GetValue(out PointF value) => value = Get<PointF>();
         public void GetValue(out Rectangle value) => value = Get<Rectangle>();
+        public void GetValue(out RectangleF value) => value = Get<RectangleF>();
         public void GetValue(out ColorARGB value) => value = Get<ColorARGB>();
         public void GetValue(out ColorARGBFloat value) => value = Get<ColorARGBFloat>();
         public void GetValue(out ColorRGB value) => value = Get<ColorRGB>();

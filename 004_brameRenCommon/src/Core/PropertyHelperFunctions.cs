@@ -172,17 +172,16 @@ namespace brameRen.Common.Core
                         p.GetValue(out Rectangle valrec);
                         return valrec;
 
-                    // RectangleF is read into an integer Rectangle, so the boxed value is a
-                    // Rectangle and not a RectangleF.
+                    // RectangleF is read into a RectangleF, so fractional coordinates are kept.
                     case EnumValueType.RectangleF:
-                        p.GetValue(out Rectangle valrecf);
+                        p.GetValue(out RectangleF valrecf);
                         return valrecf;
 
-                    // ARGB is returned as the library ColorARGB, while the other three colour
-                    // kinds are returned as the application's C1 structs.
+                    // ARGB, like the other three colour kinds, is returned as the application's
+                    // C1 struct.
                     case EnumValueType.ColorARGB:
                         p.GetValue(out ColorARGB colARGB);
-                        return new ColorARGB
+                        return new C1ColorARGB
                         {
                             A = colARGB.A,
                             R = colARGB.R,
