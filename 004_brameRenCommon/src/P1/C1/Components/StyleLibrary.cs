@@ -355,14 +355,20 @@ namespace brameRen.Common.P1.C1.Components
       StyleInLibrary newStyle = StyleInLibrary.StyleFromPropertySet(style, engine, origin, fullpathFilename);
 
       FileHelpers.CreateDirectoryRecursive(fullpathFilename);
-      // WriteStyleToFile logs write errors and does not rethrow, so this method still returns true
-      // after a failed write.
-      WriteStyleToFile(newStyle, fullpathFilename);
+      // Write errors are logged, and this method then returns false.
+      if (!WriteStyleToFile(newStyle, fullpathFilename))
+      {
+        return false;
+      }
 
       if (addToStyleList)
       {
         // Reloads from disk so that the library entry matches what was persisted.
         newStyle = LoadStyle(fullpathFilename, out bool styleNameUpdated_Resave);
+        if (newStyle == null)
+        {
+          return false;
+        }
         lock (mStylesLock)
         {
           // Paths are compared in full form, ignoring case. Entries with a blank path become empty
@@ -455,16 +461,18 @@ namespace brameRen.Common.P1.C1.Components
       }
     }
 
-    public static void WriteStyleToFile(IStyle style, string fullpathFilename)
+    public static bool WriteStyleToFile(IStyle style, string fullpathFilename)
     {
       try
       {
-        // Failures are logged and swallowed. Callers get no signal.
+        // Failures are logged and reported as false.
         ImagePersistency.WriteStyleLayer(fullpathFilename, style);
+        return true;
       }
       catch (Exception ex)
       {
         Log.LogException(Log.TraceLevel.Error, 0, ex, "Failed writing style to " + (fullpathFilename ?? "null"));
+        return false;
       }
     }
 
