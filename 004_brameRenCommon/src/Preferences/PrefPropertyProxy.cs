@@ -53,6 +53,11 @@ namespace brameRen.Common.Preferences
 
             _updatePreferences = value =>
             {
+                if (preferencesContainer == null || preferenceKey == null)
+                {
+                    return;
+                }
+
                 preferencesContainer[preferenceKey] = valueToPrefFunc(value, weakStorage.Target);
             };
             
