@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using GARTARO.C1.Framework;
 
@@ -21,7 +22,7 @@ namespace brameRen.Common.Utils
                 if (containerProperty != null)
                     containerType.GetProperty(containerProperty)?.SetValue(this, this);
                 else
-                    containerType.GetProperties().FirstOrDefault(_ => _.GetValue(null) is CameraSettingsContainer)?.SetValue(this, this);
+                    containerType.GetProperties(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(_ => typeof(CameraSettingsContainer).IsAssignableFrom(_.PropertyType) || _.GetValue(null) is CameraSettingsContainer)?.SetValue(this, this);
             }
         }
 
@@ -35,12 +36,11 @@ namespace brameRen.Common.Utils
                 try
                 {
                     XElement root = XElement.Parse(PreferncesContainer[key]);
-                    // The lookup uses a name attribute, but the setter below writes name as a
-                    // child element.
+                    // The lookup accepts name either as an attribute or as the child element
+                    // written by the setter below.
                     return root.Descendants("var")
-                        .Where(e => e.Attributes().Any(a => a.Name == "name"))
-                        .Where(e => e.Attribute("name").Value == sVar)
-                        .Select(e => e.Element("value").Value).FirstOrDefault();
+                        .Where(e => ((string)e.Attribute("name") ?? (string)e.Element("name")) == sVar)
+                        .Select(e => (string)e.Element("value")).FirstOrDefault();
                 }
                 catch (Exception e)
                 {
@@ -57,8 +57,8 @@ namespace brameRen.Common.Utils
                     // Duplicate or malformed var entries make this throw, and the stored content
                     // is then rebuilt from scratch.
                     dic = root.Descendants("var").ToDictionary(
-                        e => e.Attribute("name").Value,
-                        e => e.Elements("value").ToDictionary(a => a.Attribute("name").Value, v => v.Value));
+                        e => (string)e.Attribute("name") ?? (string)e.Element("name"),
+                        e => e.Elements().Where(a => a.Name != "name").ToDictionary(a => a.Name.LocalName, v => v.Value));
                 }
                 catch (Exception e)
                 {
@@ -78,8 +78,8 @@ namespace brameRen.Common.Utils
                     };
                 
                 PreferncesContainer[key] = new XDocument(
-                    new XElement("collection", dic.Select(e => new XElement("var", 
-                        e.Value.Select(a => new XElement(a.Key, a.Value)).ToArray()))
+                    new XElement("collection", dic.Select(e => new XElement("var", new XElement("name", e.Key),
+                        e.Value.Where(a => a.Key != "name").Select(a => new XElement(a.Key, a.Value)).ToArray()))
                     )).ToString();
             }
         }
