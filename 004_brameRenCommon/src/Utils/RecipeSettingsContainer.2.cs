@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using GARTARO.C1.Framework;
 
@@ -22,7 +23,7 @@ namespace brameRen.Common.Utils
                 if (containerProperty != null)
                     containerType.GetProperty(containerProperty)?.SetValue(this, this);
                 else
-                    containerType.GetProperties().FirstOrDefault(_ => _.GetValue(null) is RecipeSettingsContainer)?.SetValue(this, this);
+                    containerType.GetProperties(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(_ => typeof(RecipeSettingsContainer).IsAssignableFrom(_.PropertyType) || _.GetValue(null) is RecipeSettingsContainer)?.SetValue(this, this);
             }
         }
         
@@ -41,11 +42,10 @@ namespace brameRen.Common.Utils
                 try
                 {
                     XElement root = XElement.Parse(PreferncesContainer[key]);
-                    // The getter looks for a name attribute, but the setter writes name as a child
-                    // element, so values this setter writes are not found here.
+                    // The getter looks for a name child element, as the setter writes it.
                     return root.Descendants("var")
-                        .Where(e => e.Attributes().Any(a => a.Name == "name"))
-                        .Where(e => e.Attribute("name").Value == sVar)
+                        .Where(e => e.Elements().Any(a => a.Name == "name"))
+                        .Where(e => e.Element("name").Value == sVar)
                         .Select(e => e.Element("value").Value).FirstOrDefault();
                 }
                 catch (Exception e)
@@ -63,8 +63,8 @@ namespace brameRen.Common.Utils
                     // Duplicate var names make ToDictionary throw, and then all existing entries
                     // are dropped and replaced.
                     dic = root.Descendants("var").ToDictionary(
-                        e => e.Attribute("name").Value,
-                        e => e.Elements("value").ToDictionary(a => a.Attribute("name").Value, v => v.Value));
+                        e => e.Element("name").Value,
+                        e => e.Elements().ToDictionary(a => a.Name.LocalName, v => v.Value));
                 }
                 catch (Exception e)
                 {
