@@ -30,7 +30,17 @@ namespace brameRen.Common.Utils
         public TResult Invoke<TResult>(Func<TObject, TResult> function)
         {
             TaskCompletionSource<TResult> result = new TaskCompletionSource<TResult>();
-            _actionQueue.Post(o => result.SetResult(function(o)));
+            _actionQueue.Post(o =>
+            {
+                try
+                {
+                    result.SetResult(function(o));
+                }
+                catch (Exception e)
+                {
+                    result.SetException(e);
+                }
+            });
             return result.Task.Result;
         }
 
