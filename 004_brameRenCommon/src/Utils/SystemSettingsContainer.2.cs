@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using GARTARO.C1.Framework;
 
@@ -21,7 +22,7 @@ namespace brameRen.Common.Utils
                 if (containerProperty != null)
                     containerType.GetProperty(containerProperty)?.SetValue(this, this);
                 else
-                    containerType.GetProperties().FirstOrDefault(_ => _.GetValue(null) is SystemSettingsContainer)?.SetValue(this, this);
+                    containerType.GetProperties(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(_ => typeof(SystemSettingsContainer).IsAssignableFrom(_.PropertyType) || _.GetValue(null) is SystemSettingsContainer)?.SetValue(this, this);
             }
         }
         
@@ -59,12 +60,12 @@ namespace brameRen.Common.Utils
                     Log.LogException(Log.TraceLevel.Error, Log.TraceTag.Undefined, e, "Incorrect container preference format");
                     root = new XDocument();
                 }
-                // The setter ignores the variable name and updates the first var that has a name
-                // attribute.
-                var variable = root.Descendants("var").FirstOrDefault(e => e.Attributes().Any(a => a.Name == "name"));
+                // The setter updates the var whose name attribute matches the variable name.
+                var variable = root.Descendants("var").FirstOrDefault(e => (string)e.Attribute("name") == sVar);
                 if (variable == null)
                 {
-                    root.Add(new XElement("var",
+                    (root.Root ?? (XContainer)root).Add(new XElement("var",
+                        new XAttribute("name", sVar),
                         new XElement("value", value)));
                 }
                 else
