@@ -14,7 +14,7 @@ namespace ModelCoreWrapper {
         private readonly object m_lock;
 
         /// <summary>
-        /// The finalizer takes the Dispose(false) path, which is the path that frees the native
+        /// The finalizer takes the Dispose(false) path, which also frees the native
         /// store.
         /// </summary>
         ~DictionaryWrapper()
@@ -584,10 +584,11 @@ namespace ModelCoreWrapper {
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // disposing is true when Dispose() is called and false when the finalizer runs. Each
-            // path releases a different kind of resource.
+            // path releases the native store; only the first also releases managed resources.
             if (disposing)
             {
                 this.ReleaseManagedResources();
+                this.ReleaseNativeDictionary();
             }
             else
             {
