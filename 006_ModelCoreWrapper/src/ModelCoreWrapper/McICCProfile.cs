@@ -66,10 +66,7 @@ namespace ModelCoreWrapper
 			{
 				DisposeManagedResources();
 			}
-			else
-			{
-				ReleaseNativeResources();
-			}
+			ReleaseNativeResources();
 		}
 
 		public void Dispose()
