@@ -35,10 +35,11 @@ namespace ModelCoreWrapper
 			if (disposing)
 			{
 				DisposeManagedResources();
+				ReleaseNativeResources();
 			}
 			else
 			{
-				// As in McBuffer, native memory is freed only from the finalizer path.
+				// Native memory is also freed from the finalizer path.
 				ReleaseNativeResources();
 			}
 		}
