@@ -78,10 +78,7 @@ namespace ModelCoreWrapper
 			{
 				DisposeManagedResources();
 			}
-			else
-			{
-				ReleaseNativeResources();
-			}
+			ReleaseNativeResources();
 		}
 
 		public void Dispose()
