@@ -84,8 +84,8 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static GARTARO.ModelCore.ape* OperatorAssignApe(GARTARO.ModelCore.ape* target, GARTARO.ModelCore.ape* source)
 	{
-		// The operator form uses a different record routine from CopyAssignApe.
-		ndq((NativeRecord39*)target, (NativeRecord39*)source);
+		// The operator form uses the same record routine as CopyAssignApe.
+		ywq((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 

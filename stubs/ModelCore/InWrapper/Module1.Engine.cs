@@ -164,7 +164,6 @@ internal partial class Module1
     internal static unsafe void __ExceptionPtrDestroy(void* a0) => throw StandInMissing();
     internal static unsafe void _atexit_m(delegate*<void> a0) => throw StandInMissing();
     internal static unsafe void ndo(std.NativeRecord39* a0, std.NativeRecord39* a1) => throw StandInMissing();
-    internal static unsafe void ndq(std.NativeRecord39* a0, std.NativeRecord39* a1) => throw StandInMissing();
     internal static unsafe void ngt(GARTARO.Universal.km* a0) => throw StandInMissing();
     internal static unsafe void nhn(std.NativeRecord39* a0) => throw StandInMissing();
     internal static unsafe void njl(std.LayerMap* a0, std.GhIterator* a1, std.FgIterator a2) => throw StandInMissing();
