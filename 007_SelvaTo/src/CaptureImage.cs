@@ -16,13 +16,14 @@ namespace SelvaTo
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]
 			bool  disposing)
         {
-            // Resources are released only when disposing is true; a false flag returns without
-            // touching the native pointers.
+            // Resources are released whether disposing is true or false, so the native
+            // pointers are freed on the finalizer path as well.
             if (disposing)
             {
                 ReleaseResources();
                 return;
             }
+            ReleaseResources();
         }
 
         public void Dispose()
