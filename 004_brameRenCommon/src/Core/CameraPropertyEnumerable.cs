@@ -115,10 +115,13 @@ namespace brameRen.Common.Core
         {
             get
             {
+                var weakThis = LogoFX.Core.WeakReference<CameraPropertyEnumerable>.Create(this);
+                var propertyId = PropertyId;
+                var debugPropertyName = DebugPropertyName;
                 return
                     iCamera =>
-                        OnCPropertyDescriptorChangedImpl(iCamera, PropertyId, LogoFX.Core.WeakReference<CameraPropertyEnumerable>.Create(this),
-                            DebugPropertyName);
+                        OnCPropertyDescriptorChangedImpl(iCamera, propertyId, weakThis,
+                            debugPropertyName);
             }
         }
 
@@ -226,7 +229,13 @@ namespace brameRen.Common.Core
         /// </summary>
         protected override PropertyObserver.CameraDataChanged OnCameraPropertyChanged
         {
-            get { return iCamera => OnCameraPropertyChangedImpl(iCamera, PropertyId, LogoFX.Core.WeakReference<CameraPropertyEnumerable>.Create(this), DebugPropertyName); }
+            get
+            {
+                var weakThis = LogoFX.Core.WeakReference<CameraPropertyEnumerable>.Create(this);
+                var propertyId = PropertyId;
+                var debugPropertyName = DebugPropertyName;
+                return iCamera => OnCameraPropertyChangedImpl(iCamera, propertyId, weakThis, debugPropertyName);
+            }
         }
 
         /// <summary>
