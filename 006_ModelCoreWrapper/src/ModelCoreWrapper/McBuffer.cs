@@ -40,22 +40,16 @@ namespace ModelCoreWrapper
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)
 		{
-			// Native memory is released only on the finalizer path; with disposing true only
-			// managed cleanup runs.
 			if (disposing)
 			{
 				DisposeManagedResources();
 			}
-			else
-			{
-				ReleaseNativeResources();
-			}
+			ReleaseNativeResources();
 		}
 
 		public void Dispose()
 		{
 			Dispose(true);
-			// Suppresses finalization, which is the only path that calls ReleaseNativeResources.
 			GC.SuppressFinalize(this);
 		}
 	}

@@ -736,12 +736,10 @@ namespace ModelCoreWrapper
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // Only the false path frees the native dictionary. The true path runs ReleaseManaged,
-            // which does nothing, so a call with true leaves the native memory in place.
+            // Both paths free the native dictionary; only the true path also runs ReleaseManaged.
             if (disposing)
                 ReleaseManaged();
-            else
-                ReleaseDictionary();
+            ReleaseDictionary();
         }
 
         /// <summary>
@@ -750,8 +748,6 @@ namespace ModelCoreWrapper
         public void Dispose()
         {
             // The managed path runs first, and then finalization is suppressed for this instance.
-            // After this call, nothing in this method reaches ReleaseDictionary, so the native
-            // dictionary is not freed by it.
             Dispose(true);
             GC.SuppressFinalize(this);
         }
