@@ -1,7 +1,7 @@
 namespace ModelCoreWrapper
 {
     /// <summary>
-    /// Reads native strings into managed ones; the members are in StringInteropHelper.2.cs.
+    /// Reads native strings into managed ones; the members are in StringInteropHelper.NativeStrings.cs.
     /// </summary>
     internal partial class StringInteropHelper
     {
