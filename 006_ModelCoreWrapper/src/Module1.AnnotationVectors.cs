@@ -237,17 +237,17 @@ internal partial class Module1
         }
         else
         {
-            // Each note takes 88 bytes, so 3 notes need 264 bytes, which goes to @new because it
-            // is under 4096.
+            // Each note takes 88 bytes, so 3 notes need 264 bytes, which takes the small-request
+            // @new call because it is under 4096.
             _Bytes = _Count * 88;
         }
 
         void* _Ptr;
-        // Requests of 4096 bytes or more go through ows and smaller ones through @new. The block
-        // must later be released by the routine that matches whichever path was taken here.
+        // Requests of 4096 bytes or more take the first @new call and smaller ones the second. The
+        // block must later be released by the routine that matches whichever path was taken here.
         if (_Bytes >= 4096)
         {
-            _Ptr = ows(_Bytes);
+            _Ptr = @new(_Bytes);
         }
         else if (_Bytes != 0)
         {
@@ -295,8 +295,8 @@ internal partial class Module1
         }
         else
         {
-            // Each line takes 32 bytes, so 128 lines need exactly 4096 bytes and take the ows
-            // path.
+            // Each line takes 32 bytes, so 128 lines need exactly 4096 bytes and take the
+            // 4096-or-more path.
             _Bytes = _Count * 32;
         }
 
@@ -304,7 +304,7 @@ internal partial class Module1
         // This uses the same 4096-byte split as the note and point allocators.
         if (_Bytes >= 4096)
         {
-            _Ptr = ows(_Bytes);
+            _Ptr = @new(_Bytes);
         }
         else if (_Bytes != 0)
         {
@@ -350,15 +350,15 @@ internal partial class Module1
         }
         else
         {
-            // Each point takes 8 bytes, so 512 points need 4096 bytes and take the ows path, while
-            // 511 points (4088 bytes) go to @new.
+            // Each point takes 8 bytes, so 512 points need 4096 bytes and take the 4096-or-more
+            // path, while 511 points (4088 bytes) take the small-request path.
             _Bytes = _Count * 8;
         }
 
         void* _Ptr;
         if (_Bytes >= 4096)
         {
-            _Ptr = ows(_Bytes);
+            _Ptr = @new(_Bytes);
         }
         else if (_Bytes != 0)
         {

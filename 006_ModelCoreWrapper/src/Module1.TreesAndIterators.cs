@@ -46,7 +46,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void FreeNodeBlock64(pp* _Al, nn* _Ptr)
 	{
-		oby(_Ptr, 64uL);
+		delete(_Ptr, 64uL);
 	}
 
 	internal unsafe static void SwapNodePointers(nn** _Left, nn** _Right)
@@ -162,7 +162,7 @@ internal partial class Module1
 	{
 		// Frees a contiguous run of 64-byte nodes: a count of 3 releases 192 bytes. A count of
 		// zero passes a zero size.
-		oby(_Ptr, _Count * 64uL);
+		delete(_Ptr, _Count * 64uL);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -198,7 +198,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void FreeAikBlock(aik* block)
 	{
-		oby(*(void**)block, 80uL);
+		delete(*(void**)block, 80uL);
 	}
 
 	internal unsafe static void NoOpNfNh(nf* self, nh* _Al)
@@ -207,7 +207,7 @@ internal partial class Module1
 
 	internal unsafe static void FreeVsBlock(vs* block)
 	{
-		oby(*(void**)block, 80uL);
+		delete(*(void**)block, 80uL);
 	}
 
 	internal unsafe static void DestroyVk(vk* self)
@@ -256,7 +256,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void FreeVsNode(vs* self, vq* _Pnode)
 	{
-		oby(_Pnode, 80uL);
+		delete(_Pnode, 80uL);
 	}
 
 	internal unsafe static void NoOpGsIter(gs* left, gs* right)
@@ -847,7 +847,7 @@ internal partial class Module1
 	internal unsafe static void FreeNpNode(np* allocator, nn* _Pnode)
 	{
 		// Same 64-byte node size as FreeNodeBlock64.
-		oby(_Pnode, 64uL);
+		delete(_Pnode, 64uL);
 	}
 
 	internal unsafe static ra* ZeroRa(ra* self)

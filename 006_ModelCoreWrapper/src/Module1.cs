@@ -61,11 +61,11 @@ internal partial class Module1
 
     internal static unsafe void* AllocateBytes2(ulong _Bytes)
     {
-        // This test comes first, so every request of 4096 bytes or more goes to ows before the
-        // zero and small cases are considered.
+        // This test comes first, so every request of 4096 bytes or more goes to the first @new call
+        // before the zero and small cases are considered.
         if (4096UL <= _Bytes)
         {
-            return ows(_Bytes);
+            return @new(_Bytes);
         }
 
         // Callers must accept null as the result of a zero-byte request.
@@ -88,7 +88,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseObjectBlock(std.ObjectAllocator* _Al, std.ObjectPointer* _Ptr)
     {
-        oby((void*)_Ptr, 64UL);
+        delete((void*)_Ptr, 64UL);
         return;
     }
 
@@ -138,7 +138,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseAllocatorBlock(std.AllocatorA* _Al, std.AllocatorPointer* _Ptr)
     {
-        oby((void*)_Ptr, 64UL);
+        delete((void*)_Ptr, 64UL);
         return;
     }
 
@@ -176,7 +176,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseListBlock(std.AllocatorC* _Al, std.ListPointer* _Ptr)
     {
-        oby((void*)_Ptr, 64UL);
+        delete((void*)_Ptr, 64UL);
         return;
     }
 
@@ -214,7 +214,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseNodeBlock(std.NodeAllocator* _Al, std.NodePointer* _Ptr)
     {
-        oby((void*)_Ptr, 72UL);
+        delete((void*)_Ptr, 72UL);
         return;
     }
 
@@ -223,7 +223,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseNodeHandleBlock(std.NodeHandleAllocator* _Al, std.NodeHandle* _Ptr)
     {
-        oby((void*)_Ptr, 32UL);
+        delete((void*)_Ptr, 32UL);
         return;
     }
 
@@ -232,7 +232,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseEntryBlock(std.EntryAllocator* _Al, std.EntryPointer* _Ptr)
     {
-        oby((void*)_Ptr, 64UL);
+        delete((void*)_Ptr, 64UL);
         return;
     }
 
@@ -270,7 +270,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseEntryHandleBlock(std.EntryHandleAllocator* _Al, std.EntryHandle* _Ptr)
     {
-        oby((void*)_Ptr, 56UL);
+        delete((void*)_Ptr, 56UL);
         return;
     }
 
@@ -607,7 +607,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ReleaseObjectBlockCounted(std.ObjectAllocator* allocator, std.ObjectPointer* _Ptr, ulong _Count)
     {
-        oby((void*)_Ptr, _Count * 64UL);
+        delete((void*)_Ptr, _Count * 64UL);
         return;
     }
 
@@ -638,7 +638,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseAllocatorBlockCounted(std.AllocatorA* allocator, std.AllocatorPointer* _Ptr, ulong _Count)
     {
-        oby((void*)_Ptr, _Count * 64UL);
+        delete((void*)_Ptr, _Count * 64UL);
         return;
     }
 
@@ -670,7 +670,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseListBlockCounted(std.AllocatorC* allocator, std.ListPointer* _Ptr, ulong _Count)
     {
-        oby((void*)_Ptr, _Count * 64UL);
+        delete((void*)_Ptr, _Count * 64UL);
         return;
     }
 
@@ -689,7 +689,7 @@ internal partial class Module1
     internal static unsafe void ReleaseNodeBlockCounted(std.NodeAllocator* allocator, std.NodePointer* _Ptr, ulong _Count)
     {
         // Counted release for 72-byte nodes; 2 nodes are 144 bytes.
-        oby((void*)_Ptr, _Count * 72UL);
+        delete((void*)_Ptr, _Count * 72UL);
         return;
     }
 
@@ -701,13 +701,13 @@ internal partial class Module1
     internal static unsafe void ReleaseNodeHandleBlockCounted(std.NodeHandleAllocator* allocator, std.NodeHandle* _Ptr, ulong _Count)
     {
         // Counted release for 32-byte node handles; 4 handles are 128 bytes.
-        oby((void*)_Ptr, _Count * 32UL);
+        delete((void*)_Ptr, _Count * 32UL);
         return;
     }
 
     internal static unsafe void ReleaseEntryBlockCounted(std.EntryAllocator* allocator, std.EntryPointer* _Ptr, ulong _Count)
     {
-        oby((void*)_Ptr, _Count * 64UL);
+        delete((void*)_Ptr, _Count * 64UL);
         return;
     }
 
@@ -719,7 +719,7 @@ internal partial class Module1
     internal static unsafe void ReleaseEntryHandleBlockCounted(std.EntryHandleAllocator* allocator, std.EntryHandle* _Ptr, ulong _Count)
     {
         // Counted release for 56-byte entry handles; 2 handles are 112 bytes.
-        oby((void*)_Ptr, _Count * 56UL);
+        delete((void*)_Ptr, _Count * 56UL);
         return;
     }
 
@@ -1183,13 +1183,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Folds obg(v) into *hash. Because + binds tighter than ^, this computes (main + old*128 +
+    /// Folds HashUlong(v) into *hash. Because + binds tighter than ^, this computes (main + old*128 +
     /// (0x9E3779B97F4A7C13 + (old &gt;&gt; 5))) ^ old, all modulo 2^64. With old 0, the result is
     /// main + 0x9E3779B97F4A7C13, wrapping if it overflows.
     /// </summary>
     internal static unsafe void MixHashWithValue(ulong* hash, ulong* v)
     {
-        ulong _Main_val = obg(v);
+        ulong _Main_val = HashUlong(v);
         ulong _Old_hash;
         // The old hash is captured before the store, since it appears three times in the new
         // value. old*128 equals old << 7, so its top 7 bits drop out.

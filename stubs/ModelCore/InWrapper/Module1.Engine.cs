@@ -11,10 +11,8 @@ internal partial class Module1
     static NotSupportedException StandInMissing([CallerMemberName] string name = null) => new NotSupportedException(name + " is not in the engine stand-in.");
 
     internal static unsafe void* @new(ulong size) => (void*)Marshal.AllocHGlobal((IntPtr)(long)Math.Max(size, 1ul));
-    internal static unsafe void* ows(ulong size) => @new(size);
     internal static unsafe void* AllocateAligned(ulong size) => @new(size);
     internal static unsafe void delete(void* p, ulong size) => Marshal.FreeHGlobal((IntPtr)p);
-    internal static unsafe void oby(void* p, ulong size) => delete(p, size);
     internal static unsafe void FreeSized(void* p, ulong size) => delete(p, size);
     internal static unsafe void Deallocate(void* p, ulong size) => delete(p, size);
     internal static unsafe void DeallocateBytes(void* p, ulong size) => delete(p, size);
@@ -34,7 +32,6 @@ internal partial class Module1
 
     internal static unsafe ulong HashInt(int* v) => ComputeHashRange(v, 4ul, 0ul);
     internal static unsafe ulong HashUlong(ulong* v) => ComputeHashRange(v, 8ul, 0ul);
-    internal static unsafe ulong obg(ulong* v) => ComputeHashRange(v, 8ul, 0ul);
 
     static unsafe bool StandInBytesEqual(byte* a, byte* b, ulong count)
     {
