@@ -222,7 +222,7 @@ internal partial class Module1
     {
         // The container pointer is passed on as its allocator base through a plain pointer cast.
         // This relies on the two types sharing the same start address.
-        seo(_First, _Last, _Dest, (std.qk*)notes);
+        CopyNotesTo(_First, _Last, _Dest, (std.qk*)notes);
     }
 
     internal unsafe static GARTARO.ModelCore.Annotations.Note* AllocateNotes(std.qk* allocator, ulong _Count)
@@ -280,7 +280,7 @@ internal partial class Module1
 
     internal unsafe static void CopyLinesForward(std.NativeRecord36* lines, GARTARO.ModelCore.Annotations.Line* _First, GARTARO.ModelCore.Annotations.Line* _Last, GARTARO.ModelCore.Annotations.Line* _Dest)
     {
-        sep(_First, _Last, _Dest, (std.qm*)lines);
+        CopyLinesTo(_First, _Last, _Dest, (std.qm*)lines);
     }
 
     internal unsafe static GARTARO.ModelCore.Annotations.Line* AllocateLines(std.qm* allocator, ulong _Count)
@@ -336,7 +336,7 @@ internal partial class Module1
 
     internal unsafe static void CopyPointsForward(std.NativeRecord40* points, GARTARO.ModelCore.Point* _First, GARTARO.ModelCore.Point* _Last, GARTARO.ModelCore.Point* _Dest)
     {
-        seq(_First, _Last, _Dest, (std.qo*)points);
+        CopyPointsTo(_First, _Last, _Dest, (std.qo*)points);
     }
 
     internal unsafe static GARTARO.ModelCore.Point* AllocatePoints(std.qo* allocator, ulong _Count)
@@ -381,7 +381,7 @@ internal partial class Module1
     internal unsafe static void CopyNotesForwardWithTag(std.NativeRecord37* notes, GARTARO.ModelCore.Annotations.Note* _First, GARTARO.ModelCore.Annotations.Note* _Last, GARTARO.ModelCore.Annotations.Note* _Dest, std.ez tag)
     {
         // The tag argument is ignored; this behaves exactly like CopyNotesForward.
-        seo(_First, _Last, _Dest, (std.qk*)notes);
+        CopyNotesTo(_First, _Last, _Dest, (std.qk*)notes);
     }
 
     internal unsafe static std.qm* AsLineVectorIteratorBase(std.rj* iterator)
@@ -392,7 +392,7 @@ internal partial class Module1
     internal unsafe static void CopyLinesForwardWithTag(std.NativeRecord36* lines, GARTARO.ModelCore.Annotations.Line* _First, GARTARO.ModelCore.Annotations.Line* _Last, GARTARO.ModelCore.Annotations.Line* _Dest, std.ez tag)
     {
         // The tag argument is ignored; this behaves exactly like CopyLinesForward.
-        sep(_First, _Last, _Dest, (std.qm*)lines);
+        CopyLinesTo(_First, _Last, _Dest, (std.qm*)lines);
     }
 
     internal unsafe static std.qo* AsPointVectorIteratorBase(std.rl* iterator)
@@ -403,7 +403,7 @@ internal partial class Module1
     internal unsafe static void CopyPointsForwardWithTag(std.NativeRecord40* points, GARTARO.ModelCore.Point* _First, GARTARO.ModelCore.Point* _Last, GARTARO.ModelCore.Point* _Dest, std.ez tag)
     {
         // The tag argument is ignored; this behaves exactly like CopyPointsForward.
-        seq(_First, _Last, _Dest, (std.qo*)points);
+        CopyPointsTo(_First, _Last, _Dest, (std.qo*)points);
     }
 
     internal unsafe static GARTARO.ModelCore.Annotations.Note* UnwrapNotePointer(GARTARO.ModelCore.Annotations.Note* _Arg)
@@ -418,7 +418,7 @@ internal partial class Module1
 
     internal unsafe static void ConstructNoteAt(std.qk* allocator, GARTARO.ModelCore.Annotations.Note* _Ptr, GARTARO.ModelCore.Annotations.Note* source)
     {
-        zdz(_Ptr, source);
+        ConstructNote(_Ptr, source);
     }
 
     internal unsafe static std.qk* UnwrapNoteVectorBase(std.qk* _Arg)
@@ -486,8 +486,8 @@ internal partial class Module1
 
     internal unsafe static GARTARO.ModelCore.Annotations.Note* CopyNotesToDest(std.NativeRecord37* notes, GARTARO.ModelCore.Annotations.Note* _First, GARTARO.ModelCore.Annotations.Note* _Last, GARTARO.ModelCore.Annotations.Note* _Dest)
     {
-        // This returns whatever seo returns, where CopyNotesForward drops that result.
-        return seo(_First, _Last, _Dest, (std.qk*)notes);
+        // This returns whatever CopyNotesTo returns, where CopyNotesForward drops that result.
+        return CopyNotesTo(_First, _Last, _Dest, (std.qk*)notes);
     }
 
     internal unsafe static std.qk* AsNoteVectorBaseSelf(std.qk* allocator)
@@ -497,7 +497,7 @@ internal partial class Module1
 
     internal unsafe static GARTARO.ModelCore.Annotations.Line* CopyLinesToDest(std.NativeRecord36* lines, GARTARO.ModelCore.Annotations.Line* _First, GARTARO.ModelCore.Annotations.Line* _Last, GARTARO.ModelCore.Annotations.Line* _Dest)
     {
-        return sep(_First, _Last, _Dest, (std.qm*)lines);
+        return CopyLinesTo(_First, _Last, _Dest, (std.qm*)lines);
     }
 
     internal unsafe static std.qm* AsLineVectorBaseSelf(std.qm* allocator)
@@ -507,7 +507,7 @@ internal partial class Module1
 
     internal unsafe static GARTARO.ModelCore.Point* CopyPointsToDest(std.NativeRecord40* points, GARTARO.ModelCore.Point* _First, GARTARO.ModelCore.Point* _Last, GARTARO.ModelCore.Point* _Dest)
     {
-        return seq(_First, _Last, _Dest, (std.qo*)points);
+        return CopyPointsTo(_First, _Last, _Dest, (std.qo*)points);
     }
 
     internal unsafe static std.qo* AsPointVectorBaseSelf(std.qo* allocator)
@@ -579,7 +579,7 @@ internal partial class Module1
 
     internal unsafe static std.cn* AssignCnValue(std.cn* target, std.cn* _Right)
     {
-        return sgl(target, _Right);
+        return AssignCn(target, _Right);
     }
 
     internal unsafe static void RegisterAtExitCleanupD()
@@ -925,8 +925,8 @@ internal partial class Module1
 
     internal unsafe static std.arj* CreateObjectIteratorAt(std.NativeRecord39* vector, std.arj* result, std.gs _Where, GARTARO.ModelCore.Object* _Val)
     {
-        // sjh writes the new position into result, which is then returned for chaining.
-        sjh(vector, result, _Where, _Val);
+        // InsertObjectAt writes the new position into result, which is then returned for chaining.
+        InsertObjectAt(vector, result, _Where, _Val);
         return result;
     }
 

@@ -14,7 +14,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsKeyLess(cn* _Left, cn* _Right)
 	{
-		return tvz(_Left, _Right) < 0;
+		return CompareKeys(_Left, _Right) < 0;
 	}
 
 	internal unsafe static void ResetNodePair(na* _Left, na* _Right)
@@ -73,11 +73,11 @@ internal partial class Module1
 
 	/// <summary>
 	/// Copy and move assignment for these model types all go through the same underlying record
-	/// routines: ywq copies and ndo moves. The target is returned so assignments can be chained.
+	/// routines: CopyAssignRecord copies and MoveRecord moves. The target is returned so assignments can be chained.
 	/// </summary>
 	internal unsafe static GARTARO.ModelCore.cs* CopyAssignCs(GARTARO.ModelCore.cs* target, GARTARO.ModelCore.cs* source)
 	{
-		ywq((NativeRecord39*)target, (NativeRecord39*)source);
+		CopyAssignRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
@@ -85,67 +85,67 @@ internal partial class Module1
 	internal unsafe static GARTARO.ModelCore.ape* OperatorAssignApe(GARTARO.ModelCore.ape* target, GARTARO.ModelCore.ape* source)
 	{
 		// The operator form uses the same record routine as CopyAssignApe.
-		ywq((NativeRecord39*)target, (NativeRecord39*)source);
+		CopyAssignRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.ape* CopyAssignApe(GARTARO.ModelCore.ape* target, GARTARO.ModelCore.ape* source)
 	{
-		ywq((NativeRecord39*)target, (NativeRecord39*)source);
+		CopyAssignRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.ape* MoveAssignApe(GARTARO.ModelCore.ape* target, GARTARO.ModelCore.ape* source)
 	{
-		ndo((NativeRecord39*)target, (NativeRecord39*)source);
+		MoveRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.co* MoveAssignCo(GARTARO.ModelCore.co* target, GARTARO.ModelCore.co* source)
 	{
-		ndo((NativeRecord39*)target, (NativeRecord39*)source);
+		MoveRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.co* CopyAssignCo(GARTARO.ModelCore.co* target, GARTARO.ModelCore.co* source)
 	{
-		ywq((NativeRecord39*)target, (NativeRecord39*)source);
+		CopyAssignRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.cq* MoveAssignCq(GARTARO.ModelCore.cq* target, GARTARO.ModelCore.cq* source)
 	{
-		ndo((NativeRecord39*)target, (NativeRecord39*)source);
+		MoveRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.cq* CopyAssignCq(GARTARO.ModelCore.cq* target, GARTARO.ModelCore.cq* source)
 	{
-		ywq((NativeRecord39*)target, (NativeRecord39*)source);
+		CopyAssignRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.NativeElementChannel* MoveAssignCp(GARTARO.ModelCore.NativeElementChannel* target, GARTARO.ModelCore.NativeElementChannel* source)
 	{
-		ndo((NativeRecord39*)target, (NativeRecord39*)source);
+		MoveRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.NativeElementChannel* CopyAssignCp(GARTARO.ModelCore.NativeElementChannel* target, GARTARO.ModelCore.NativeElementChannel* source)
 	{
-		ywq((NativeRecord39*)target, (NativeRecord39*)source);
+		CopyAssignRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.cr* MoveAssignCr(GARTARO.ModelCore.cr* target, GARTARO.ModelCore.cr* source)
 	{
-		ndo((NativeRecord39*)target, (NativeRecord39*)source);
+		MoveRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
 	internal unsafe static GARTARO.ModelCore.cr* CopyAssignCr(GARTARO.ModelCore.cr* target, GARTARO.ModelCore.cr* source)
 	{
-		ywq((NativeRecord39*)target, (NativeRecord39*)source);
+		CopyAssignRecord((NativeRecord39*)target, (NativeRecord39*)source);
 		return target;
 	}
 
@@ -155,7 +155,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsKeyLessGx(gx* tree, cn* _Left, cn* _Right)
 	{
-		return tvz(_Left, _Right) < 0;
+		return CompareKeys(_Left, _Right) < 0;
 	}
 
 	internal unsafe static void FreeNodeArray(pp* allocator, nn* _Ptr, ulong _Count)
@@ -168,7 +168,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsKeyLessKc(kc* tree, cn* _Left, cn* _Right)
 	{
-		return tvz(_Left, _Right) < 0;
+		return CompareKeys(_Left, _Right) < 0;
 	}
 
 	internal unsafe static GARTARO.ModelCore.AdjLayerKey* GetAdjLayerKeyAddress(ev* iter)
@@ -180,7 +180,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyWb(NativeRecord43* record)
 	{
-		uxt(record);
+		DestroyRecord43(record);
 	}
 
 	/// <summary>
@@ -212,7 +212,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyVk(vk* self)
 	{
-		uyl(self);
+		DestructVk(self);
 	}
 
 	internal unsafe static qk* PassQkAllocator(qk* self, qk* _Al)
@@ -350,7 +350,7 @@ internal partial class Module1
 
 	internal unsafe static tg* LookupTgByKey(jx* table, tg* result, GARTARO.ModelCore.VariantKey* _Keyval)
 	{
-		vsm(table, result, _Keyval);
+		LookupVariantKey(table, result, _Keyval);
 		return result;
 	}
 
@@ -368,7 +368,7 @@ internal partial class Module1
 	{
 		// The forward-iterator tag selects the range assignment that can measure the range before
 		// copying.
-		vsn(notes, _First, _Last, default(forward_iterator_tag));
+		AssignNotes(notes, _First, _Last, default(forward_iterator_tag));
 	}
 
 	internal unsafe static NativeRecord37* PassNoteVectorAlt(NativeRecord37* _Val)
@@ -378,7 +378,7 @@ internal partial class Module1
 
 	internal unsafe static GARTARO.ModelCore.Annotations.Note* MoveNoteRange(NativeRecord37* notes, GARTARO.ModelCore.Annotations.Note* _First, GARTARO.ModelCore.Annotations.Note* _Last, GARTARO.ModelCore.Annotations.Note* _Dest)
 	{
-		return vso(_First, _Last, _Dest, (qk*)notes);
+		return MoveNotesTo(_First, _Last, _Dest, (qk*)notes);
 	}
 
 	internal unsafe static NativeRecord36* PassLineVector(NativeRecord36* _Val)
@@ -388,7 +388,7 @@ internal partial class Module1
 
 	internal unsafe static void AssignLineRange(NativeRecord36* lines, GARTARO.ModelCore.Annotations.Line* _First, GARTARO.ModelCore.Annotations.Line* _Last)
 	{
-		vsp(lines, _First, _Last, default(forward_iterator_tag));
+		AssignLines(lines, _First, _Last, default(forward_iterator_tag));
 	}
 
 	internal unsafe static NativeRecord36* PassLineVectorAlt(NativeRecord36* _Val)
@@ -398,7 +398,7 @@ internal partial class Module1
 
 	internal unsafe static GARTARO.ModelCore.Annotations.Line* MoveLineRange(NativeRecord36* lines, GARTARO.ModelCore.Annotations.Line* _First, GARTARO.ModelCore.Annotations.Line* _Last, GARTARO.ModelCore.Annotations.Line* _Dest)
 	{
-		return vsq(_First, _Last, _Dest, (qm*)lines);
+		return MoveLinesTo(_First, _Last, _Dest, (qm*)lines);
 	}
 
 	internal unsafe static cw* PassCw(cw* _Val)
@@ -546,7 +546,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static fk* FindFkByKey(gx* tree, fk* result, cn* _Keyval)
 	{
-		*(void**)result = uwc(tree, _Keyval);
+		*(void**)result = FindKeyNode(tree, _Keyval);
 		return result;
 	}
 
@@ -564,7 +564,7 @@ internal partial class Module1
 
 	internal unsafe static ep* InsertEpAt(kc* tree, ep* result, ep _Where, cn* _Val)
 	{
-		vst(tree, result, _Where, _Val, default(_Not_a_node_tag));
+		InsertAtHint(tree, result, _Where, _Val, default(_Not_a_node_tag));
 		return result;
 	}
 
@@ -618,7 +618,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsGjKeyLess(gj* compare, cn* _Left, cn* _Right)
 	{
-		return tvz(_Left, _Right) < 0;
+		return CompareKeys(_Left, _Right) < 0;
 	}
 
 	internal unsafe static GARTARO.ModelCore.LCCProfile* PassLccProfile(GARTARO.ModelCore.LCCProfile* _Arg)
@@ -639,7 +639,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool EtRangeEqual(et _First1, et _Last1, et _First2)
 	{
-		return vtv(_First1, _Last1, _First2, default(gk));
+		return EtRangesEqual(_First1, _Last1, _First2, default(gk));
 	}
 
 	internal unsafe static NativeRecord32* AssignAgbFromKey(NativeRecord32* record, cn* key)
@@ -735,7 +735,7 @@ internal partial class Module1
 
 	internal unsafe static void AssignBjgObject(GARTARO.ModelCore.Object.bjg* source, void* target)
 	{
-		vsz((GARTARO.ModelCore.Object.bjg*)target, source);
+		AssignBjg((GARTARO.ModelCore.Object.bjg*)target, source);
 	}
 
 	internal unsafe static GARTARO.ModelCore.Object.bjg* CastToBjg(GARTARO.ModelCore.Object.ObjectBase* p)
@@ -750,7 +750,7 @@ internal partial class Module1
 
 	internal unsafe static void AssignBjhObject(GARTARO.ModelCore.Object.bjh* source, void* target)
 	{
-		vth((GARTARO.ModelCore.Object.bjh*)target, source);
+		AssignBjh((GARTARO.ModelCore.Object.bjh*)target, source);
 	}
 
 	internal unsafe static GARTARO.ModelCore.Object.bjh* CastToBjh(GARTARO.ModelCore.Object.ObjectBase* p)
@@ -819,7 +819,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static ulong HashApe(bke* hasher, GARTARO.ModelCore.ape* pl)
 	{
-		return vvu(pl);
+		return HashApeValue(pl);
 	}
 
 	internal unsafe static bkc* DerefBkf(bkf* holder)
@@ -834,7 +834,7 @@ internal partial class Module1
 
 	internal unsafe static fk* ClearFk(fk* self)
 	{
-		vvr((ra*)self);
+		ClearRa((ra*)self);
 		return self;
 	}
 
@@ -870,7 +870,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool ApeEquals(GARTARO.ModelCore.ape* lhs, GARTARO.ModelCore.ape* rhs)
 	{
-		return okm((NativeRecord39*)lhs, (NativeRecord39*)rhs);
+		return RecordsEqual((NativeRecord39*)lhs, (NativeRecord39*)rhs);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -939,7 +939,7 @@ internal partial class Module1
 
 	internal unsafe static kb* ClearKb(kb* self)
 	{
-		vvr((ra*)self);
+		ClearRa((ra*)self);
 		return self;
 	}
 
@@ -956,7 +956,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void* DestroyBkaAndFree(bka* self, uint flags)
 	{
-		nhn((NativeRecord39*)self);
+		RunRecordDestructor((NativeRecord39*)self);
 		if ((flags & 1) != 0)
 		{
 			// The size passed here has to match the size the object was allocated with.
@@ -967,7 +967,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyBka(bka* self)
 	{
-		nhn((NativeRecord39*)self);
+		RunRecordDestructor((NativeRecord39*)self);
 	}
 
 	internal unsafe static ulong MaxPkSize(pk* allocator)
@@ -1026,7 +1026,7 @@ internal partial class Module1
 
 	internal unsafe static void CopyNotes(qk* allocator, GARTARO.ModelCore.Annotations.Note* _Ptr, GARTARO.ModelCore.Annotations.Note* source)
 	{
-		sbg(_Ptr, source);
+		CopyConstructNote(_Ptr, source);
 	}
 
 	/// <summary>
@@ -1059,7 +1059,7 @@ internal partial class Module1
 
 	internal unsafe static void AssignPointRange2(NativeRecord40* points, GARTARO.ModelCore.Point* _First, GARTARO.ModelCore.Point* _Last)
 	{
-		vzo(points, _First, _Last, default(forward_iterator_tag));
+		AssignPoints(points, _First, _Last, default(forward_iterator_tag));
 	}
 
 	internal unsafe static void NoOpQoPair(qo* _Left, qo* _Right)
@@ -1094,7 +1094,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsGkKeyLess(gk* compare, cn* _Left, cn* _Right)
 	{
-		return rre(_Left, _Right);
+		return IsKeyBefore(_Left, _Right);
 	}
 
 	internal unsafe static bkj* AssignBkjFromVariant(bkj* self, GARTARO.ModelCore.VariantKey* _Arg)
@@ -1109,7 +1109,7 @@ internal partial class Module1
 
 	internal unsafe static GARTARO.ModelCore.Point* MovePointRange(NativeRecord40* points, GARTARO.ModelCore.Point* _First, GARTARO.ModelCore.Point* _Last, GARTARO.ModelCore.Point* _Dest)
 	{
-		return vzy(_First, _Last, _Dest, (qo*)points);
+		return MovePointsTo(_First, _Last, _Dest, (qo*)points);
 	}
 
 	internal unsafe static void NoOpBjzBkaTagged(NativeRecord08* holder, bka* pointer, go tag)

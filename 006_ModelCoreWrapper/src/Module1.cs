@@ -533,55 +533,55 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Copy-assigns through ywr with both sides viewed as NativeRecord39, so NativeColorList must
+    /// Copy-assigns through CopyAssignSettingsRecord with both sides viewed as NativeRecord39, so NativeColorList must
     /// share that record's layout. Returns target so assignments can chain.
     /// </summary>
     internal static unsafe GARTARO.ModelCore.NativeColorList* CopyAssignToneCurve(GARTARO.ModelCore.NativeColorList* target, GARTARO.ModelCore.NativeColorList* source)
     {
-        ywr((std.NativeRecord39*)target, (std.NativeRecord39*)source);
+        CopyAssignSettingsRecord((std.NativeRecord39*)target, (std.NativeRecord39*)source);
         return target;
     }
 
     /// <summary>
-    /// Sharpening goes through ndo rather than ywr, unlike the neighbouring settings types. Keep
+    /// Sharpening goes through MoveRecord rather than CopyAssignSettingsRecord, unlike the neighbouring settings types. Keep
     /// that pairing when editing these methods.
     /// </summary>
     internal static unsafe GARTARO.ModelCore.Sharpening* CopyAssignSharpening(GARTARO.ModelCore.Sharpening* target, GARTARO.ModelCore.Sharpening* source)
     {
-        ndo((std.NativeRecord39*)target, (std.NativeRecord39*)source);
+        MoveRecord((std.NativeRecord39*)target, (std.NativeRecord39*)source);
         return target;
     }
 
     internal static unsafe GARTARO.ModelCore.Vignetting* CopyAssignVignetting(GARTARO.ModelCore.Vignetting* target, GARTARO.ModelCore.Vignetting* source)
     {
-        ywr((std.NativeRecord39*)target, (std.NativeRecord39*)source);
+        CopyAssignSettingsRecord((std.NativeRecord39*)target, (std.NativeRecord39*)source);
         return target;
     }
 
     internal static unsafe GARTARO.ModelCore.CropSettings* CopyAssignCropSettings(GARTARO.ModelCore.CropSettings* target, GARTARO.ModelCore.CropSettings* source)
     {
-        ywr((std.NativeRecord39*)target, (std.NativeRecord39*)source);
+        CopyAssignSettingsRecord((std.NativeRecord39*)target, (std.NativeRecord39*)source);
         return target;
     }
 
     internal static unsafe GARTARO.ModelCore.NativeElementChannel* CopyAssignClaritySettings(GARTARO.ModelCore.NativeElementChannel* target, GARTARO.ModelCore.NativeElementChannel* source)
     {
-        ywr((std.NativeRecord39*)target, (std.NativeRecord39*)source);
+        CopyAssignSettingsRecord((std.NativeRecord39*)target, (std.NativeRecord39*)source);
         return target;
     }
 
     internal static unsafe GARTARO.ModelCore.CoreEk* CopyAssignExposureSettings(GARTARO.ModelCore.CoreEk* target, GARTARO.ModelCore.CoreEk* source)
     {
-        ywr((std.NativeRecord39*)target, (std.NativeRecord39*)source);
+        CopyAssignSettingsRecord((std.NativeRecord39*)target, (std.NativeRecord39*)source);
         return target;
     }
 
     /// <summary>
-    /// LayerSettings is copied as a LayerMap via ohq, the same routine CopyAssignKeyAccessor uses.
+    /// LayerSettings is copied as a LayerMap via CopyLayerMap, the same routine CopyAssignKeyAccessor uses.
     /// </summary>
     internal static unsafe GARTARO.ModelCore.LayerSettings* CopyAssignLayerSettings(GARTARO.ModelCore.LayerSettings* target, GARTARO.ModelCore.LayerSettings* source)
     {
-        ohq((std.LayerMap*)target, (std.LayerMap*)source);
+        CopyLayerMap((std.LayerMap*)target, (std.LayerMap*)source);
         return target;
     }
 
@@ -627,7 +627,7 @@ internal partial class Module1
 
     internal static unsafe std.KeyAccessor* CopyAssignKeyAccessor(std.KeyAccessor* target, std.KeyAccessor* source)
     {
-        ohq((std.LayerMap*)target, (std.LayerMap*)source);
+        CopyLayerMap((std.LayerMap*)target, (std.LayerMap*)source);
         return target;
     }
 
@@ -791,18 +791,18 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Stores oyj's result directly as the iterator's only word. FindGhByLocalAdjLayerKey uses the
+    /// Stores FindLayerMapNode's result directly as the iterator's only word. FindGhByLocalAdjLayerKey uses the
     /// same lookup.
     /// </summary>
     internal static unsafe std.FgIterator* FindFgByLocalAdjLayerKey(std.LayerMap* map, std.FgIterator* result, GARTARO.ModelCore.LocalAdjLayerKey* key)
     {
-        *(void**)result = oyj(map, key);
+        *(void**)result = FindLayerMapNode(map, key);
         return result;
     }
 
     internal static unsafe std.GhIterator* FindGhByLocalAdjLayerKey(std.LayerMap* map, std.GhIterator* result, GARTARO.ModelCore.LocalAdjLayerKey* key)
     {
-        *(void**)result = oyj(map, key);
+        *(void**)result = FindLayerMapNode(map, key);
         return result;
     }
 
@@ -833,18 +833,18 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Stores oyl's result as the iterator's first word. The Gf variant below performs the same
+    /// Stores FindFiMapNode's result as the iterator's first word. The Gf variant below performs the same
     /// lookup.
     /// </summary>
     internal static unsafe std.FhIterator* FindFhByAdjLayerKey(std.FiMap* map, std.FhIterator* result, GARTARO.ModelCore.AdjLayerKey* key)
     {
-        *(void**)result = oyl(map, key);
+        *(void**)result = FindFiMapNode(map, key);
         return result;
     }
 
     internal static unsafe std.GfIterator* FindGfByAdjLayerKey(std.FiMap* map, std.GfIterator* result, GARTARO.ModelCore.AdjLayerKey* key)
     {
-        *(void**)result = oyl(map, key);
+        *(void**)result = FindFiMapNode(map, key);
         return result;
     }
 
@@ -864,18 +864,18 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Stores oym's result as the iterator's first word. The Gi variant below performs the same
+    /// Stores FindGlNode's result as the iterator's first word. The Gi variant below performs the same
     /// lookup.
     /// </summary>
     internal static unsafe std.FjIterator* FindFjByVariantKey(std.NativeGl* map, std.FjIterator* result, GARTARO.ModelCore.VariantKey* key)
     {
-        *(void**)result = oym(map, key);
+        *(void**)result = FindGlNode(map, key);
         return result;
     }
 
     internal static unsafe std.GiIterator* FindGiByVariantKey(std.NativeGl* map, std.GiIterator* result, GARTARO.ModelCore.VariantKey* key)
     {
-        *(void**)result = oym(map, key);
+        *(void**)result = FindGlNode(map, key);
         return result;
     }
 
@@ -1014,12 +1014,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Forwards to oyw with the record viewed as RawBuffer. The range and destination come first
+    /// Forwards to MoveObjectsTo with the record viewed as RawBuffer. The range and destination come first
     /// and the record last.
     /// </summary>
     internal static unsafe void MoveObjectRange2(std.NativeRecord39* record, GARTARO.ModelCore.Object* _First, GARTARO.ModelCore.Object* _Last, GARTARO.ModelCore.Object* _Dest)
     {
-        oyw(_First, _Last, _Dest, (std.RawBuffer*)record);
+        MoveObjectsTo(_First, _Last, _Dest, (std.RawBuffer*)record);
         return;
     }
 
@@ -1070,13 +1070,13 @@ internal partial class Module1
 
     internal static unsafe void MoveObjectRangeTagged(std.NativeRecord39* record, GARTARO.ModelCore.Object* _First, GARTARO.ModelCore.Object* _Last, GARTARO.ModelCore.Object* _Dest, std.ObjectTag tag)
     {
-        oyw(_First, _Last, _Dest, (std.RawBuffer*)record);
+        MoveObjectsTo(_First, _Last, _Dest, (std.RawBuffer*)record);
         return;
     }
 
     internal static unsafe type_info* GetAdjLayerKeyTypeInfo(GARTARO.ModelCore.AdjLayerKey key)
     {
-        return pcc(key);
+        return AdjLayerKeyTypeInfo(key);
     }
 
     /// <summary>

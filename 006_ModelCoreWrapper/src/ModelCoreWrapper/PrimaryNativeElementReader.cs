@@ -11,13 +11,13 @@ namespace ModelCoreWrapper
         {
             // The blue read runs first; if it fails, the red read is never attempted and the red
             // channel is left as the caller passed it.
-            if (!Module1.uvy(v, nativeBlue, argIncludeDefaults))
+            if (!Module1.TryReadPrimaryBlue(v, nativeBlue, argIncludeDefaults))
             {
                 return false;
             }
             // Returns true only when both channels were read, so a true result means both outputs
             // were filled.
-            return Module1.uvz(v, nativeRed, argIncludeDefaults) ? true : false;
+            return Module1.TryReadPrimaryRed(v, nativeRed, argIncludeDefaults) ? true : false;
         }
         public PrimaryNativeElementReader()
         {

@@ -10,12 +10,12 @@ namespace ModelCoreWrapper
         {
             // A failed blue read returns false at once, skipping the red read and leaving the red
             // channel untouched.
-            if (!Module1.uvw(v, nativeBlue, argIncludeDefaults))
+            if (!Module1.TryReadSecondaryBlue(v, nativeBlue, argIncludeDefaults))
             {
                 return false;
             }
             // True only when both the blue and red reads succeed.
-            return Module1.uvx(v, nativeRed, argIncludeDefaults) ? true : false;
+            return Module1.TryReadSecondaryRed(v, nativeRed, argIncludeDefaults) ? true : false;
         }
         public SecondaryNativeElementReader()
         {
