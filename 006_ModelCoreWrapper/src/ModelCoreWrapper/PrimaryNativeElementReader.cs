@@ -17,7 +17,7 @@ namespace ModelCoreWrapper
             }
             // Returns true only when both channels were read, so a true result means both outputs
             // were filled.
-            return Module1.TryReadPrimaryRed(v, nativeRed, argIncludeDefaults) ? true : false;
+            return Module1.TryReadPrimaryRed(v, nativeRed, argIncludeDefaults);
         }
         public PrimaryNativeElementReader()
         {

@@ -15,7 +15,7 @@ namespace ModelCoreWrapper
                 return false;
             }
             // True only when both the blue and red reads succeed.
-            return Module1.TryReadSecondaryRed(v, nativeRed, argIncludeDefaults) ? true : false;
+            return Module1.TryReadSecondaryRed(v, nativeRed, argIncludeDefaults);
         }
         public SecondaryNativeElementReader()
         {
