@@ -18,11 +18,6 @@ namespace SelvaTo
         {
             // Resources are released whether disposing is true or false, so the native
             // pointers are freed on the finalizer path as well.
-            if (disposing)
-            {
-                ReleaseResources();
-                return;
-            }
             ReleaseResources();
         }
 

@@ -588,13 +588,8 @@ namespace ModelCoreWrapper {
             if (disposing)
             {
                 this.ReleaseManagedResources();
-                this.ReleaseNativeDictionary();
             }
-            else
-            {
-                // The native store is released on the finalizer path.
-                this.ReleaseNativeDictionary();
-            }
+            this.ReleaseNativeDictionary();
         }
 
         public void Dispose()

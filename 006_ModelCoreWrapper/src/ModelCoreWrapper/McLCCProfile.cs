@@ -35,13 +35,8 @@ namespace ModelCoreWrapper
 			if (disposing)
 			{
 				DisposeManagedResources();
-				ReleaseNativeResources();
 			}
-			else
-			{
-				// Native memory is also freed from the finalizer path.
-				ReleaseNativeResources();
-			}
+			ReleaseNativeResources();
 		}
 
 		public void Dispose()
