@@ -10,7 +10,7 @@ partial class Module1 {
     /// </summary>
     internal static unsafe std._Fnv1a_hasher* InitFnvHasher(std._Fnv1a_hasher* a)
     {
-        *((long*)a) = unchecked((long)(14695981061620925353));
+        *((long*)a) = unchecked((long)(14695981039346656037));
         return a;
     }
 

@@ -149,17 +149,18 @@ namespace brameRen.Common.Processing
 
             using (var ob = new StopwatchTimerWithLog($"==> Export of {Path.GetFileName(fileToProcess.SourcePath)}"))
             {
-                // The image is prepared only when the caller has not already supplied one.
-                if (fileToProcess.Image == null)
-                {
-                    await fileToProcess.PrepareImageForFileProcessing();
-                }
-
                 // Only the file this export writes is removed on failure; an older export of the
                 // same name stays.
                 string writtenFile = null;
                 try
                 {
+                    // The image is prepared only when the caller has not already supplied one. A
+                    // source that can't be prepared fails the job here like any other failure.
+                    if (fileToProcess.Image == null)
+                    {
+                        await fileToProcess.PrepareImageForFileProcessing();
+                    }
+
                     // Lets a stop that was requested during the pause or preparation skip the
                     // export, and the failure cleanup still runs.
                     _stopper.Token.ThrowIfCancellationRequested();

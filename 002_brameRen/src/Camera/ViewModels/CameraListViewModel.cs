@@ -485,7 +485,7 @@ namespace brameRen.Camera.ViewModels
                 cameraViewModel.Row = row;
                 cameraViewModel.Column = column;
                 column++;
-                if (column == CurrentCameraColumnCount)
+                if (column == _currentCameraColumnCount)
                 {
                     column = 0;
                     row++;
